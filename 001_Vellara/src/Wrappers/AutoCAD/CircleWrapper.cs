@@ -1,0 +1,24 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Vellara.Wrappers.AutoCAD
+{
+	internal class CircleWrapper : EntityWrapper, ICircleWrapper
+	{
+		public Circle Circle => (Circle)DBObject;
+		public Point3d Center
+		{
+			get => Circle.Center;
+			set => Circle.Center = value;
+		}
+		public double Radius
+		{
+			get => Circle.Radius;
+			set => Circle.Radius = value;
+		}
+
+		public CircleWrapper(Entity entity) : base(entity)
+		{
+		}
+	}
+}

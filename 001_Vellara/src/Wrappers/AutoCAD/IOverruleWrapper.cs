@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IOverruleWrapper
+    {
+        void SetXDataFilter(string registeredApplicationName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IPromptDoubleResultWrapper : IPromptResultWrapper
+    {
+        double Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IPromptIntegerResultWrapper : IPromptResultWrapper
+    {
+        int Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface ISelectedObjectWrapper
+    {
+        IObjectIdWrapper ObjectId { get; }
+    }
+}

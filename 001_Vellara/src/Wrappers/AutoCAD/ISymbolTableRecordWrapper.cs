@@ -1,0 +1,9 @@
+using System;
+
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface ISymbolTableRecordWrapper : IDBObjectWrapper, IDisposable
+    {
+        string Name { get; set; }
+    }
+}

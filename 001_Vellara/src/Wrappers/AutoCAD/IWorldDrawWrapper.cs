@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IWorldDrawWrapper
+    {
+        IGeometryWrapper Geometry { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Vellara.DistributionDimServices
+{
+    public enum DistributionDimTextFormatEnum : short
+    {
+        MarkNbOfSpansStep,
+        MarkNbOfRebarsDiameterStep
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Vellara.Exceptions
+{
+    [Serializable]
+    public class CommandCanceledException : Exception
+    {
+        public CommandCanceledException()
+            : base()
+        {
+        }
+    }
+}

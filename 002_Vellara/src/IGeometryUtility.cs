@@ -1,0 +1,7 @@
+namespace Vellara
+{
+    public interface IGeometryUtility
+    {
+        double AngleFromXAxis(double[] startCoordinates, double[] endCoordinates);
+    }
+}

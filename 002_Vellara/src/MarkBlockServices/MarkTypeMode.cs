@@ -1,0 +1,8 @@
+namespace Vellara.MarkBlockServices
+{
+    public enum MarkTypeMode : short
+    {
+        Classic,
+        HA_DX
+    }
+}

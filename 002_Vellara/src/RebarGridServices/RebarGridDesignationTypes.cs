@@ -1,0 +1,8 @@
+namespace Vellara.RebarGridServices
+{
+    public enum RebarGridDesignationTypes : short
+    {
+        Classic,
+        Adets
+    }
+}

@@ -1,0 +1,8 @@
+namespace Vellara
+{
+    public enum SegmentType : int
+    {
+        Arc,
+        Line
+    }
+}

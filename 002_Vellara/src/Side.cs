@@ -1,0 +1,9 @@
+namespace Vellara
+{
+    public enum Side : int
+    {
+        OnTheLine,
+        Left,
+        Right
+    }
+}
