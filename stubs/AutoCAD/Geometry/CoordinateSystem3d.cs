@@ -1,0 +1,31 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.CoordinateSystem3d (origin and axes of a Matrix3d),
+// written from the add-in's callers.
+namespace Autodesk.AutoCAD.Geometry
+{
+	public struct CoordinateSystem3d
+	{
+		public CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis)
+		{
+			Origin = origin;
+			Xaxis = xAxis;
+			Yaxis = yAxis;
+			Zaxis = xAxis.CrossProduct(yAxis);
+		}
+
+		internal CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis, Vector3d zAxis)
+		{
+			Origin = origin;
+			Xaxis = xAxis;
+			Yaxis = yAxis;
+			Zaxis = zAxis;
+		}
+
+		public Point3d Origin { get; }
+
+		public Vector3d Xaxis { get; }
+
+		public Vector3d Yaxis { get; }
+
+		public Vector3d Zaxis { get; }
+	}
+}

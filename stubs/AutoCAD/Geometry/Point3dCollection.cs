@@ -1,0 +1,33 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.Point3dCollection (a list of points), written from the add-in's callers.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace Autodesk.AutoCAD.Geometry
+{
+	public class Point3dCollection : Collection<Point3d>, IDisposable
+	{
+		public Point3dCollection()
+		{
+		}
+
+		public Point3dCollection(IEnumerable<Point3d> points)
+		{
+			foreach (Point3d point in points)
+			{
+				Add(point);
+			}
+		}
+
+		public Point3d[] ToArray()
+		{
+			var points = new Point3d[Count];
+			CopyTo(points, 0);
+			return points;
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+}
