@@ -25,11 +25,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             this.prompt = prompt ?? "";
         }
 
-        /// <summary>Tags are kept upper-case, as AutoCAD does.</summary>
         public string Tag
         {
             get => tag;
-            set { AssertWriteEnabled(); tag = (value ?? "").ToUpperInvariant(); }
+            set { AssertWriteEnabled(); tag = value ?? ""; }
         }
 
         public string Prompt

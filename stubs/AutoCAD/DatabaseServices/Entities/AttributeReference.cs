@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Tag
         {
             get => tag;
-            set { AssertWriteEnabled(); tag = (value ?? "").ToUpperInvariant(); }
+            set { AssertWriteEnabled(); tag = value ?? ""; }
         }
 
         public bool Invisible

@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class Polyline : Curve
+    public partial class Polyline : Curve
     {
         private struct Vertex
         {
@@ -236,30 +236,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return SegmentType.Coincident;
             }
             return Math.Abs(vertices[index].Bulge) > BulgeTolerance ? SegmentType.Arc : SegmentType.Line;
-        }
-
-        public LineSegment2d GetLineSegment2dAt(int index)
-        {
-            CheckSegment(index);
-            return new LineSegment2d(vertices[index].Point, vertices[(index + 1) % vertices.Count].Point);
-        }
-
-        public LineSegment3d GetLineSegmentAt(int index)
-        {
-            CheckSegment(index);
-            return new LineSegment3d(GetPoint3dAt(index), GetPoint3dAt((index + 1) % vertices.Count));
-        }
-
-        public CircularArc2d GetArcSegment2dAt(int index)
-        {
-            CheckArc(index);
-            return new CircularArc2d(vertices[index].Point, ArcMidPoint(index), vertices[(index + 1) % vertices.Count].Point);
-        }
-
-        public CircularArc3d GetArcSegmentAt(int index)
-        {
-            CheckArc(index);
-            return new CircularArc3d(GetPoint3dAt(index), ToWcs(ArcMidPoint(index)), GetPoint3dAt((index + 1) % vertices.Count));
         }
 
         /// <summary>Length of all segments, arcs included.</summary>
