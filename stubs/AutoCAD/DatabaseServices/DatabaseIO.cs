@@ -109,6 +109,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     string[] parts = line.Split(' ');
                     Type type = typeof(DBObject).Assembly.GetType(parts[1])
+                        ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(parts[1])).FirstOrDefault(t => t != null)
                         ?? throw new Runtime.Exception(ErrorStatus.BadDwgFile, "Unknown class " + parts[1]);
                     currentObject = (DBObject)Activator.CreateInstance(type, true);
                     AddObject(currentObject, Convert.ToInt64(parts[2], 16));
