@@ -101,8 +101,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 return;
             }
-            Transaction transaction = database.TransactionManager.TopTransaction
-                ?? database.Transactions.LastOrDefault(t => t.IsActive && t.Opened.Contains(this));
+            Transaction transaction = database.Transactions.LastOrDefault(t => t.IsActive && t.Opened.Contains(this))
+                ?? database.TransactionManager.TopTransaction;
             if (transaction == null)
             {
                 if (!FreeWrite)
