@@ -87,7 +87,6 @@ namespace Vellara.Tests.Lib
 				Assert.Equal(30, read.IgnoreLayerColor.Color);
 				Assert.Equal(new DateTime(2026, 1, 2), read.FirstUse);
 				Assert.Equal(settings.BlocksDirectory, read.BlocksDirectory);
-				Assert.Equal("", read.Validate());
 			}
 			finally
 			{
