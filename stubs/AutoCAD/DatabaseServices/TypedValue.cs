@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -99,10 +98,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return new TypedValue(TypeCode, value);
         }
 
-        /// <summary>s string, h handle string, i short, l int, d double, b bool, p point, o other (kept as given).</summary>
+        /// <summary>s string, h handle string, i short, l int, d double, b bool, p point, o other (kept as given: ids, points).</summary>
         private static char ValueKind(int code)
         {
-            if (code == 5 || code == 105 || code == 1005 || (code >= 320 && code < 370) || (code >= 390 && code < 400) || (code >= 480 && code < 482)) return 'h';
+            if (code == 5 || code == 105 || code == 1005) return 'h';
             if ((code >= 0 && code < 10) || (code >= 100 && code < 110) || (code >= 300 && code < 310) || (code >= 410 && code < 420)
                 || (code >= 430 && code < 440) || (code >= 470 && code < 480) || code == 999 || (code >= 1000 && code < 1010 && code != 1004)) return 's';
             if ((code >= 10 && code < 40) || (code >= 110 && code < 140) || (code >= 210 && code < 240) || (code >= 1010 && code < 1040)) return 'p';
