@@ -22,6 +22,42 @@ namespace Autodesk.AutoCAD.Geometry
 			IsClockWise = isClockWise;
 		}
 
+		/// <summary>The arc from the start point through the point to the end point; its angles run from the X axis in its own sense.</summary>
+		public CircularArc2d(Point2d startPoint, Point2d point, Point2d endPoint)
+		{
+			Vector2d a = startPoint.GetVectorTo(point), b = point.GetVectorTo(endPoint);
+			double turn = a.X * b.Y - a.Y * b.X;
+			if (Math.Abs(turn) <= Tolerance.Global.EqualVector * a.Length * b.Length)
+			{
+				throw new ArgumentException("The three points lie on a line.");
+			}
+
+			// Circumcenter of the three points.
+			double ax = startPoint.X, ay = startPoint.Y, bx = point.X, by = point.Y, cx = endPoint.X, cy = endPoint.Y;
+			double d = 2.0 * (ax * (by - cy) + bx * (cy - ay) + cx * (ay - by));
+			double a2 = ax * ax + ay * ay, b2 = bx * bx + by * by, c2 = cx * cx + cy * cy;
+			Center = new Point2d((a2 * (by - cy) + b2 * (cy - ay) + c2 * (ay - by)) / d, (a2 * (cx - bx) + b2 * (ax - cx) + c2 * (bx - ax)) / d);
+			Radius = Center.GetDistanceTo(startPoint);
+			ReferenceVector = Vector2d.XAxis;
+			IsClockWise = turn < 0.0;
+			StartAngle = AngleOf(startPoint);
+			double sweep = AngleOf(endPoint) - StartAngle;
+			EndAngle = StartAngle + (sweep < 0.0 ? sweep + 2.0 * Math.PI : sweep);
+		}
+
+		// Angle of the point about the center, from the reference vector in the arc's sense, in [0, 2π).
+		private double AngleOf(Point2d point)
+		{
+			double angle = Center.GetVectorTo(point).Angle - ReferenceVector.Angle;
+			if (IsClockWise)
+			{
+				angle = -angle;
+			}
+
+			angle %= 2.0 * Math.PI;
+			return angle < 0.0 ? angle + 2.0 * Math.PI : angle;
+		}
+
 		public Point2d Center { get; private set; }
 
 		public double Radius { get; private set; }

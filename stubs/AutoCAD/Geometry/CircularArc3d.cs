@@ -15,6 +15,28 @@ namespace Autodesk.AutoCAD.Geometry
 			EndAngle = endAngle;
 		}
 
+		/// <summary>
+		/// The arc from the start point through the point to the end point; its normal makes it run counter-clockwise,
+		/// and its angles run from the start point (StartAngle 0).
+		/// </summary>
+		public CircularArc3d(Point3d startPoint, Point3d point, Point3d endPoint)
+		{
+			Vector3d a = endPoint.GetVectorTo(startPoint), b = endPoint.GetVectorTo(point);
+			Vector3d axb = a.CrossProduct(b);
+			if (axb.Length <= Tolerance.Global.EqualVector * a.Length * b.Length)
+			{
+				throw new System.ArgumentException("The three points lie on a line.");
+			}
+
+			// Circumcenter of the three points.
+			Center = endPoint + (b * a.LengthSqrd - a * b.LengthSqrd).CrossProduct(axb) / (2.0 * axb.LengthSqrd);
+			Normal = startPoint.GetVectorTo(point).CrossProduct(point.GetVectorTo(endPoint)).GetNormal();
+			ReferenceVector = Center.GetVectorTo(startPoint).GetNormal();
+			Radius = Center.DistanceTo(startPoint);
+			StartAngle = 0.0;
+			EndAngle = ReferenceVector.GetAngleTo(Center.GetVectorTo(endPoint), Normal);
+		}
+
 		public Point3d Center { get; }
 
 		public Vector3d Normal { get; }
