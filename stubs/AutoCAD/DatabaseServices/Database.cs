@@ -100,7 +100,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
-        /// <summary>Gives the object a handle and an owner; it is new in the top transaction, if any.</summary>
+        /// <summary>Gives the object a handle and an owner; it is new in the top transaction (else the last open-close one), if any.</summary>
         internal void AddObject(DBObject obj, DBObject owner)
         {
             if (obj == null) throw new ArgumentNullException(nameof(obj));
@@ -112,7 +112,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.handle = handseed++;
             obj.ownerId = owner?.ObjectId ?? ObjectId.Null;
             Objects.Add(obj.handle, obj);
-            Transaction top = transactionManager.TopTransaction;
+            Transaction top = transactionManager.TopTransaction ?? Transactions.LastOrDefault(t => t.IsActive);
             if (top != null)
             {
                 top.Adopt(obj);
