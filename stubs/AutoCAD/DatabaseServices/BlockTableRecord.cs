@@ -20,19 +20,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public const string PaperSpace = "*Paper_Space";
 
         private List<ObjectId> entities = new List<ObjectId>();
-        private Point3d origin;
         private bool explodable = true;
         private ObjectId drawOrderTableId;
-
-        public Point3d Origin
-        {
-            get => origin;
-            set
-            {
-                AssertWriteEnabled();
-                origin = value;
-            }
-        }
 
         public bool Explodable
         {
@@ -44,9 +33,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public bool IsLayout => Name.StartsWith(ModelSpace, StringComparison.OrdinalIgnoreCase) || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase);
-
-        public bool IsAnonymous => Name.StartsWith("*", StringComparison.Ordinal) && !IsLayout;
+        internal bool IsLayout => Name.StartsWith(ModelSpace, StringComparison.OrdinalIgnoreCase) || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>The block's draw order table, made on first use.</summary>
         public ObjectId DrawOrderTableId
@@ -128,7 +115,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void DwgOutFields(DwgFiler filer)
         {
             base.DwgOutFields(filer);
-            filer.WritePoint3d(origin);
             filer.WriteBoolean(explodable);
             filer.WriteHardOwnershipId(drawOrderTableId);
             filer.WriteHardOwnershipIds(entities);
@@ -137,7 +123,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void DwgInFields(DwgFiler filer)
         {
             base.DwgInFields(filer);
-            origin = filer.ReadPoint3d();
             explodable = filer.ReadBoolean();
             drawOrderTableId = filer.ReadHardOwnershipId();
             entities = filer.ReadHardOwnershipIds();
@@ -158,7 +143,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             order = moved.Concat(full.Where(id => !moved.Contains(id))).ToList();
         }
 
-        public ObjectIdCollection GetFullDrawOrder()
+        internal ObjectIdCollection GetFullDrawOrder()
         {
             var block = OwnerId.Object as BlockTableRecord;
             List<ObjectId> contents = block?.Cast<ObjectId>().ToList() ?? new List<ObjectId>();

@@ -1,5 +1,5 @@
 /*
- * Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.DBDictionary, DBDictionaryEntry and Xrecord, written
+ * Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.DBDictionary and Xrecord, written
  * from the add-in's callers (the named objects dictionary "FERR" → add-in name → one Xrecord per setting, the
  * multileader style dictionary). Keys are case-insensitive; GetAt throws eKeyNotFound for a missing key; SetAt
  * (dictionary open for write) makes the object resident if it is not, owned by the dictionary, and replaces an
@@ -13,30 +13,13 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public struct DBDictionaryEntry
-    {
-        public DBDictionaryEntry(string key, ObjectId value)
-        {
-            Key = key;
-            Value = value;
-        }
-
-        public string Key { get; }
-
-        public ObjectId Value { get; }
-    }
-
-    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
+    public class DBDictionary : DBObject
     {
         private List<KeyValuePair<string, ObjectId>> entries = new List<KeyValuePair<string, ObjectId>>();
-
-        public int Count => Live.Count();
 
         private IEnumerable<KeyValuePair<string, ObjectId>> Live => entries.Where(e => e.Value.IsValid && !e.Value.IsErased);
 
         public bool Contains(string searchKey) => IndexOf(searchKey) >= 0;
-
-        public bool Contains(ObjectId id) => Live.Any(e => e.Value == id);
 
         public ObjectId GetAt(string entryName)
         {
@@ -87,27 +70,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public ObjectId Remove(string key)
-        {
-            AssertWriteEnabled();
-            int index = IndexOf(key);
-            if (index < 0)
-            {
-                throw new Runtime.Exception(ErrorStatus.KeyNotFound, key);
-            }
-            ObjectId id = entries[index].Value;
-            entries.RemoveAt(index);
-            return id;
-        }
-
         /// <summary>The key of an entry, or null.</summary>
         internal string KeyOf(ObjectId id) => Live.Where(e => e.Value == id).Select(e => e.Key).FirstOrDefault();
 
         private int IndexOf(string key) => entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase) && e.Value.IsValid && !e.Value.IsErased);
-
-        public IEnumerator<DBDictionaryEntry> GetEnumerator() => Live.Select(e => new DBDictionaryEntry(e.Key, e.Value)).ToList().GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public override void DwgOutFields(DwgFiler filer)
         {

@@ -34,18 +34,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Erased { get; }
     }
 
-    public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
-
-    public class ObjectEventArgs : EventArgs
-    {
-        public ObjectEventArgs(DBObject dbObject)
-        {
-            DBObject = dbObject;
-        }
-
-        public DBObject DBObject { get; }
-    }
-
     public abstract class DBObject : Drawable, IDisposable
     {
         /// <summary>Non-zero while fields are filed in (read, clone, rollback): no open check, no change noted.</summary>
@@ -82,11 +70,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool IsErased => erased;
 
-        public bool IsReadEnabled => true;
-
         public bool IsWriteEnabled => database == null || FreeWrite || Filing > 0 || Writers.Any(t => t.IsActive);
-
-        public bool IsNewObject => database != null && database.Transactions.Any(t => t.IsActive && t.Created.Contains(this));
 
         /// <summary>Set by the host while it undoes a command.</summary>
         public bool IsUndoing { get; internal set; }
@@ -156,7 +140,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             erased = erasing;
             var args = new ObjectErasedEventArgs(this, erasing);
-            database?.OnObjectErased(this, args);
             Erased?.Invoke(this, args);
         }
 

@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleTableId { get; private set; }
         public ObjectId DimStyleTableId { get; private set; }
         public ObjectId RegAppTableId { get; private set; }
-        public ObjectId ViewTableId { get; private set; }
+        internal ObjectId ViewTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
 
         public ObjectId MLeaderStyleDictionaryId => NamedObjectsEntry("ACAD_MLEADERSTYLE");
@@ -53,10 +53,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool TileMode { get; set; } = true;
 
         /// <summary>Current layer (CLAYER), text style (TEXTSTYLE), dimension style (DIMSTYLE), linetype (CELTYPE).</summary>
-        public ObjectId Clayer { get; set; }
+        internal ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
-        public ObjectId Dimstyle { get; set; }
-        public ObjectId Celtype { get; set; }
+        internal ObjectId Dimstyle { get; set; }
+        internal ObjectId Celtype { get; set; }
 
         public Point3d Extmin { get; private set; }
         public Point3d Extmax { get; private set; }
@@ -69,11 +69,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DatabaseSummaryInfo SummaryInfo { get; set; } = new DatabaseSummaryInfo();
 
-        public event ObjectErasedEventHandler ObjectErased;
-        public event ObjectEventHandler ObjectModified;
-        public event ObjectEventHandler ObjectAppended;
         public event DatabaseIOEventHandler BeginSave;
-        public event EventHandler SaveComplete;
         public event IdMappingEventHandler BeginDeepClone;
 
         // ---- ids and handles ----
@@ -121,7 +117,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 obj.FreeWrite = true;
             }
-            ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
         }
 
         /// <summary>Registers an object read from a file under its own handle.</summary>
@@ -143,10 +138,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 obj.Writers.Clear();
             }
         }
-
-        internal void OnObjectErased(DBObject obj, ObjectErasedEventArgs e) => ObjectErased?.Invoke(this, e);
-
-        internal void OnObjectModified(DBObject obj) => ObjectModified?.Invoke(this, new ObjectEventArgs(obj));
 
         internal void OnBeginDeepClone(IdMapping map) => BeginDeepClone?.Invoke(this, new IdMappingEventArgs(map));
 

@@ -69,7 +69,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 throw new Runtime.Exception(ErrorStatus.FileSharingViolation, e.Message);
             }
             Filename = fileName;
-            SaveComplete?.Invoke(this, new DatabaseIOEventArgs(fileName));
         }
 
         public void ReadDwgFile(string fileName, FileShare fileSharing, bool allowCPConversion, string password)

@@ -72,11 +72,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DeepCloneType DeepCloneContext { get; internal set; } = DeepCloneType.Objects;
 
-        public DuplicateRecordCloning DuplicateRecordCloning { get; internal set; } = DuplicateRecordCloning.Ignore;
+        internal DuplicateRecordCloning DuplicateRecordCloning { get; set; } = DuplicateRecordCloning.Ignore;
 
-        public Database OriginalDatabase { get; internal set; }
+        internal Database OriginalDatabase { get; set; }
 
-        public Database DestinationDatabase { get; internal set; }
+        internal Database DestinationDatabase { get; set; }
 
         public void Add(IdPair idPair)
         {
@@ -87,11 +87,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             pairs[idPair.Key] = idPair;
         }
 
-        public bool Contains(ObjectId key) => pairs.ContainsKey(key);
-
-        public IdPair Lookup(ObjectId key) => pairs.TryGetValue(key, out IdPair pair) ? pair : throw new Runtime.Exception(ErrorStatus.KeyNotFound);
-
-        public IdPair this[ObjectId key] => Lookup(key);
+        internal bool Contains(ObjectId key) => pairs.ContainsKey(key);
 
         public IEnumerator GetEnumerator() => order.Select(k => pairs[k]).ToList().GetEnumerator();
 

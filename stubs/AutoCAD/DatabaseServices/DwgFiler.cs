@@ -24,7 +24,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum DwgFilerType
+    internal enum DwgFilerType
     {
         FileFiler = 0,
         CopyFiler = 1,
@@ -46,7 +46,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             FilerType = filerType;
         }
 
-        public DwgFilerType FilerType { get; }
+        internal DwgFilerType FilerType { get; }
 
         /// <summary>Reads an id written in a file: the handle is resolved in the database being read.</summary>
         internal Func<long, ObjectId> ResolveHandle { get; set; }

@@ -85,17 +85,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public ObjectId LinetypeId
-        {
-            get => linetypeId;
-            set
-            {
-                AssertWriteEnabled();
-                linetypeId = value;
-                linetypeName = null;
-            }
-        }
-
         public double LinetypeScale
         {
             get => linetypeScale;
@@ -108,7 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SetDatabaseDefaults() => SetDatabaseDefaults(Database ?? HostApplicationServices.WorkingDatabase);
 
-        public void SetDatabaseDefaults(Database database)
+        private void SetDatabaseDefaults(Database database)
         {
             AssertWriteEnabled();
             color = Color.FromColorIndex(ColorMethod.ByLayer, 256);

@@ -16,7 +16,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         ForRead = 0,
         ForWrite = 1,
-        ForNotify = 2,
     }
 
     public struct Handle : IEquatable<Handle>
@@ -86,9 +85,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Opens the object in its database's top transaction.</summary>
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
 
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
-
-        public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        public DBObject GetObject(OpenMode mode, bool openErased)
         {
             if (Object == null)
             {

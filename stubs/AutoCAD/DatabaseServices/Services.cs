@@ -33,9 +33,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public static ObjectId GetLinetypeByBlockId(Database database) => Record(database, database.LinetypeTableId, "ByBlock");
 
-        public static ObjectId GetLinetypeByLayerId(Database database) => Record(database, database.LinetypeTableId, "ByLayer");
+        internal static ObjectId GetLinetypeByLayerId(Database database) => Record(database, database.LinetypeTableId, "ByLayer");
 
-        public static ObjectId GetLinetypeContinuousId(Database database) => Record(database, database.LinetypeTableId, LinetypeContinuousName);
+        internal static ObjectId GetLinetypeContinuousId(Database database) => Record(database, database.LinetypeTableId, LinetypeContinuousName);
 
         public static ObjectId GetTextStyleStandardId(Database database) => Record(database, database.TextStyleTableId, "Standard");
 
@@ -64,7 +64,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal List<KeyValuePair<string, string>> CustomProperties { get; }
 
-        public int NumCustomInfo => CustomProperties.Count;
     }
 
     public class DatabaseSummaryInfoBuilder

@@ -22,8 +22,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool Has(string key) => Lookup(key) != null;
 
-        public bool Has(ObjectId id) => records.Contains(id) && !id.IsErased;
-
         public ObjectId Add(SymbolTableRecord value)
         {
             if (value == null) throw new ArgumentNullException(nameof(value));
@@ -173,7 +171,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string asciiDescription = "";
         private double[] dashes = new double[0];
 
-        public string AsciiDescription
+        internal string AsciiDescription
         {
             get => asciiDescription;
             set
@@ -193,8 +191,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 dashes = value;
             }
         }
-
-        public double PatternLength => dashes.Sum(Math.Abs);
 
         internal override ObjectId TableIdIn(Database db) => db.LinetypeTableId;
 

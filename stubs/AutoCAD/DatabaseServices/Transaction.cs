@@ -46,12 +46,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return transaction;
         }
 
-        public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
-        {
-            Transaction top = TopTransaction ?? throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
-            return top.GetObject(id, mode, openErased);
-        }
-
         public virtual void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
             Transaction top = TopTransaction ?? throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
@@ -93,9 +87,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
 
-        public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
-
-        public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
             if (!IsActive)
             {
@@ -238,7 +230,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (DBObject obj in Changed.Where(o => !Created.Contains(o) && o.database != null).ToList())
             {
                 obj.OnModified();
-                obj.database.OnObjectModified(obj);
             }
         }
 

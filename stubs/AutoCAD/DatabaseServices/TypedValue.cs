@@ -18,34 +18,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         Operator = -4,
         Start = 0,
-        Text = 1,
         Handle = 5,
         LayerName = 8,
         Real = 40,
         Int16 = 70,
         Int32 = 90,
         XTextString = 300,
-        ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
         ExtendedDataControlString = 1002,
-        ExtendedDataLayerName = 1003,
-        ExtendedDataBinaryChunk = 1004,
         ExtendedDataHandle = 1005,
-        ExtendedDataXCoordinate = 1010,
         ExtendedDataReal = 1040,
-        ExtendedDataDist = 1041,
-        ExtendedDataScale = 1042,
         ExtendedDataInteger16 = 1070,
-        ExtendedDataInteger32 = 1071,
     }
 
     public struct TypedValue : IEquatable<TypedValue>
     {
-        public TypedValue(int typeCode)
-            : this(typeCode, null)
-        {
-        }
-
         public TypedValue(int typeCode, object value)
         {
             TypeCode = (short)typeCode;
@@ -61,10 +48,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override bool Equals(object obj) => obj is TypedValue other && Equals(other);
 
         public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
-
-        public static bool operator ==(TypedValue a, TypedValue b) => a.Equals(b);
-
-        public static bool operator !=(TypedValue a, TypedValue b) => !a.Equals(b);
 
         public override string ToString() => "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
 
@@ -118,10 +101,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<TypedValue> values = new List<TypedValue>();
 
-        public ResultBuffer()
-        {
-        }
-
         public ResultBuffer(params TypedValue[] values)
         {
             if (values != null)
@@ -130,17 +109,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public void Add(TypedValue value) => values.Add(value);
-
         public TypedValue[] AsArray() => values.ToArray();
 
         public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => values.GetEnumerator();
-
-        public override bool Equals(object obj) => obj is ResultBuffer other && values.SequenceEqual(other.values);
-
-        public override int GetHashCode() => values.Count;
 
         public override string ToString() => "(" + string.Join(" ", values) + ")";
     }

@@ -24,11 +24,6 @@ namespace Autodesk.AutoCAD.Runtime
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public CommandMethodAttribute(string globalName)
-            : this(null, globalName, CommandFlags.Modal)
-        {
-        }
-
         public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags)
         {
             GroupName = groupName;

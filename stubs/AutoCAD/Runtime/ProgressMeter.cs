@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.Runtime
     {
         private int limit;
 
-        public int Position { get; private set; }
+        private int Position { get; set; }
 
         public void SetLimit(int max) => limit = max;
 

@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.Runtime
     /// <summary>Base of the stand-in's disposable objects; Dispose does nothing more than mark the object.</summary>
     public abstract class DisposableWrapper : IDisposable
     {
-        public bool IsDisposed { get; private set; }
+        internal bool IsDisposed { get; private set; }
 
         public void Dispose()
         {
@@ -73,13 +73,7 @@ namespace Autodesk.AutoCAD.Runtime
 
         internal Type Type { get; }
 
-        public string Name => "AcDb" + Type.Name;
-
         public string DxfName => dxfNames.TryGetValue(Type.Name, out string name) ? name : Type.Name.ToUpperInvariant();
-
-        public RXClass MyParent => Type.BaseType == null || Type.BaseType == typeof(object) ? null : For(Type.BaseType);
-
-        public bool IsDerivedFrom(RXClass other) => other != null && other.Type.IsAssignableFrom(Type);
 
         internal static RXClass For(Type type)
         {
@@ -98,6 +92,6 @@ namespace Autodesk.AutoCAD.Runtime
             }
         }
 
-        public override string ToString() => Name;
+        public override string ToString() => DxfName;
     }
 }
