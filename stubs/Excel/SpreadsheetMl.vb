@@ -118,11 +118,11 @@ Namespace Excel
             Using w = XmlWriter.Create(fileName, settings)
                 w.WriteStartDocument()
                 w.WriteProcessingInstruction("mso-application", "progid=""Excel.Sheet""")
-                w.WriteStartElement("Workbook", Ss)
+                w.WriteStartElement("", "Workbook", Ss)
                 w.WriteAttributeString("xmlns", "ss", Nothing, Ss)
                 w.WriteAttributeString("xmlns", "x", Nothing, "urn:schemas-microsoft-com:office:excel")
                 ' Styles: one per distinct cell format.
-                w.WriteStartElement("Styles", Ss)
+                w.WriteStartElement("", "Styles", Ss)
                 Dim formats = New List(Of Cell)
                 For Each sheet In book.SheetList
                     For Each c In sheet.CellMap.Values
@@ -131,15 +131,15 @@ Namespace Excel
                 Next
                 For i = 0 To formats.Count - 1
                     Dim f = formats(i)
-                    w.WriteStartElement("Style", Ss)
+                    w.WriteStartElement("", "Style", Ss)
                     w.WriteAttributeString("ID", Ss, "s" & (21 + i))
                     If f.Alignment IsNot Nothing Then
-                        w.WriteStartElement("Alignment", Ss) : w.WriteAttributeString("Horizontal", Ss, f.Alignment) : w.WriteEndElement()
+                        w.WriteStartElement("", "Alignment", Ss) : w.WriteAttributeString("Horizontal", Ss, f.Alignment) : w.WriteEndElement()
                     End If
                     If f.LineStyle <> 0 Then
-                        w.WriteStartElement("Borders", Ss)
+                        w.WriteStartElement("", "Borders", Ss)
                         For Each position In {"Bottom", "Left", "Right", "Top"}
-                            w.WriteStartElement("Border", Ss)
+                            w.WriteStartElement("", "Border", Ss)
                             w.WriteAttributeString("Position", Ss, position)
                             w.WriteAttributeString("LineStyle", Ss, "Continuous")
                             w.WriteAttributeString("Weight", Ss, "1")
@@ -148,10 +148,10 @@ Namespace Excel
                         w.WriteEndElement()
                     End If
                     If f.Bold Then
-                        w.WriteStartElement("Font", Ss) : w.WriteAttributeString("Bold", Ss, "1") : w.WriteEndElement()
+                        w.WriteStartElement("", "Font", Ss) : w.WriteAttributeString("Bold", Ss, "1") : w.WriteEndElement()
                     End If
                     If f.NumberFormat <> "General" Then
-                        w.WriteStartElement("NumberFormat", Ss) : w.WriteAttributeString("Format", Ss, f.NumberFormat) : w.WriteEndElement()
+                        w.WriteStartElement("", "NumberFormat", Ss) : w.WriteAttributeString("Format", Ss, f.NumberFormat) : w.WriteEndElement()
                     End If
                     w.WriteEndElement()
                 Next
@@ -159,12 +159,12 @@ Namespace Excel
                 ' Names, all at workbook level.
                 Dim names = book.SheetList.SelectMany(Function(s) s.NamedAreas.Select(Function(n) Tuple.Create(n.Key, s, n.Value))).ToList()
                 If names.Count > 0 Then
-                    w.WriteStartElement("Names", Ss)
+                    w.WriteStartElement("", "Names", Ss)
                     For Each n In names
                         Dim a = n.Item3
                         Dim reference = "R" & a.FirstRow & "C" & a.FirstColumn
                         If a.LastRow <> a.FirstRow OrElse a.LastColumn <> a.FirstColumn Then reference &= ":R" & a.LastRow & "C" & a.LastColumn
-                        w.WriteStartElement("NamedRange", Ss)
+                        w.WriteStartElement("", "NamedRange", Ss)
                         w.WriteAttributeString("Name", Ss, n.Item1)
                         w.WriteAttributeString("RefersTo", Ss, "='" & n.Item2.Name.Replace("'", "''") & "'!" & reference)
                         w.WriteEndElement()
@@ -172,18 +172,18 @@ Namespace Excel
                     w.WriteEndElement()
                 End If
                 For Each sheet In book.SheetList
-                    w.WriteStartElement("Worksheet", Ss)
+                    w.WriteStartElement("", "Worksheet", Ss)
                     w.WriteAttributeString("Name", Ss, sheet.Name)
-                    w.WriteStartElement("Table", Ss)
+                    w.WriteStartElement("", "Table", Ss)
                     For Each col In sheet.ColumnWidths.OrderBy(Function(p) p.Key)
-                        w.WriteStartElement("Column", Ss)
+                        w.WriteStartElement("", "Column", Ss)
                         w.WriteAttributeString("Index", Ss, col.Key.ToString(CultureInfo.InvariantCulture))
                         w.WriteAttributeString("Width", Ss, col.Value.ToString(CultureInfo.InvariantCulture))
                         w.WriteEndElement()
                     Next
                     Dim rows = sheet.CellMap.Keys.Select(Function(k) CInt(k \ 1000)).Union(sheet.RowHeights.Keys).Distinct().OrderBy(Function(r) r)
                     For Each row In rows
-                        w.WriteStartElement("Row", Ss)
+                        w.WriteStartElement("", "Row", Ss)
                         w.WriteAttributeString("Index", Ss, row.ToString(CultureInfo.InvariantCulture))
                         Dim height As Double
                         If sheet.RowHeights.TryGetValue(row, height) Then w.WriteAttributeString("Height", Ss, height.ToString(CultureInfo.InvariantCulture))
@@ -195,7 +195,7 @@ Namespace Excel
                             Dim merge = sheet.Merges.Where(Function(m) m.FirstRow = r AndAlso m.FirstColumn = column).ToList()
                             Dim covered = sheet.Merges.Any(Function(m) m.FirstRow <= r AndAlso r <= m.LastRow AndAlso m.FirstColumn <= column AndAlso column <= m.LastColumn AndAlso Not (m.FirstRow = r AndAlso m.FirstColumn = column))
                             If covered OrElse (c.IsEmpty() AndAlso merge.Count = 0) Then Continue For
-                            w.WriteStartElement("Cell", Ss)
+                            w.WriteStartElement("", "Cell", Ss)
                             w.WriteAttributeString("Index", Ss, column.ToString(CultureInfo.InvariantCulture))
                             Dim id = StyleId(formats, c, True)
                             If id IsNot Nothing Then w.WriteAttributeString("StyleID", Ss, id)
@@ -205,7 +205,7 @@ Namespace Excel
                             End If
                             If c.Formula IsNot Nothing Then w.WriteAttributeString("Formula", Ss, Formulas.ToR1C1(c.Formula, r, column))
                             If c.Value IsNot Nothing Then
-                                w.WriteStartElement("Data", Ss)
+                                w.WriteStartElement("", "Data", Ss)
                                 If TypeOf c.Value Is Double Then
                                     w.WriteAttributeString("Type", Ss, "Number")
                                     w.WriteString(CDbl(c.Value).ToString("R", CultureInfo.InvariantCulture))
