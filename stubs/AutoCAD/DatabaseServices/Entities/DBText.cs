@@ -86,6 +86,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); normal = value.GetNormal(); }
         }
 
+        /// <summary>A text appended without a style takes the database's current one.</summary>
+        internal override void OnAppended()
+        {
+            if (textStyleId.IsNull)
+            {
+                textStyleId = Database.Textstyle;
+            }
+        }
+
         /// <summary>The attachment matching the horizontal and vertical modes.</summary>
         public AttachmentPoint Justify
         {

@@ -22,6 +22,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); dimensionStyle = value; }
         }
 
+        /// <summary>A leader appended without a dimension style takes the database's current one.</summary>
+        internal override void OnAppended()
+        {
+            if (dimensionStyle.IsNull)
+            {
+                dimensionStyle = Database.Dimstyle;
+            }
+        }
+
         public bool AppendVertex(Point3d pointToAdd)
         {
             AssertWriteEnabled();

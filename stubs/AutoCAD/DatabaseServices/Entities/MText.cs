@@ -98,6 +98,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); normal = value.GetNormal(); }
         }
 
+        /// <summary>A text appended without a style takes the database's current one.</summary>
+        internal override void OnAppended()
+        {
+            if (textStyleId.IsNull)
+            {
+                textStyleId = Database.Textstyle;
+            }
+        }
+
         /// <summary>Calls back once per line, from the first, while the callback says Continue.</summary>
         public void ExplodeFragments(MTextFragmentCallback fragmentCallback, object userData)
         {
