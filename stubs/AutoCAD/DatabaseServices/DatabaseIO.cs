@@ -64,7 +64,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 File.WriteAllText(fileName, text.ToString(), new UTF8Encoding(false));
             }
-            catch (IOException e)
+            catch (IOException e) when (IsSharingViolation(e))
             {
                 throw new Runtime.Exception(ErrorStatus.FileSharingViolation, e.Message);
             }
@@ -86,7 +86,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     lines = reader.ReadToEnd().Split('\n');
                 }
             }
-            catch (IOException e)
+            catch (IOException e) when (IsSharingViolation(e))
             {
                 throw new Runtime.Exception(ErrorStatus.FileSharingViolation, e.Message);
             }
@@ -138,6 +138,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             HeaderIn(header);
             Filename = fileName;
         }
+
+        private static bool IsSharingViolation(IOException e) =>
+            !(e is FileNotFoundException || e is DirectoryNotFoundException || e is PathTooLongException || e is EndOfStreamException);
 
         /// <summary>
         /// Adds the linetype name from the .lin file (a path, or a file beside the stand-in, or the linetypes of
