@@ -52,12 +52,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The generated block lies in the WCS.</summary>
         public Point3d DimBlockPosition => Point3d.Origin;
 
-        /// <summary>The block showing the dimension, made (again) if the dimension changed since.</summary>
+        /// <summary>The block showing the dimension, made (again) if the dimension changed since or the block is gone.</summary>
         public ObjectId DimBlockId
         {
             get
             {
-                if (!blockIsCurrent && Database != null)
+                if ((!blockIsCurrent || !dimBlockId.IsValid || dimBlockId.IsErased) && Database != null)
                 {
                     dimBlockId = Owned.WriteBlock(Database, blockMaker == handle ? dimBlockId : ObjectId.Null, "*D", BlockEntities());
                     blockMaker = handle;
