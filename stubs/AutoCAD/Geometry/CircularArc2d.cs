@@ -66,9 +66,9 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public double EndAngle { get; private set; }
 
-		public Vector2d ReferenceVector { get; private set; }
+		private Vector2d ReferenceVector { get; set; }
 
-		public bool IsClockWise { get; private set; }
+		private bool IsClockWise { get; set; }
 
 		public Point2d StartPoint => PointAt(StartAngle);
 

@@ -4,14 +4,6 @@ namespace Autodesk.AutoCAD.Geometry
 {
 	public struct CoordinateSystem3d
 	{
-		public CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis)
-		{
-			Origin = origin;
-			Xaxis = xAxis;
-			Yaxis = yAxis;
-			Zaxis = xAxis.CrossProduct(yAxis);
-		}
-
 		internal CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis, Vector3d zAxis)
 		{
 			Origin = origin;

@@ -41,9 +41,9 @@ namespace Autodesk.AutoCAD.Geometry
 			Normal = uAxis.CrossProduct(vAxis).GetNormal();
 		}
 
-		public Point3d PointOnPlane { get; }
+		internal Point3d PointOnPlane { get; }
 
-		public Vector3d Normal { get; }
+		internal Vector3d Normal { get; }
 
 		internal Vector3d UAxis { get; }
 

@@ -16,8 +16,6 @@ namespace Autodesk.AutoCAD.Geometry
 			this.vector = vector;
 		}
 
-		public Point2d PointOnLine => start;
-
 		/// <summary>Unit vector along the entity.</summary>
 		public Vector2d Direction => vector.GetNormal();
 
@@ -61,8 +59,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public PointOnCurve2d GetClosestPointTo(Point2d point)
 		{
-			double parameter = ClampParameter(GetParameterOf(point));
-			return new PointOnCurve2d(EvaluatePoint(parameter), parameter);
+			return new PointOnCurve2d(EvaluatePoint(ClampParameter(GetParameterOf(point))));
 		}
 
 		public double GetDistanceTo(Point2d point) => GetClosestPointTo(point).Point.GetDistanceTo(point);

@@ -16,8 +16,6 @@ namespace Autodesk.AutoCAD.Geometry
 			this.vector = vector;
 		}
 
-		public Point3d PointOnLine => start;
-
 		/// <summary>Unit vector along the entity.</summary>
 		public Vector3d Direction => vector.GetNormal();
 

@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.Geometry
 			set = true;
 		}
 
-		public static Matrix2d Identity => new Matrix2d(1.0, 0.0, 0.0, 0.0, 1.0, 0.0);
+		private static Matrix2d Identity => new Matrix2d(1.0, 0.0, 0.0, 0.0, 1.0, 0.0);
 
 		/// <summary>Counter-clockwise rotation by the angle about the center.</summary>
 		public static Matrix2d Rotation(double angle, Point2d center)

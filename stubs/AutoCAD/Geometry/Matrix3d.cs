@@ -21,9 +21,9 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
 
-		public double this[int row, int column] => m == null ? (row == column ? 1.0 : 0.0) : m[row * 4 + column];
+		internal double this[int row, int column] => m == null ? (row == column ? 1.0 : 0.0) : m[row * 4 + column];
 
-		public double[] ToArray() => m == null ? Identity.m : (double[])m.Clone();
+		private double[] ToArray() => m == null ? Identity.m : (double[])m.Clone();
 
 		public static Matrix3d Displacement(Vector3d vector) =>
 			new Matrix3d(new double[] { 1, 0, 0, vector.X, 0, 1, 0, vector.Y, 0, 0, 1, vector.Z, 0, 0, 0, 1 });
@@ -56,7 +56,7 @@ namespace Autodesk.AutoCAD.Geometry
 		}
 
 		/// <summary>Maps the first coordinate system onto the second.</summary>
-		public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
+		private static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
 			Point3d toOrigin, Vector3d toXAxis, Vector3d toYAxis, Vector3d toZAxis)
 		{
 			var from = new Matrix3d(new double[]

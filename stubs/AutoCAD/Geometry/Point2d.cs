@@ -17,11 +17,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public double Y { get; }
 
-		public double this[int index] => index == 0 ? X : index == 1 ? Y : throw new IndexOutOfRangeException();
-
 		public Point2d Add(Vector2d vector) => new Point2d(X + vector.X, Y + vector.Y);
-
-		public Point2d Subtract(Vector2d vector) => new Point2d(X - vector.X, Y - vector.Y);
 
 		public Vector2d GetVectorTo(Point2d point) => new Vector2d(point.X - X, point.Y - Y);
 
@@ -47,7 +43,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public static Point2d operator +(Point2d point, Vector2d vector) => point.Add(vector);
 
-		public static Point2d operator -(Point2d point, Vector2d vector) => point.Subtract(vector);
+		public static Point2d operator -(Point2d point, Vector2d vector) => new Point2d(point.X - vector.X, point.Y - vector.Y);
 
 		public static Vector2d operator -(Point2d a, Point2d b) => b.GetVectorTo(a);
 

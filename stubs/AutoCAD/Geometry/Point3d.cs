@@ -20,11 +20,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public double Z { get; }
 
-		public double this[int index] => index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new IndexOutOfRangeException();
-
 		public Point3d Add(Vector3d vector) => new Point3d(X + vector.X, Y + vector.Y, Z + vector.Z);
-
-		public Point3d Subtract(Vector3d vector) => new Point3d(X - vector.X, Y - vector.Y, Z - vector.Z);
 
 		public Vector3d GetVectorTo(Point3d point) => new Vector3d(point.X - X, point.Y - Y, point.Z - Z);
 
@@ -51,7 +47,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public static Point3d operator +(Point3d point, Vector3d vector) => point.Add(vector);
 
-		public static Point3d operator -(Point3d point, Vector3d vector) => point.Subtract(vector);
+		public static Point3d operator -(Point3d point, Vector3d vector) => new Point3d(point.X - vector.X, point.Y - vector.Y, point.Z - vector.Z);
 
 		public static Vector3d operator -(Point3d a, Point3d b) => b.GetVectorTo(a);
 

@@ -1,6 +1,5 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.Point3dCollection (a list of points), written from the add-in's callers.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace Autodesk.AutoCAD.Geometry
@@ -9,14 +8,6 @@ namespace Autodesk.AutoCAD.Geometry
 	{
 		public Point3dCollection()
 		{
-		}
-
-		public Point3dCollection(IEnumerable<Point3d> points)
-		{
-			foreach (Point3d point in points)
-			{
-				Add(point);
-			}
 		}
 
 		public Point3d[] ToArray()

@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.PointOnSurface and PointOnCurve2d (a point found on a surface or a
-// curve, with its parameter), written from the add-in's callers.
+// curve), written from the add-in's callers.
 using System;
 
 namespace Autodesk.AutoCAD.Geometry
@@ -26,15 +26,12 @@ namespace Autodesk.AutoCAD.Geometry
 
 	public class PointOnCurve2d : IDisposable
 	{
-		internal PointOnCurve2d(Point2d point, double parameter)
+		internal PointOnCurve2d(Point2d point)
 		{
 			Point = point;
-			Parameter = parameter;
 		}
 
 		public Point2d Point { get; }
-
-		public double Parameter { get; }
 
 		public void Dispose()
 		{

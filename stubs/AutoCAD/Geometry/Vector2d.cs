@@ -11,9 +11,7 @@ namespace Autodesk.AutoCAD.Geometry
 			Y = y;
 		}
 
-		public static Vector2d XAxis => new Vector2d(1.0, 0.0);
-
-		public static Vector2d YAxis => new Vector2d(0.0, 1.0);
+		internal static Vector2d XAxis => new Vector2d(1.0, 0.0);
 
 		public double X { get; }
 
@@ -55,11 +53,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public double DotProduct(Vector2d vector) => X * vector.X + Y * vector.Y;
 
-		public Vector2d MultiplyBy(double factor) => new Vector2d(X * factor, Y * factor);
-
 		public Vector2d DivideBy(double divisor) => new Vector2d(X / divisor, Y / divisor);
-
-		public Vector2d Negate() => new Vector2d(-X, -Y);
 
 		public bool IsZeroLength() => IsZeroLength(Tolerance.Global);
 
@@ -81,11 +75,11 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
 
-		public static Vector2d operator -(Vector2d vector) => vector.Negate();
+		public static Vector2d operator -(Vector2d vector) => new Vector2d(-vector.X, -vector.Y);
 
-		public static Vector2d operator *(Vector2d vector, double factor) => vector.MultiplyBy(factor);
+		public static Vector2d operator *(Vector2d vector, double factor) => new Vector2d(vector.X * factor, vector.Y * factor);
 
-		public static Vector2d operator *(double factor, Vector2d vector) => vector.MultiplyBy(factor);
+		public static Vector2d operator *(double factor, Vector2d vector) => new Vector2d(vector.X * factor, vector.Y * factor);
 
 		public static Vector2d operator /(Vector2d vector, double divisor) => vector.DivideBy(divisor);
 

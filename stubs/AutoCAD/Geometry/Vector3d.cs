@@ -24,8 +24,6 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public double Z { get; }
 
-		public double this[int index] => index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new IndexOutOfRangeException();
-
 		public double Length => Math.Sqrt(LengthSqrd);
 
 		public double LengthSqrd => X * X + Y * Y + Z * Z;
@@ -49,10 +47,6 @@ namespace Autodesk.AutoCAD.Geometry
 		}
 
 		public Vector3d Negate() => new Vector3d(-X, -Y, -Z);
-
-		public Vector3d MultiplyBy(double factor) => new Vector3d(X * factor, Y * factor, Z * factor);
-
-		public Vector3d DivideBy(double divisor) => new Vector3d(X / divisor, Y / divisor, Z / divisor);
 
 		/// <summary>Turned by the angle around the axis (right-hand rule).</summary>
 		public Vector3d RotateBy(double angle, Vector3d axis) => Matrix3d.Rotation(angle, axis, Point3d.Origin).Apply(this);
@@ -118,11 +112,11 @@ namespace Autodesk.AutoCAD.Geometry
 
 		public static Vector3d operator -(Vector3d vector) => vector.Negate();
 
-		public static Vector3d operator *(Vector3d vector, double factor) => vector.MultiplyBy(factor);
+		public static Vector3d operator *(Vector3d vector, double factor) => new Vector3d(vector.X * factor, vector.Y * factor, vector.Z * factor);
 
-		public static Vector3d operator *(double factor, Vector3d vector) => vector.MultiplyBy(factor);
+		public static Vector3d operator *(double factor, Vector3d vector) => new Vector3d(vector.X * factor, vector.Y * factor, vector.Z * factor);
 
-		public static Vector3d operator /(Vector3d vector, double divisor) => vector.DivideBy(divisor);
+		public static Vector3d operator /(Vector3d vector, double divisor) => new Vector3d(vector.X / divisor, vector.Y / divisor, vector.Z / divisor);
 
 		public static bool operator ==(Vector3d a, Vector3d b) => a.IsEqualTo(b);
 
