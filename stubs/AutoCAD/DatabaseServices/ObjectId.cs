@@ -63,7 +63,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool IsResident => IsValid;
 
-        public bool IsErased => Object != null && Object.IsErased;
+        /// <summary>Erased, or dropped from its database by an aborted transaction.</summary>
+        public bool IsErased => Object != null && (Object.IsErased || Object.database == null);
 
         public bool IsEffectivelyErased
         {
