@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.Geometry
 		}
 
 		/// <summary>The tolerance every comparison without an explicit one uses.</summary>
-		public static Tolerance Global { get; set; } = new Tolerance(1e-12, 1e-10);
+		public static Tolerance Global { get; } = new Tolerance(1e-12, 1e-10);
 
 		public double EqualVector { get; }
 
