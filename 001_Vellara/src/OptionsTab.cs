@@ -16,8 +16,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using Vellara.Lib;
-using Vellara.Lib.Properties;
 
 namespace Vellara
 {

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
-using Vellara.Utility;
 using Vellara.Wrappers.AutoCAD;
 
 namespace Vellara
