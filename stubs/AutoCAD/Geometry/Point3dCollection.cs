@@ -10,13 +10,6 @@ namespace Autodesk.AutoCAD.Geometry
 		{
 		}
 
-		public Point3d[] ToArray()
-		{
-			var points = new Point3d[Count];
-			CopyTo(points, 0);
-			return points;
-		}
-
 		public void Dispose()
 		{
 		}

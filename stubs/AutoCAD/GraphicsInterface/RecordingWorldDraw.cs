@@ -11,8 +11,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 	public enum DrawnKind
 	{
 		WorldLine,
-		Polyline,
-		Polygon,
 		Circle,
 		CircularArc,
 		Text
@@ -31,7 +29,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
 		public DrawnKind Kind { get; }
 
-		/// <summary>WorldLine: start and end; Polyline/Polygon: the vertices; Circle/CircularArc: the center; Text: the position.</summary>
+		/// <summary>WorldLine: start and end; Circle/CircularArc: the center; Text: the position.</summary>
 		public Point3d[] Points { get; }
 
 		/// <summary>The SubEntityTraits colour index when the primitive was drawn.</summary>
@@ -122,18 +120,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 			public override bool WorldLine(Point3d startPoint, Point3d endPoint)
 			{
 				owner.Add(DrawnKind.WorldLine, startPoint, endPoint);
-				return false;
-			}
-
-			public override bool Polyline(Point3dCollection points, Vector3d normal, IntPtr subEntityMarker)
-			{
-				owner.Add(DrawnKind.Polyline, points.ToArray()).Normal = normal;
-				return false;
-			}
-
-			public override bool Polygon(Point3dCollection points)
-			{
-				owner.Add(DrawnKind.Polygon, points.ToArray());
 				return false;
 			}
 

@@ -2,7 +2,6 @@
 // WorldGeometry, SubEntityTraits, ArcType), written from the add-in's callers (jigs, NotFilledPolylineDrawOverrule,
 // GeometryWrapper) and from what the stand-in's entities need to draw themselves. The geometry primitives return true
 // when the drawing is to be abandoned, false to go on.
-using System;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
@@ -23,11 +22,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 		public abstract bool Draw(Drawable value);
 
 		public abstract bool WorldLine(Point3d startPoint, Point3d endPoint);
-
-		public abstract bool Polyline(Point3dCollection points, Vector3d normal, IntPtr subEntityMarker);
-
-		/// <summary>A closed, filled outline.</summary>
-		public abstract bool Polygon(Point3dCollection points);
 
 		public abstract bool Circle(Point3d center, double radius, Vector3d normal);
 
