@@ -333,8 +333,7 @@ namespace Autodesk.AutoCAD.EditorInput
 						return null;
 					}
 
-					angle %= 2.0 * Math.PI;
-					return new PromptDoubleResult(PromptStatus.OK, angle < 0.0 ? angle + 2.0 * Math.PI : angle);
+					return new PromptDoubleResult(PromptStatus.OK, Angle(angle));
 				});
 		}
 
@@ -467,17 +466,33 @@ namespace Autodesk.AutoCAD.EditorInput
 				.Select(candidate => candidate.id).ToList();
 		}
 
-		/// <summary>Distance in plan from the point to a curve, or to the extents of another entity.</summary>
+		/// <summary>
+		/// Distance in plan from the point to a polyline, line, arc or circle, or to the extents of another entity
+		/// (entities without extents are never picked by point).
+		/// </summary>
 		private static double Distance(Entity entity, Point3d point)
 		{
+			switch (entity)
+			{
+				case Polyline polyline:
+					int count = polyline.NumberOfVertices;
+					double nearest = count == 1 ? Plan(polyline.GetPoint3dAt(0), point) : double.MaxValue;
+					for (int i = 0; i < (polyline.Closed ? count : count - 1); i++)
+					{
+						nearest = Math.Min(nearest, SegmentDistance(polyline.GetPoint3dAt(i), polyline.GetPoint3dAt((i + 1) % count), polyline.GetBulgeAt(i), point));
+					}
+
+					return nearest;
+				case Line line:
+					return SegmentDistance(line.StartPoint, line.EndPoint, 0.0, point);
+				case Arc arc:
+					return ArcDistance(arc.Center, arc.Radius, arc.StartAngle, Angle(arc.EndAngle - arc.StartAngle), arc.StartPoint, arc.EndPoint, point);
+				case Circle circle:
+					return Math.Abs(Plan(circle.Center, point) - circle.Radius);
+			}
+
 			try
 			{
-				if (entity is Curve curve)
-				{
-					Point3d closest = curve.GetClosestPointTo(point, false);
-					return Math.Sqrt((closest.X - point.X) * (closest.X - point.X) + (closest.Y - point.Y) * (closest.Y - point.Y));
-				}
-
 				Extents3d extents = entity.GeometricExtents;
 				double dx = Math.Max(0.0, Math.Max(extents.MinPoint.X - point.X, point.X - extents.MaxPoint.X));
 				double dy = Math.Max(0.0, Math.Max(extents.MinPoint.Y - point.Y, point.Y - extents.MaxPoint.Y));
@@ -487,6 +502,51 @@ namespace Autodesk.AutoCAD.EditorInput
 			{
 				return double.MaxValue;
 			}
+		}
+
+		/// <summary>Distance in plan to a straight (bulge 0) or arc segment from start to end.</summary>
+		private static double SegmentDistance(Point3d start, Point3d end, double bulge, Point3d point)
+		{
+			double cx = end.X - start.X;
+			double cy = end.Y - start.Y;
+			double length2 = cx * cx + cy * cy;
+			if (bulge == 0.0 || length2 == 0.0)
+			{
+				double t = length2 == 0.0 ? 0.0 : Math.Max(0.0, Math.Min(1.0, ((point.X - start.X) * cx + (point.Y - start.Y) * cy) / length2));
+				return Plan(new Point3d(start.X + t * cx, start.Y + t * cy, 0.0), point);
+			}
+
+			// The centre lies off the chord's middle by (1 - b²) / 4b of the chord turned left; the arc runs
+			// counter-clockwise from start to end for a positive bulge.
+			double offset = (1.0 - bulge * bulge) / (4.0 * bulge);
+			Point3d center = new Point3d((start.X + end.X) / 2.0 - offset * cy, (start.Y + end.Y) / 2.0 + offset * cx, 0.0);
+			double radius = Plan(center, start);
+			double startAngle = Math.Atan2(start.Y - center.Y, start.X - center.X);
+			double endAngle = Math.Atan2(end.Y - center.Y, end.X - center.X);
+			return bulge > 0.0
+				? ArcDistance(center, radius, startAngle, Angle(endAngle - startAngle), start, end, point)
+				: ArcDistance(center, radius, endAngle, Angle(startAngle - endAngle), end, start, point);
+		}
+
+		/// <summary>Distance in plan to the counter-clockwise arc of the given sweep from startAngle.</summary>
+		private static double ArcDistance(Point3d center, double radius, double startAngle, double sweep, Point3d start, Point3d end, Point3d point)
+		{
+			double along = Angle(Math.Atan2(point.Y - center.Y, point.X - center.X) - startAngle);
+			return along <= sweep
+				? Math.Abs(Plan(center, point) - radius)
+				: Math.Min(Plan(start, point), Plan(end, point));
+		}
+
+		/// <summary>The angle brought into [0, 2π).</summary>
+		private static double Angle(double angle)
+		{
+			angle %= 2.0 * Math.PI;
+			return angle < 0.0 ? angle + 2.0 * Math.PI : angle;
+		}
+
+		private static double Plan(Point3d a, Point3d b)
+		{
+			return Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
 		}
 
 		/// <summary>The entities (not erased) of a block table record, in drawing order.</summary>
