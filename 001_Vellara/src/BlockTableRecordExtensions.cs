@@ -2,6 +2,7 @@ using Autodesk.AutoCAD.Geometry;
 using Vellara.Exceptions;
 using Vellara.Wrappers.AutoCAD;
 using System;
+using System.Collections.Generic;
 
 namespace Vellara
 {
@@ -21,6 +22,29 @@ namespace Vellara
             if (space.Database.TransactionManager.TopTransaction == null)
                 throw new NullMemberException("TopTransaction");
             space.Database.TransactionManager.TopTransaction.AddNewlyCreatedDBObject(block, true);
+            return block;
+        }
+
+        /// <summary>
+        /// Inserts a reference of the block, at that scale, with the attributes of its definition, valued from
+        /// the dictionary by tag.
+        /// </summary>
+        public static IBlockReferenceWrapper InsertBlockRef(this IBlockTableRecordWrapper space,
+            IObjectIdWrapper blockId, Point3d position, double scale, Dictionary<string, string> attributes)
+        {
+            if (space == null)
+                throw new ArgumentNullException("space");
+            if (blockId == null)
+                throw new ArgumentNullException("blockId");
+            if (space.Database == null)
+                throw new NullMemberException("Database");
+            if (space.Database.TransactionManager.TopTransaction == null)
+                throw new NullMemberException("TopTransaction");
+            IBlockReferenceWrapper block = space.Database.NewBlockReference(position, blockId);
+            block.ScaleFactors = new Scale3d(scale);
+            space.AppendEntity(block);
+            space.Database.TransactionManager.TopTransaction.AddNewlyCreatedDBObject(block, true);
+            block.AddAttributes(attributes);
             return block;
         }
 

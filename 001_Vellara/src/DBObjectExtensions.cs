@@ -74,6 +74,7 @@ namespace Vellara
             if (dbObject is Arc arc) { return new ArcWrapper(arc); }
             if (dbObject is AttributeDefinition attributeDefinition) { return new AttributeDefinitionWrapper(attributeDefinition); }
             if (dbObject is AttributeReference attributeReference) { return new AttributeReferenceWrapper(attributeReference); }
+            if (dbObject is Table table) { return new TableWrapper(table); }
             if (dbObject is BlockReference blockReference) { return new BlockReferenceWrapper(blockReference); }
             if (dbObject is BlockTable blockTable) { return new BlockTableWrapper(blockTable); }
             if (dbObject is BlockTableRecord blockTableRecord) { return new BlockTableRecordWrapper(blockTableRecord); }
@@ -97,9 +98,15 @@ namespace Vellara
             if (dbObject is RegAppTable regAppTable) { return new RegAppTableWrapper(regAppTable); }
             if (dbObject is RegAppTableRecord regAppTableRecord) { return new RegAppTableRecordWrapper(regAppTableRecord); }
             if (dbObject is RotatedDimension rotatedDimension) { return new RotatedDimensionWrapper(rotatedDimension); }
+            if (dbObject is TableStyle tableStyle) { return new TableStyleWrapper(tableStyle); }
             if (dbObject is TextStyleTable textStyleTable) { return new TextStyleTableWrapper(textStyleTable); }
             if (dbObject is TextStyleTableRecord textStyleTableRecord) { return new TextStyleTableRecordWrapper(textStyleTableRecord); }
             if (dbObject is Xrecord xrecord) { return new XrecordWrapper(xrecord); }
+            if (dbObject is ViewTableRecord viewTableRecord) { return new ViewTableRecordWrapper(viewTableRecord); }
+            if (dbObject is Curve curve) { return new CurveWrapper(curve); }
+            if (dbObject is Entity entity) { return new EntityWrapper(entity); }
+            if (dbObject is SymbolTableRecord symbolTableRecord) { return new SymbolTableRecordWrapper(symbolTableRecord); }
+            if (dbObject is SymbolTable symbolTable) { return new SymbolTableWrapper(symbolTable); }
             return new DBObjectWrapper(dbObject);
         }
     }

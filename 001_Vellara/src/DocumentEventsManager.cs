@@ -16,7 +16,6 @@ using Vellara.CopyServices;
 using Vellara.DistributionDimServices;
 using Vellara.Exceptions;
 using Vellara.Wrappers.AutoCAD;
-using Vellara.Wrappers.AutoCAD.Extensions;
 using System;
 
 namespace Vellara

@@ -136,7 +136,7 @@ namespace Vellara
                 throw new ArgumentNullException("document");
             }
             IDatabaseWrapper db = document.Database;
-            using (DocumentLock docLock = document.LockDocument())
+            using (IDisposable docLock = document.LockDocument())
             {
                 using (ITransactionWrapper tr = db.TransactionManager.StartTransaction())
                 {

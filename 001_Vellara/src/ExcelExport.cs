@@ -17,7 +17,6 @@ using Vellara.Properties;
 using Vellara.RebarGridServices;
 using Vellara.SymbolServices;
 using Vellara.Wrappers.AutoCAD;
-using Vellara.Wrappers.AutoCAD.Extensions;
 using System;
 using System.IO;
 using System.Windows.Forms;

@@ -27,7 +27,7 @@ namespace Vellara {
 			}
 
 			using(var transaction = document.TransactionManager.StartTransaction()) {
-				if(!document.Database.AppIsRegistered()) {
+				if(!Extension.XData.IsRegistered(document.Database)) {
 					throw new UserErrorException(
 						"Le dessin actif n'est pas un dessin Vellara.");
 				}

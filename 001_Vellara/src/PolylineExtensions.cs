@@ -7,7 +7,7 @@ namespace Vellara
 {
     public static class PolylineExtensions
     {
-        public static void ChangeRadius(IPolylineWrapper polyline, double newRadius)
+        public static void ChangeRadius(this IPolylineWrapper polyline, double newRadius)
         {
             if (polyline == null)
             {
@@ -46,7 +46,7 @@ namespace Vellara
             }
             polyline.MinimizeMemory();
         }
-        public static void Round(IPolylineWrapper polyline, double radius)
+        public static void Round(this IPolylineWrapper polyline, double radius)
         {
             if (polyline == null)
             {

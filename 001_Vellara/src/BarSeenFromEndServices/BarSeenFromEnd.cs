@@ -81,7 +81,7 @@ namespace Vellara.BarSeenFromEndServices
             var barVuEnBout = (IPolylineWrapper)SupportEntity;
             barVuEnBout.UpgradeOpen();
             if (barVuEnBout.Database == null) throw new NullMemberException(nameof(barVuEnBout.Database));
-            var diameterInDrawingUnit = barVuEnBout.Database.ToDrawingUnits(diameterInMm, Units.Millimeters);
+            var diameterInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnit(barVuEnBout.Database, diameterInMm, Units.Millimeters);
             var width = diameterInDrawingUnit / 2.0;
             barVuEnBout.SetWidth(width);
             var center = barVuEnBout.GetCenter2d();

@@ -531,7 +531,7 @@ namespace Vellara.BarServices
             {
                 switch (this.Polyline.GetSegmentType(i))
                 {
-                    case SegmentType.Arc:
+                    case Vellara.SegmentType.Arc:
                         CircularArc2d arc = this.Polyline.GetArcSegment2dAt(i);
 
                         if (this.Polyline.Database == null)
@@ -544,7 +544,7 @@ namespace Vellara.BarServices
                         array.Add(Segment.CreateArc(rayStart, arc));
 
                         break;
-                    case SegmentType.Line:
+                    case Vellara.SegmentType.Line:
                         LineSegment2d lineSegment = this.Polyline.GetLineSegment2dAt(i);
 
                         if (this.Polyline.Database == null)
@@ -780,7 +780,7 @@ namespace Vellara.BarServices
                 return false;
             }
 
-            if (this.Polyline.GetSegmentType(1) != SegmentType.Arc)
+            if (this.Polyline.GetSegmentType(1) != Vellara.SegmentType.Arc)
             {
                 return false;
             }

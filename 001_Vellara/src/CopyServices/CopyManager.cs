@@ -50,7 +50,7 @@ namespace Vellara.CopyServices {
         }
         IDatabaseWrapper database = this.application.DocumentManager.MdiActiveDocument.Database;
         using (ITransactionWrapper tr = database.TransactionManager.StartTransaction()) {
-          if (!database.AppIsRegistered()) {
+          if (!Extension.XData.IsRegistered(database)) {
             database.RegisterXDataApp();
             DrawingSystemVars dsv = new DrawingSystemVars(database, "FERR", Extension.AddInProperties.Name);
             dsv.SetDabaseRevision(3);

@@ -1937,7 +1937,7 @@ namespace Vellara.MarkBlockServices {
                         throw new NullMemberException("supportObject.Database");
                     }
 
-                    double totalLength = this.supportObject.Database.ToDrawingUnits(totalLengthFromCustomerSpecifiedUnits, Units.Millimeters);
+                    double totalLength = UnitDrawingConverter.ConvertToDrawingUnit(this.supportObject.Database, totalLengthFromCustomerSpecifiedUnits, Units.Millimeters);
                     attributeReference.TextString = "Lg: " + totalLength.ToString(CultureInfo.InvariantCulture);
                     mLeader.SetBlockAttribute(objectId, attributeReference);
                     break;

@@ -661,8 +661,6 @@ namespace Vellara.SymbolServices
             if (hostApplicationServices == null) throw new ArgumentNullException(nameof(hostApplicationServices));
             if (application == null) throw new ArgumentNullException(nameof(application));
             if (symbolUtilityServices == null) throw new ArgumentNullException(nameof(symbolUtilityServices));
-            // ReSharper disable once UnusedVariable
-            IOpenCloseTransactionWrapper openCloseTransaction = spaceId.Database.TransactionManager.TopTransaction;
             string blockName = GetNameForBar(bar);
             UpdateBlockRecord(application, spaceId.Database, blockName, GetFullPath(blockName, SymbolType.Dwg));
             IObjectIdWrapper realBlockId = GetOrCreateBlock(blockName, bar.Polyline, UserSettingsManager.Instance.Settings.UseLibrary,
@@ -697,8 +695,6 @@ namespace Vellara.SymbolServices
             if (application == null) throw new ArgumentNullException(nameof(application));
             if (symbolUtilityServices == null) throw new ArgumentNullException(nameof(symbolUtilityServices));
             if (bar.Polyline.Database == null) throw new NullMemberException("Database");
-            // ReSharper disable once UnusedVariable
-            IOpenCloseTransactionWrapper openCloseTransaction = bar.Polyline.Database.TransactionManager.TopTransaction;
             MarkBlock mb = new MarkBlock((IMLeaderWrapper)bar.MarkBlockMLeaderId.GetObject(OpenMode.ForWrite, false));
             IBlockReferenceWrapper br = null;
             if (!mb.SymbolBlockReferenceId.IsNull && !mb.SymbolBlockReferenceId.IsErased)
@@ -857,7 +853,7 @@ namespace Vellara.SymbolServices
         public bool CheckAttributes(IOpenCloseTransactionWrapper openCloseTransaction = null)
         {
             if (SupportEntity.Database == null) throw new NullMemberException("SupportEntity.Database");
-            IOpenCloseTransactionWrapper trOrOct = openCloseTransaction as ITransactionWrapper ??
+            ITransactionWrapper trOrOct = openCloseTransaction as ITransactionWrapper ??
                                                SupportEntity.Database.TransactionManager.TopTransaction;
 
             if (trOrOct == null) throw new NullVariableException("trOrOct");
@@ -1006,7 +1002,7 @@ namespace Vellara.SymbolServices
         private static IBlockReferenceWrapper UpdateScale(MarkBlock mb, Bar bar, IOpenCloseTransactionWrapper openCloseTransaction = null)
         {
             CheckArguments(mb, bar);
-            IOpenCloseTransactionWrapper trOrOct = openCloseTransaction as ITransactionWrapper ?? mb.SymbolBlockReferenceId.Database.TransactionManager.TopTransaction;
+            ITransactionWrapper trOrOct = openCloseTransaction as ITransactionWrapper ?? mb.SymbolBlockReferenceId.Database.TransactionManager.TopTransaction;
 
             if (trOrOct == null) throw new NullVariableException("trOrOct");
             IBlockReferenceWrapper blockReference = (IBlockReferenceWrapper)trOrOct.GetObject(mb.SymbolBlockReferenceId, OpenMode.ForWrite);
@@ -1055,7 +1051,7 @@ namespace Vellara.SymbolServices
             // Retrieve the bounding box of the linked mark block.
             IBlockReferenceWrapper br = UpdateScale(mb, bar, openCloseTransaction);
             if (bar.MarkBlockMLeaderId.Database == null) throw new NullMemberException("bar.MarkBlockMLeaderId.Database");
-            IOpenCloseTransactionWrapper trOrOct = openCloseTransaction ?? bar.MarkBlockMLeaderId.Database.TransactionManager.TopTransaction;
+            ITransactionWrapper trOrOct = openCloseTransaction ?? bar.MarkBlockMLeaderId.Database.TransactionManager.TopTransaction;
 
             if (trOrOct == null) throw new NullVariableException("trOrOct");
             IMLeaderWrapper mlb = (IMLeaderWrapper)trOrOct.GetObject(bar.MarkBlockMLeaderId, OpenMode.ForRead);

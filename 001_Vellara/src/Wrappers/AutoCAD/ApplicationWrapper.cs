@@ -18,7 +18,8 @@ namespace Vellara.Wrappers.AutoCAD
 				null;
 			set => Application.DocumentManager.MdiActiveDocument = ((DocumentWrapper)value)?.Document;
 		}
-		public IOverruleWrapper DrawOverrule { get; } = new NotFilledPolylineDrawOverrule();
+		private static readonly IOverruleWrapper drawOverrule = new NotFilledPolylineDrawOverrule();
+		public IOverruleWrapper DrawOverrule => drawOverrule;
 		public IRXObjectWrapper RXObject => new RXObjectWrapper();
 		public IDatabaseWrapper WorkingDatabase
 		{

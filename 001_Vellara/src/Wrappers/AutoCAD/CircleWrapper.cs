@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Vellara.Wrappers.AutoCAD
 {
-	internal class CircleWrapper : EntityWrapper, ICircleWrapper
+	internal class CircleWrapper : CurveWrapper, ICircleWrapper
 	{
 		public Circle Circle => (Circle)DBObject;
 		public Point3d Center
@@ -17,7 +17,7 @@ namespace Vellara.Wrappers.AutoCAD
 			set => Circle.Radius = value;
 		}
 
-		public CircleWrapper(Entity entity) : base(entity)
+		public CircleWrapper(Circle circle) : base(circle)
 		{
 		}
 	}

@@ -1,7 +1,6 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.Exceptions;
-using Vellara.Extensions;
 
 namespace Vellara.Wrappers.AutoCAD
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Vellara.Extensions;
 
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 

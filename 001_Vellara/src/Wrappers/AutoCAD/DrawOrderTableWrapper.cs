@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.Exceptions;
-using Vellara.Helpers;
 
 namespace Vellara.Wrappers.AutoCAD
 {

@@ -75,10 +75,12 @@ namespace Vellara.Wrappers.AutoCAD
 
             Entity.Explode(entities);
 
+            var wrappers = new List<IDBObjectWrapper>();
             foreach (DBObject entity in entities)
             {
-                yield return entity.CreateWrapper();
+                wrappers.Add(entity.CreateWrapper());
             }
+            return wrappers;
         }
 
         public EntityWrapper(Entity entity) : base(entity)

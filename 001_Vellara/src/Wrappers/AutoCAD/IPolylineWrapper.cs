@@ -22,6 +22,7 @@ namespace Vellara.Wrappers.AutoCAD
         void SetPointAt(int index, Point2d point);
         double GetBulgeAt(int vertexIndex);
         void AddVertexAt(int vertexIndex, Point2d point, double bulge, double startWidth, double endWidth);
+        void AddVertexAt(int vertexIndex, Point2d point);
         void MaximizeMemory();
         Point3d GetPoint3dAt(int vertexIndex);
         CircularArc2d GetArcSegment2dAt(int vertexIndex);

@@ -72,6 +72,11 @@ namespace Vellara.Wrappers.AutoCAD
             Polyline.AddVertexAt(vertexIndex, point, bulge, startWidth, endWidth);
         }
 
+        public void AddVertexAt(int vertexIndex, Point2d point)
+        {
+            Polyline.AddVertexAt(vertexIndex, point, 0, Polyline.ConstantWidth, Polyline.ConstantWidth);
+        }
+
         public void MaximizeMemory()
         {
             Polyline.MaximizeMemory();
@@ -99,7 +104,9 @@ namespace Vellara.Wrappers.AutoCAD
 
         public SegmentType GetSegmentType(int vertexIndex)
         {
-            return Polyline.GetSegmentType(vertexIndex);
+            // Vellara's SegmentType (Arc, Line) is not ordered as AutoCAD's (Line, Arc, Coincident, Point, Empty):
+            // mapped by name, a segment that is not an arc being a (possibly degenerate) line.
+            return Polyline.GetSegmentType(vertexIndex) == Autodesk.AutoCAD.DatabaseServices.SegmentType.Arc ? SegmentType.Arc : SegmentType.Line;
         }
 
         public LineSegment2d GetLineSegment2dAt(int vertexIndex)

@@ -8,7 +8,7 @@ namespace Vellara.Wrappers.AutoCAD
     {
         public PromptResult PromptResult { get; }
 
-        public PromptStatusWrapper Status => PromptResult.Status;
+        public PromptStatusWrapper Status => (PromptStatusWrapper)PromptResult.Status;
 
         public string StringResult => PromptResult.StringResult;
 

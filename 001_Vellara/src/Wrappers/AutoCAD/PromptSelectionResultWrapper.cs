@@ -8,7 +8,7 @@ namespace Vellara.Wrappers.AutoCAD
 
         public ISelectionSetWrapper Value => Result.Value == null ? null : new SelectionSetWrapper(Result.Value);
 
-        public PromptStatusWrapper Status => Result.Status;
+        public PromptStatusWrapper Status => (PromptStatusWrapper)Result.Status;
 
         public PromptSelectionResultWrapper(PromptSelectionResult result)
         {

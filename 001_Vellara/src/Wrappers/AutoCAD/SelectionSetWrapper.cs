@@ -10,6 +10,8 @@ namespace Vellara.Wrappers.AutoCAD
     {
         public SelectionSet SelectionSet { get; }
 
+        public int Count => SelectionSet.Count;
+
         public SelectionSetWrapper(SelectionSet selectionSet)
         {
             SelectionSet = selectionSet ?? throw new System.ArgumentNullException(nameof(selectionSet));

@@ -1,0 +1,8 @@
+using System;
+
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IBlockTableWrapper : ISymbolTableWrapper, IDBObjectWrapper, IDisposable
+    {
+    }
+}

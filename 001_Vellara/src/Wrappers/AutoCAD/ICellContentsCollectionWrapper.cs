@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface ICellContentsCollectionWrapper
+    {
+        ICellContentWrapper this[int i] { get; }
+    }
+}

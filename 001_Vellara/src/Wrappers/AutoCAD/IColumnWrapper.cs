@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IColumnWrapper
+    {
+        double Width { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IHostApplicationServicesWrapper
+    {
+        IDatabaseWrapper WorkingDatabase { get; set; }
+    }
+}

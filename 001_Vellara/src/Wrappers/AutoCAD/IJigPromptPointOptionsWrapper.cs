@@ -1,0 +1,6 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IJigPromptPointOptionsWrapper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IJigPromptsWrapper
+    {
+        IPromptPointResultWrapper AcquirePoint(IJigPromptPointOptionsWrapper options);
+    }
+}

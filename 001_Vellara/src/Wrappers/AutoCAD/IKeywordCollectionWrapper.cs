@@ -1,0 +1,7 @@
+namespace Vellara.Wrappers.AutoCAD
+{
+    public interface IKeywordCollectionWrapper
+    {
+        void Add(string globalName);
+    }
+}
