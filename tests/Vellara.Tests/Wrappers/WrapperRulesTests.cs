@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Vellara.DistributionDimServices;
+using Vellara.Wrappers.AutoCAD;
+using Xunit;
+
+namespace Vellara.Tests.Wrappers
+{
+	// Rules of the wrapper layer that the add-in's jobs rest on.
+	public class WrapperRulesTests
+	{
+		// Bars are read segment by segment (Bar.GetSegments, CanBeTransformedInBar): AutoCAD orders its
+		// SegmentType Line, Arc while Vellara's is Arc, Line, so the wrapper maps by name.
+		[Fact]
+		public void PolylineSegmentsReadThroughTheWrapperKeepArcsAndLines()
+		{
+			using (var db = new Database(true, true))
+			using (Transaction tr = db.TransactionManager.StartTransaction())
+			{
+				var modelSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+				var polyline = new Polyline();
+				polyline.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
+				polyline.AddVertexAt(1, new Point2d(10, 0), 1, 0, 0);
+				polyline.AddVertexAt(2, new Point2d(10, 10), 0, 0, 0);
+				modelSpace.AppendEntity(polyline);
+				tr.AddNewlyCreatedDBObject(polyline, true);
+
+				IObjectIdWrapper id = new BlockTableRecordWrapper(modelSpace).Single();
+				var wrapper = (IPolylineWrapper)id.GetObject(OpenMode.ForRead);
+
+				Assert.Equal(Vellara.SegmentType.Line, wrapper.GetSegmentType(0));
+				Assert.Equal(Vellara.SegmentType.Arc, wrapper.GetSegmentType(1));
+			}
+		}
+
+		// Every prompt of the commands is tested against PromptStatusWrapper, cast from AutoCAD's PromptStatus.
+		[Fact]
+		public void PromptStatusesCastToTheWrapperStatusOfTheSameName()
+		{
+			foreach (PromptStatus status in Enum.GetValues(typeof(PromptStatus)))
+			{
+				Assert.Equal(status.ToString(), ((PromptStatusWrapper)status).ToString());
+			}
+		}
+
+		// A distribution dimension's step (hence its bar count) is read back from its dimension style's
+		// name, which the migration to revision 3 also recognises.
+		[Theory]
+		[InlineData(0.02, 15.0, "ZONE1-50-15")]
+		[InlineData(1.0, 150.0, "ZONE1-150")]
+		[InlineData(0.02, 12.5, "ZONE1-50-12.5")]
+		public void DistributionDimStyleNameGivesBackItsStep(double mainScale, double step, string name)
+		{
+			Assert.Equal(name, DistributionDimStyleName.Create(mainScale, step));
+			Assert.Equal(step, DistributionDimStyleName.GetStep(name));
+			Assert.Equal(step % 1 == 0, Regex.IsMatch(name, @"^ZONE\d+-\d+(?:-\d+)?$"));
+		}
+	}
+}
