@@ -132,26 +132,26 @@ Namespace Excel
                 For i = 0 To formats.Count - 1
                     Dim f = formats(i)
                     w.WriteStartElement("", "Style", Ss)
-                    w.WriteAttributeString("ID", Ss, "s" & (21 + i))
+                    w.WriteAttributeString("ss", "ID", Ss, "s" & (21 + i))
                     If f.Alignment IsNot Nothing Then
-                        w.WriteStartElement("", "Alignment", Ss) : w.WriteAttributeString("Horizontal", Ss, f.Alignment) : w.WriteEndElement()
+                        w.WriteStartElement("", "Alignment", Ss) : w.WriteAttributeString("ss", "Horizontal", Ss, f.Alignment) : w.WriteEndElement()
                     End If
                     If f.LineStyle <> 0 Then
                         w.WriteStartElement("", "Borders", Ss)
                         For Each position In {"Bottom", "Left", "Right", "Top"}
                             w.WriteStartElement("", "Border", Ss)
-                            w.WriteAttributeString("Position", Ss, position)
-                            w.WriteAttributeString("LineStyle", Ss, "Continuous")
-                            w.WriteAttributeString("Weight", Ss, "1")
+                            w.WriteAttributeString("ss", "Position", Ss, position)
+                            w.WriteAttributeString("ss", "LineStyle", Ss, "Continuous")
+                            w.WriteAttributeString("ss", "Weight", Ss, "1")
                             w.WriteEndElement()
                         Next
                         w.WriteEndElement()
                     End If
                     If f.Bold Then
-                        w.WriteStartElement("", "Font", Ss) : w.WriteAttributeString("Bold", Ss, "1") : w.WriteEndElement()
+                        w.WriteStartElement("", "Font", Ss) : w.WriteAttributeString("ss", "Bold", Ss, "1") : w.WriteEndElement()
                     End If
                     If f.NumberFormat <> "General" Then
-                        w.WriteStartElement("", "NumberFormat", Ss) : w.WriteAttributeString("Format", Ss, f.NumberFormat) : w.WriteEndElement()
+                        w.WriteStartElement("", "NumberFormat", Ss) : w.WriteAttributeString("ss", "Format", Ss, f.NumberFormat) : w.WriteEndElement()
                     End If
                     w.WriteEndElement()
                 Next
@@ -165,28 +165,28 @@ Namespace Excel
                         Dim reference = "R" & a.FirstRow & "C" & a.FirstColumn
                         If a.LastRow <> a.FirstRow OrElse a.LastColumn <> a.FirstColumn Then reference &= ":R" & a.LastRow & "C" & a.LastColumn
                         w.WriteStartElement("", "NamedRange", Ss)
-                        w.WriteAttributeString("Name", Ss, n.Item1)
-                        w.WriteAttributeString("RefersTo", Ss, "='" & n.Item2.Name.Replace("'", "''") & "'!" & reference)
+                        w.WriteAttributeString("ss", "Name", Ss, n.Item1)
+                        w.WriteAttributeString("ss", "RefersTo", Ss, "='" & n.Item2.Name.Replace("'", "''") & "'!" & reference)
                         w.WriteEndElement()
                     Next
                     w.WriteEndElement()
                 End If
                 For Each sheet In book.SheetList
                     w.WriteStartElement("", "Worksheet", Ss)
-                    w.WriteAttributeString("Name", Ss, sheet.Name)
+                    w.WriteAttributeString("ss", "Name", Ss, sheet.Name)
                     w.WriteStartElement("", "Table", Ss)
                     For Each col In sheet.ColumnWidths.OrderBy(Function(p) p.Key)
                         w.WriteStartElement("", "Column", Ss)
-                        w.WriteAttributeString("Index", Ss, col.Key.ToString(CultureInfo.InvariantCulture))
-                        w.WriteAttributeString("Width", Ss, col.Value.ToString(CultureInfo.InvariantCulture))
+                        w.WriteAttributeString("ss", "Index", Ss, col.Key.ToString(CultureInfo.InvariantCulture))
+                        w.WriteAttributeString("ss", "Width", Ss, col.Value.ToString(CultureInfo.InvariantCulture))
                         w.WriteEndElement()
                     Next
                     Dim rows = sheet.CellMap.Keys.Select(Function(k) CInt(k \ 1000)).Union(sheet.RowHeights.Keys).Distinct().OrderBy(Function(r) r)
                     For Each row In rows
                         w.WriteStartElement("", "Row", Ss)
-                        w.WriteAttributeString("Index", Ss, row.ToString(CultureInfo.InvariantCulture))
+                        w.WriteAttributeString("ss", "Index", Ss, row.ToString(CultureInfo.InvariantCulture))
                         Dim height As Double
-                        If sheet.RowHeights.TryGetValue(row, height) Then w.WriteAttributeString("Height", Ss, height.ToString(CultureInfo.InvariantCulture))
+                        If sheet.RowHeights.TryGetValue(row, height) Then w.WriteAttributeString("ss", "Height", Ss, height.ToString(CultureInfo.InvariantCulture))
                         Dim r = row
                         Dim skipTo = 0
                         For Each p In sheet.CellMap.Where(Function(x) x.Key \ 1000 = r).OrderBy(Function(x) x.Key)
@@ -196,24 +196,24 @@ Namespace Excel
                             Dim covered = sheet.Merges.Any(Function(m) m.FirstRow <= r AndAlso r <= m.LastRow AndAlso m.FirstColumn <= column AndAlso column <= m.LastColumn AndAlso Not (m.FirstRow = r AndAlso m.FirstColumn = column))
                             If covered OrElse (c.IsEmpty() AndAlso merge.Count = 0) Then Continue For
                             w.WriteStartElement("", "Cell", Ss)
-                            w.WriteAttributeString("Index", Ss, column.ToString(CultureInfo.InvariantCulture))
+                            w.WriteAttributeString("ss", "Index", Ss, column.ToString(CultureInfo.InvariantCulture))
                             Dim id = StyleId(formats, c, True)
-                            If id IsNot Nothing Then w.WriteAttributeString("StyleID", Ss, id)
+                            If id IsNot Nothing Then w.WriteAttributeString("ss", "StyleID", Ss, id)
                             If merge.Count > 0 Then
-                                If merge(0).LastColumn > column Then w.WriteAttributeString("MergeAcross", Ss, (merge(0).LastColumn - column).ToString(CultureInfo.InvariantCulture))
-                                If merge(0).LastRow > r Then w.WriteAttributeString("MergeDown", Ss, (merge(0).LastRow - r).ToString(CultureInfo.InvariantCulture))
+                                If merge(0).LastColumn > column Then w.WriteAttributeString("ss", "MergeAcross", Ss, (merge(0).LastColumn - column).ToString(CultureInfo.InvariantCulture))
+                                If merge(0).LastRow > r Then w.WriteAttributeString("ss", "MergeDown", Ss, (merge(0).LastRow - r).ToString(CultureInfo.InvariantCulture))
                             End If
-                            If c.Formula IsNot Nothing Then w.WriteAttributeString("Formula", Ss, Formulas.ToR1C1(c.Formula, r, column))
+                            If c.Formula IsNot Nothing Then w.WriteAttributeString("ss", "Formula", Ss, Formulas.ToR1C1(c.Formula, r, column))
                             If c.Value IsNot Nothing Then
                                 w.WriteStartElement("", "Data", Ss)
                                 If TypeOf c.Value Is Double Then
-                                    w.WriteAttributeString("Type", Ss, "Number")
+                                    w.WriteAttributeString("ss", "Type", Ss, "Number")
                                     w.WriteString(CDbl(c.Value).ToString("R", CultureInfo.InvariantCulture))
                                 ElseIf TypeOf c.Value Is Boolean Then
-                                    w.WriteAttributeString("Type", Ss, "Boolean")
+                                    w.WriteAttributeString("ss", "Type", Ss, "Boolean")
                                     w.WriteString(If(CBool(c.Value), "1", "0"))
                                 Else
-                                    w.WriteAttributeString("Type", Ss, "String")
+                                    w.WriteAttributeString("ss", "Type", Ss, "String")
                                     w.WriteString(CStr(c.Value))
                                 End If
                                 w.WriteEndElement()
