@@ -1,17 +1,9 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry.Point2dCollection (a list of points), written from the add-in's callers.
-using System;
 using System.Collections.ObjectModel;
 
 namespace Autodesk.AutoCAD.Geometry
 {
-	public class Point2dCollection : Collection<Point2d>, IDisposable
+	public class Point2dCollection : Collection<Point2d>
 	{
-		public Point2dCollection()
-		{
-		}
-
-		public void Dispose()
-		{
-		}
 	}
 }
