@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Vellara.Exceptions;
 using Vellara.Wrappers.AutoCAD;
-using Microsoft.VisualBasic;
 using Autodesk.AutoCAD.Colors;
 using System.Web;
 
