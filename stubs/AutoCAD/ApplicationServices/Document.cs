@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 
 namespace Autodesk.AutoCAD.ApplicationServices
 {
@@ -20,6 +21,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Name = name;
             IsNamedDrawing = isNamedDrawing;
             IsReadOnly = isReadOnly;
+            Editor = new Editor(this);
         }
 
         public event CommandEventHandler CommandWillStart;
@@ -31,6 +33,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event EventHandler ImpliedSelectionChanged;
 
         public Database Database { get; }
+
+        public Editor Editor { get; }
 
         /// <summary>The drawing's name: the full path of its file, or <c>DrawingN.dwg</c> until it is saved.</summary>
         public string Name { get; internal set; }

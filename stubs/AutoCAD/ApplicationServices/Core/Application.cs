@@ -49,6 +49,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput, "Unknown or read-only system variable: " + name);
             if (value == null || value.GetType() != current.GetType())
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput, "The system variable " + name + " takes a " + current.GetType().Name + ".");
+            if (string.Equals(name, "DIMBLK", StringComparison.OrdinalIgnoreCase))
+                ArrowBlocks.SetDimblk(DocumentManager.MdiActiveDocument?.Database, (string)value);
             systemVariables[name] = value;
         }
 
