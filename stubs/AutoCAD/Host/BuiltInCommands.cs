@@ -1,5 +1,5 @@
 // Part of the AutoCAD stand-in's console host: the few AutoCAD commands that the add-in's reactors watch (ERASE,
-// MOVE, COPY, SAVEAS, AUDIT, PLOT), OPTIONS for the add-ins' option tabs, and LIST, which prints the drawing so
+// MOVE, COPY, SAVEAS, AUDIT, PLOT, UNDO), OPTIONS for the add-ins' option tabs, and LIST, which prints the drawing so
 // that a run can be read.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace AutoCADHost
     {
         private readonly Dictionary<string, Action<Document>> commands;
 
-        internal BuiltInCommands()
+        internal BuiltInCommands(UndoRecorder undoRecorder)
         {
             commands = new Dictionary<string, Action<Document>>
             {
@@ -28,6 +28,7 @@ namespace AutoCADHost
                 { "PLOT", document => { } },
                 { "OPTIONS", document => Autodesk.AutoCAD.ApplicationServices.Application.ShowOptionsDialog() },
                 { "LIST", document => EntityLister.List(document) },
+                { "UNDO", undoRecorder.Undo },
             };
         }
 

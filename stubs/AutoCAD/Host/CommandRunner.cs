@@ -15,12 +15,13 @@ namespace AutoCADHost
         private readonly AddIn addIn;
         private readonly WatchedReader input;
         private readonly BuiltInCommands builtInCommands;
+        private readonly UndoRecorder undoRecorder = new UndoRecorder();
 
         internal CommandRunner(AddIn addIn, WatchedReader input)
         {
             this.addIn = addIn;
             this.input = input;
-            builtInCommands = new BuiltInCommands();
+            builtInCommands = new BuiltInCommands(undoRecorder);
         }
 
         /// <summary>Runs commands until the end of the input or QUIT.</summary>
@@ -104,6 +105,8 @@ namespace AutoCADHost
             }
 
             input.Cancelled = false;
+            if (globalName != "UNDO")
+                undoRecorder.Mark(document);
             document.RaiseCommandWillStart(globalName);
             try
             {
