@@ -14,47 +14,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private double endAngle;
         private Vector3d normal = Vector3d.ZAxis;
 
-        public Arc()
+        private Arc()
         {
         }
 
-        public Arc(Point3d center, double radius, double startAngle, double endAngle)
-        {
-            this.center = center;
-            this.radius = radius;
-            this.startAngle = startAngle;
-            this.endAngle = endAngle;
-        }
+        public Point3d Center => center;
 
-        public Point3d Center
-        {
-            get => center;
-            set { AssertWriteEnabled(); center = value; }
-        }
+        public double Radius => radius;
 
-        public double Radius
-        {
-            get => radius;
-            set { AssertWriteEnabled(); radius = value; }
-        }
+        public double StartAngle => startAngle;
 
-        public double StartAngle
-        {
-            get => startAngle;
-            set { AssertWriteEnabled(); startAngle = value; }
-        }
-
-        public double EndAngle
-        {
-            get => endAngle;
-            set { AssertWriteEnabled(); endAngle = value; }
-        }
-
-        public Vector3d Normal
-        {
-            get => normal;
-            set { AssertWriteEnabled(); normal = value.GetNormal(); }
-        }
+        public double EndAngle => endAngle;
 
         /// <summary>Swept angle, in (0, 2π].</summary>
         public double TotalAngle

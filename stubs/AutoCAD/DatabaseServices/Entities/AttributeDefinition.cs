@@ -31,12 +31,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); tag = value ?? ""; }
         }
 
-        public string Prompt
-        {
-            get => prompt;
-            set { AssertWriteEnabled(); prompt = value ?? ""; }
-        }
-
         public bool Invisible
         {
             get => invisible;

@@ -19,11 +19,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); tag = value ?? ""; }
         }
 
-        public bool Invisible
-        {
-            get => invisible;
-            set { AssertWriteEnabled(); invisible = value; }
-        }
+        internal bool Invisible => invisible;
 
         /// <summary>Takes tag, default value, text properties and visibility of the definition, its points and
         /// rotation carried by the block's transform.</summary>

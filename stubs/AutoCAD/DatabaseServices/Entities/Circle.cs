@@ -35,12 +35,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); radius = value; }
         }
 
-        public Vector3d Normal
-        {
-            get => normal;
-            set { AssertWriteEnabled(); normal = value.GetNormal(); }
-        }
-
         /// <summary>The point at angle 0 of the circle's object coordinate system (start and end alike).</summary>
         public override Point3d StartPoint
         {

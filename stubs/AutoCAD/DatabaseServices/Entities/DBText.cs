@@ -80,12 +80,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); textStyleId = value; }
         }
 
-        public Vector3d Normal
-        {
-            get => normal;
-            set { AssertWriteEnabled(); normal = value.GetNormal(); }
-        }
-
         /// <summary>A text appended without a style takes the database's current one.</summary>
         internal override void OnAppended()
         {

@@ -96,7 +96,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>The text shown: the measurement (times DIMLFAC, Dimpost applied) in place of "" or "&lt;&gt;".</summary>
-        public string DisplayedText
+        internal string DisplayedText
         {
             get
             {
@@ -128,7 +128,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             text.TextHeight = TextHeight;
             text.Rotation = rotation;
             text.Attachment = AttachmentPoint.MiddleCenter;
-            text.Normal = normal;
+            text.SetNormal(normal);
             return text;
         }
 

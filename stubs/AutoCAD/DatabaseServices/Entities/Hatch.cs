@@ -28,20 +28,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
         }
 
-        public HatchPatternType PatternType => patternType;
-
-        public string PatternName => patternName;
-
         public double PatternScale
         {
             get => patternScale;
             set { AssertWriteEnabled(); patternScale = value; }
-        }
-
-        public double PatternAngle
-        {
-            get => patternAngle;
-            set { AssertWriteEnabled(); patternAngle = value; }
         }
 
         public Point2d Origin
@@ -55,8 +45,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => associative;
             set { AssertWriteEnabled(); associative = value; }
         }
-
-        public int NumberOfLoops => loops.Count;
 
         public void SetHatchPattern(HatchPatternType patternType, string patternName)
         {

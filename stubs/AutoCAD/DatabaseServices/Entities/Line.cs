@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d startPoint;
         private Point3d endPoint;
 
-        public Line()
+        private Line()
         {
         }
 

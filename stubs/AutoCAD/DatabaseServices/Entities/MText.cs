@@ -26,8 +26,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d Extents { get; internal set; }
 
         public string Text { get; internal set; }
-
-        public double CapsHeight { get; internal set; }
     }
 
     public class MText : Entity
@@ -53,9 +51,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); contents = value ?? ""; }
         }
 
-        /// <summary>The lines of the contents without formatting codes.</summary>
-        public string Text => string.Join("\r\n", Lines());
-
         public Point3d Location
         {
             get => location;
@@ -66,12 +61,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get => textHeight;
             set { AssertWriteEnabled(); textHeight = value; }
-        }
-
-        public double Width
-        {
-            get => width;
-            set { AssertWriteEnabled(); width = value; }
         }
 
         public double Rotation
@@ -86,17 +75,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); attachment = value; }
         }
 
-        public ObjectId TextStyleId
-        {
-            get => textStyleId;
-            set { AssertWriteEnabled(); textStyleId = value; }
-        }
-
-        public Vector3d Normal
-        {
-            get => normal;
-            set { AssertWriteEnabled(); normal = value.GetNormal(); }
-        }
+        internal void SetNormal(Vector3d value) => normal = value.GetNormal();
 
         /// <summary>A text appended without a style takes the database's current one.</summary>
         internal override void OnAppended()
@@ -118,7 +97,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var fragment = new MTextFragment
                 {
                     Text = lines[k],
-                    CapsHeight = textHeight,
                     Extents = new Point2d(lineWidth, textHeight),
                     Location = location + Along(left + (boxWidth - lineWidth) * Column / 2.0, top - textHeight - k * LineSpacing * textHeight)
                 };
