@@ -3,7 +3,7 @@
  * writes its message to stdout, reads its answer from ScriptInput.Current (see ScriptInput.cs for the answer
  * formats) and echoes it; messages go to stdout. Selections: SelectAll (all layouts), GetSelection (scripted picks),
  * the implied (pick-first) selection, each filtered by SelectionFilter and passed through SelectionAdded. The
- * editor keeps the current UCS and the current view of its document.
+ * editor keeps the current UCS and the current view of its document; Regen draws the current space.
  */
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.GraphicsInterface;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
@@ -285,8 +286,18 @@ namespace Autodesk.AutoCAD.EditorInput
 			viewTwist = value.ViewTwist;
 		}
 
+		/// <summary>Draws every object of the current space (through the drawable overrules), as a regeneration does.</summary>
 		public void Regen()
 		{
+			Reading(transaction =>
+			{
+				foreach (ObjectId id in Entities(transaction, Database.CurrentSpaceId))
+				{
+					((Entity)transaction.GetObject(id, OpenMode.ForRead)).WorldDraw(new RecordingWorldDraw());
+				}
+
+				return true;
+			});
 		}
 
 		public void UpdateScreen()
