@@ -48,6 +48,15 @@ namespace Vellara
                 .GetCustomAttribute<AssemblyDescriptionAttribute>()
                 ?.Description;
 
+        /// <summary>
+        /// Writes the add-in's name and version on the command line of the active drawing, if any.
+        /// </summary>
+        public void ShowStartupMessage()
+        {
+            var document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            document?.Editor.WriteMessage(string.Format("\n{0} {1} {2}", DrawingStrings.Loading, Name, Version));
+        }
+
         public AddInProperties(Assembly addInMainAssembly)
         {
             this.addInMainAssembly =
