@@ -76,6 +76,23 @@ namespace AutoCADHost
                     yield return "from " + Format(dimension.XLine1Point) + " to " + Format(dimension.XLine2Point) + " line at " +
                                  Format(dimension.DimLinePoint) + " rotation " + Format(dimension.Rotation) + " text \"" + dimension.DimensionText + "\"";
                     break;
+                case MLeader mLeader:
+                    foreach (int leaderIndex in mLeader.GetLeaderIndexes())
+                    {
+                        foreach (int lineIndex in mLeader.GetLeaderLineIndexes(leaderIndex))
+                            yield return "leader line from " + Format(mLeader.GetFirstVertex(lineIndex)) + " to " + Format(mLeader.GetLastVertex(lineIndex));
+                    }
+                    if (mLeader.ContentType == ContentType.BlockContent && !mLeader.BlockContentId.IsNull)
+                    {
+                        var block = (BlockTableRecord)transaction.GetObject(mLeader.BlockContentId, OpenMode.ForRead);
+                        yield return "block \"" + block.Name + "\" at " + Format(mLeader.BlockPosition) + " rotation " + Format(mLeader.BlockRotation);
+                        foreach (ObjectId id in block)
+                        {
+                            if (transaction.GetObject(id, OpenMode.ForRead) is AttributeDefinition definition)
+                                yield return "attribute " + definition.Tag + " = \"" + mLeader.GetBlockAttribute(id).TextString + "\"";
+                        }
+                    }
+                    break;
                 case Leader leader:
                     for (var i = 0; i < leader.NumVertices; i++)
                         yield return "vertex " + Format(leader.VertexAt(i));
