@@ -131,9 +131,9 @@ namespace Vellara
                 double scaledDogleg = scale;
                 switch (units)
                 {
+                    case Units.Millimeters: scaledDogleg = 1 / scaledDogleg; break;
                     case Units.Centimeters: scaledDogleg = 0.1 / scaledDogleg; break;
-                    case Units.Millimeters: scaledDogleg = 0.001 / scaledDogleg; break;
-                    case Units.Inches: scaledDogleg = 1 / scaledDogleg; break;
+                    case Units.Meters: scaledDogleg = 0.001 / scaledDogleg; break;
                 }
                 IMLeaderStyleWrapper mLeaderStyle = database.NewMLeaderStyle();
                 mLeaderStyle.ContentType = ContentType.BlockContent;

@@ -6,7 +6,6 @@
  * cache so the next read returns the new code. The evaluation and remaining-day figures combine
  * the code's dates with the first-use date kept in the user settings.
  */
-using Extension;
 using Vellara.CopyProtectionServices;
 using Vellara.Exceptions;
 using Vellara.Properties;
@@ -99,7 +98,7 @@ namespace Vellara
         /// Gives a path of the form Software\&lt;company&gt;\&lt;add-in name&gt; under
         /// HKEY_CURRENT_USER, which the forms receive as well.
         /// </summary>
-        public static string AuthorizationCodeRegistryKey => @"Software\" + AddInProperties.Company + @"\" + AddInProperties.Name;
+        public static string AuthorizationCodeRegistryKey => @"Software\" + Extension.AddInProperties.Company + @"\" + Extension.AddInProperties.Name;
 
         public static SecureString MasterKey
         {
@@ -131,7 +130,7 @@ namespace Vellara
             // goes to the validation branch instead.
             if (AuthorizationCode == null)
             {
-                using (RegisterForm registerForm = new RegisterForm(AddInProperties.Name,
+                using (RegisterForm registerForm = new RegisterForm(Extension.AddInProperties.Name,
                         UserSettingsManager.Instance.Settings.RegisterUrl,
                         AuthorizationCodeRegistryKey, MasterKey))
                 {
@@ -151,13 +150,13 @@ namespace Vellara
                 CopyProtection copyProtection = new CopyProtection();
                 // Validation uses the add-in name, the stored code and the master key; each result
                 // is mapped to allow or block below.
-                CheckAuthorizationCodeResult checkAuthorizationCode = copyProtection.CheckAuthorizationCode(AddInProperties.Name, AuthorizationCode, MasterKey);
+                CheckAuthorizationCodeResult checkAuthorizationCode = copyProtection.CheckAuthorizationCode(Extension.AddInProperties.Name, AuthorizationCode, MasterKey);
 
                 switch (checkAuthorizationCode)
                 {
                     case CheckAuthorizationCodeResult.Invalid:
                     case CheckAuthorizationCodeResult.Expired:
-                        using (AuthCodeForm authCodeForm = new AuthCodeForm(AddInProperties.Name, UserSettingsManager.Instance.Settings.RentUrl,
+                        using (AuthCodeForm authCodeForm = new AuthCodeForm(Extension.AddInProperties.Name, UserSettingsManager.Instance.Settings.RentUrl,
                                AuthorizationCodeRegistryKey, MasterKey))
                         {
                             authCodeForm.AuthCodeMask = AUTH_CODE_MASK;
@@ -184,7 +183,7 @@ namespace Vellara
                     // A system date moved backwards blocks the command with an error. Any unknown
                     // result blocks it too.
                     case CheckAuthorizationCodeResult.SystemDateHasBeenPostponed:
-                        Messages.Error(DrawingStrings.SystemDateHasBeenPostponed);
+                        Extension.Messages.Error(DrawingStrings.SystemDateHasBeenPostponed);
                         return false;
 
                     default:

@@ -3,7 +3,6 @@
  * explanation text. Set DaysRemaining, and optionally Explanation, before showing it, because the
  * text is finalized on Load.
  */
-using Extension;
 using Vellara.CopyProtectionServices;
 using Vellara.Properties;
 using System;
@@ -52,7 +51,7 @@ namespace Vellara
                 return;
             }
 
-            lbExplanations.Text = string.Format(lbExplanations.Text, counter.DaysLeft, AddInProperties.Version);
+            lbExplanations.Text = string.Format(lbExplanations.Text, counter.DaysLeft, Extension.AddInProperties.Version);
         }
 
         protected override void Dispose(bool disposing)

@@ -7,7 +7,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Windows;
-using Extension;
 using Vellara.Properties;
 using System;
 using System.Drawing;
@@ -35,7 +34,7 @@ namespace Vellara
                 if (paletteSet != null) { return paletteSet; }
 
                 // The fixed GUID gives the palette set the same identity in every session.
-                paletteSet = new PaletteSet(AddInProperties.Name, "FERRDEFAULTSPAL", new Guid("E8A5F2A0-4B60-4031-A6DD-6E0F96CFF9DF"))
+                paletteSet = new PaletteSet(Extension.AddInProperties.Name, "FERRDEFAULTSPAL", new Guid("E8A5F2A0-4B60-4031-A6DD-6E0F96CFF9DF"))
                 {
                     KeepFocus = false,
                     MinimumSize = new Size(204, 324)

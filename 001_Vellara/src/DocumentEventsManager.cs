@@ -10,7 +10,6 @@
  */
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Extension;
 using Vellara.BarServices;
 using Vellara.CopyServices;
 using Vellara.DistributionDimServices;
@@ -238,7 +237,7 @@ namespace Vellara
 
             // This user-data key records whether the handlers are attached, so removal only
             // detaches handlers that were actually installed.
-            string eventHandlersInstalled = AddInProperties.Name + @"DocumentEventHandlersInstalled";
+            string eventHandlersInstalled = Extension.AddInProperties.Name + @"DocumentEventHandlersInstalled";
 
             using (document.LockDocument())
             {

@@ -276,7 +276,7 @@ namespace Vellara
         /// <returns></returns>
         public Units GetUnits()
         {
-            return (Units) GetProperty(UNITS, Units.Undefined);
+            return (Units) GetProperty(UNITS, (short)UserSettingsManager.Instance.Settings.DrawingUnits);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@
  * ends the export without writing anything.
  */
 using Autodesk.AutoCAD.DatabaseServices;
-using Extension;
 using Vellara.Exceptions;
 using Vellara.MarkBlockServices;
 using Vellara.MigrationServices;
@@ -20,7 +19,6 @@ using Vellara.Wrappers.AutoCAD;
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Messenger = Extension.Messenger;
 
 namespace Vellara
 {
@@ -141,7 +139,7 @@ namespace Vellara
                 {
                     // Answering No, or cancelling the file dialog, ends the export. Otherwise the
                     // chosen file is used as the template for this run.
-                    if (MessageBox.Show(string.Format(Resources.ExcelTemplateDoNotExists, templateFileName), Messages.WindowTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    if (MessageBox.Show(string.Format(Resources.ExcelTemplateDoNotExists, templateFileName), Extension.Messages.WindowTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         using (OpenFileDialog dlg = new OpenFileDialog())
                         {
@@ -182,7 +180,7 @@ namespace Vellara
                             case PromptStatusWrapper.Cancel:
                                 return;
                             case PromptStatusWrapper.Error:
-                                Messenger.Warning(Resources.NoMarkBlockSelected);
+                                Extension.Messenger.Warning(Resources.NoMarkBlockSelected);
                                 return;
                         }
 
@@ -201,7 +199,7 @@ namespace Vellara
                         // user is warned and no file is written.
                         if (grids.Rows.Count == 0)
                         {
-                            Messenger.Warning(Resources.NoRebarGridInDrawing);
+                            Extension.Messenger.Warning(Resources.NoRebarGridInDrawing);
                             return;
                         }
 

@@ -147,7 +147,7 @@ namespace Vellara
 
 				// Text size.
 				dbText.Height = 0.25 * defaultsPalette.SectionScale.Inverse *
-								UnitDrawingConverter.GetConversionFactor( database, Units.Centimeter );
+								UnitDrawingConverter.GetConversionFactor( database, Units.Centimeters );
 
 				// Width
 				dbText.WidthFactor = 0.9;

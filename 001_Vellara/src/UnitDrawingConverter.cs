@@ -5,23 +5,23 @@ namespace Vellara
 {
 	public static class UnitDrawingConverter
 	{
-		public static double ConvertToDrawingUnit( IDatabaseWrapper database, double value, Units from = Units.Centimeter, IOpenCloseTransactionWrapper openCloseTransaction = null ) {
+		public static double ConvertToDrawingUnit( IDatabaseWrapper database, double value, Units from = Units.Centimeters, IOpenCloseTransactionWrapper openCloseTransaction = null ) {
 			return value * GetConversionFactor( database, from, openCloseTransaction );
 		}
 
-		public static double ConvertToDrawingUnitWithRounding( IDatabaseWrapper database, double value, Units from = Units.Centimeter, IOpenCloseTransactionWrapper openCloseTransaction = null ) {
+		public static double ConvertToDrawingUnitWithRounding( IDatabaseWrapper database, double value, Units from = Units.Centimeters, IOpenCloseTransactionWrapper openCloseTransaction = null ) {
 			double result = value * GetConversionFactor( database, from, openCloseTransaction );
 			
 			DrawingSystemVars dsv = new DrawingSystemVars( database, "FERR", Extension.AddInProperties.Name, openCloseTransaction );
 			int round;
 			switch( dsv.GetUnits() ) {
-				case Units.Millimeter:
+				case Units.Millimeters:
 					round = 0;
 					break;
-				case Units.Centimeter:
+				case Units.Centimeters:
 					round = 0;
 					break;
-				case Units.Inch:
+				case Units.Meters:
 					round = 2;
 					break;
 				default:
@@ -40,13 +40,13 @@ namespace Vellara
 			// from
 			double fromCoef = 1.0 / 10;
 			switch( from ) {
-				case Units.Millimeter:
+				case Units.Millimeters:
 					fromCoef = 1;
 					break;
-				case Units.Centimeter:
+				case Units.Centimeters:
 					fromCoef = 10;
 					break;
-				case Units.Inch:
+				case Units.Meters:
 					fromCoef = 1000;
 					break;
 			}
@@ -54,13 +54,13 @@ namespace Vellara
 
 			DrawingSystemVars dsv = new DrawingSystemVars( database, "FERR", Extension.AddInProperties.Name, openCloseTransaction );
 			switch( dsv.GetUnits() ) {
-				case Units.Millimeter:
+				case Units.Millimeters:
 					to = 1;
 					break;
-				case Units.Centimeter:
+				case Units.Centimeters:
 					to = 1.0 / 10;
 					break;
-				case Units.Inch:
+				case Units.Meters:
 					to = 1.0 / 1000;
 					break;
 			}

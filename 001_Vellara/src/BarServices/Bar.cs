@@ -223,7 +223,7 @@ namespace Vellara.BarServices
                         throw new NullMemberException("Database");
                     }
 
-                    radius = Math.Round(UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimetres), 1);
+                    radius = Math.Round(UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimeters), 1);
                 }
 
                 return radius;
@@ -539,7 +539,7 @@ namespace Vellara.BarServices
                             throw new NullMemberException("Database");
                         }
 
-                        double rayStart = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimetres, openCloseTransaction);
+                        double rayStart = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimeters, openCloseTransaction);
 
                         array.Add(Segment.CreateArc(rayStart, arc));
 
@@ -552,7 +552,7 @@ namespace Vellara.BarServices
                             throw new NullMemberException("Database");
                         }
 
-                        int length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, lineSegment.Length, Units.Centimetres, openCloseTransaction).RoundLength();
+                        int length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, lineSegment.Length, Units.Centimeters, openCloseTransaction).RoundLength();
 
                         array.Add(Segment.CreateLine(lineSegment.Direction.Angle, length, lineSegment));
                         break;
@@ -700,11 +700,11 @@ namespace Vellara.BarServices
 
             switch (units)
             {
-                case Units.Centimetres:
+                case Units.Centimeters:
                     return diameterInMm / 10;
-                case Units.Metres:
+                case Units.Meters:
                     return diameterInMm / 1000;
-                case Units.Millimetres:
+                case Units.Millimeters:
                     return diameterInMm;
                 default:
                     throw new ApplicationException("Unités non supportées.");
@@ -792,7 +792,7 @@ namespace Vellara.BarServices
                 throw new NullMemberException("Polyline.Database");
             }
 
-            double radiusInCentimetres = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, radius, Units.Centimetres, openCloseTransaction);
+            double radiusInCentimetres = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, radius, Units.Centimeters, openCloseTransaction);
 
             return !this.IsFoldRadius(radiusInCentimetres);
         }
@@ -971,7 +971,7 @@ namespace Vellara.BarServices
                 throw new NullMemberException("Polyline.Database");
             }
 
-            this.realLength = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, this.Polyline.Length, Units.Centimetres, openCloseTransaction);
+            this.realLength = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, this.Polyline.Length, Units.Centimeters, openCloseTransaction);
 
             return this.realLength.GetValueOrDefault();
         }
@@ -1041,7 +1041,7 @@ namespace Vellara.BarServices
                                             throw new NullMemberException("Polyline.Database");
                                         }
 
-                                        double lengthInCentimetersFirst = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(this.Polyline.GetPoint3dAt(0)) + arc1.Radius, Units.Centimetres, openCloseTransaction) + diameterDiv20;
+                                        double lengthInCentimetersFirst = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(this.Polyline.GetPoint3dAt(0)) + arc1.Radius, Units.Centimeters, openCloseTransaction) + diameterDiv20;
 
                                         value = lengthInCentimetersFirst;
                                     }
@@ -1057,7 +1057,7 @@ namespace Vellara.BarServices
                                     throw new NullMemberException("Database");
                                 }
 
-                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, this.Polyline.GetPoint3dAt(0).DistanceTo(p2), Units.Centimetres, openCloseTransaction);
+                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, this.Polyline.GetPoint3dAt(0).DistanceTo(p2), Units.Centimeters, openCloseTransaction);
 
                                 double lengthInCentimetersFirst = length;
 
@@ -1083,7 +1083,7 @@ namespace Vellara.BarServices
                                         }
 
                                         double dd = plane.DistanceTo(point3dAtPolylineIndex) + arc1.Radius;
-                                        double lengthInCentimetersLast = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, dd, Units.Centimetres, openCloseTransaction) + diameterDiv20;
+                                        double lengthInCentimetersLast = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, dd, Units.Centimeters, openCloseTransaction) + diameterDiv20;
 
                                         value = lengthInCentimetersLast;
                                     }
@@ -1099,7 +1099,7 @@ namespace Vellara.BarServices
                                     throw new NullMemberException("Database");
                                 }
 
-                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, point3dAtPolylineIndex.DistanceTo(p2), Units.Centimetres, openCloseTransaction);
+                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, point3dAtPolylineIndex.DistanceTo(p2), Units.Centimeters, openCloseTransaction);
 
                                 double lengthInCentimetersLast = length;
 
@@ -1131,7 +1131,7 @@ namespace Vellara.BarServices
                                                 throw new NullMemberException("Database");
                                             }
 
-                                            double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(arc2.Center) + arc1.Radius + arc2.Radius, Units.Centimetres, openCloseTransaction);
+                                            double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(arc2.Center) + arc1.Radius + arc2.Radius, Units.Centimeters, openCloseTransaction);
 
                                             value = length + (this.Diameter / 10);
                                         }
@@ -1147,7 +1147,7 @@ namespace Vellara.BarServices
                                                     throw new NullMemberException("Database");
                                                 }
 
-                                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(p2) + arc1.Radius, Units.Centimetres, openCloseTransaction);
+                                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(p2) + arc1.Radius, Units.Centimeters, openCloseTransaction);
 
                                                 // polyline : bend - fold - curve - fold - bend
                                                 // polyline : bend - curve - fold - bend
@@ -1163,7 +1163,7 @@ namespace Vellara.BarServices
                                                     throw new NullMemberException("Database");
                                                 }
 
-                                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(p1) + arc2.Radius, Units.Centimetres, openCloseTransaction);
+                                                double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, plane.DistanceTo(p1) + arc2.Radius, Units.Centimeters, openCloseTransaction);
 
                                                 // polyline : bend - fold - curve - fold - bend
                                                 // polyline : bend - fold - curve - bend
@@ -1177,7 +1177,7 @@ namespace Vellara.BarServices
                                                 throw new NullMemberException("Database");
                                             }
 
-                                            double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, p1.DistanceTo(p2), Units.Centimetres, openCloseTransaction);
+                                            double length = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, p1.DistanceTo(p2), Units.Centimeters, openCloseTransaction);
 
                                             // polyline : bend - fold - curve - fold - bend
                                             value = length;
@@ -1230,7 +1230,7 @@ namespace Vellara.BarServices
                             throw new NullMemberException("Database");
                         }
 
-                        double radius = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimetres, openCloseTransaction);
+                        double radius = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, arc.Radius, Units.Centimeters, openCloseTransaction);
                         this.radii[i] = Math.Round(radius, 1);
                     }
                 }
@@ -1255,7 +1255,7 @@ namespace Vellara.BarServices
                 throw new NullMemberException("Database");
             }
 
-            double firstLengthInCentimeters = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, firstLineSegment.Length, Units.Centimetres, openCloseTransaction);
+            double firstLengthInCentimeters = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, firstLineSegment.Length, Units.Centimeters, openCloseTransaction);
 
             lengthsCurvedBar[0] = firstLengthInCentimeters.RoundLength();
 
@@ -1271,7 +1271,7 @@ namespace Vellara.BarServices
                 throw new NullMemberException("Database");
             }
 
-            double lastLengthInCentimeters = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, lastLineSegment.Length, Units.Centimetres, openCloseTransaction);
+            double lastLengthInCentimeters = UnitDrawingConverter.ConvertFromDrawingUnit(this.Polyline.Database, lastLineSegment.Length, Units.Centimeters, openCloseTransaction);
 
             lengthsCurvedBar[1] = lastLengthInCentimeters.RoundLength();
 

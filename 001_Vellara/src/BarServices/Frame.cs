@@ -64,7 +64,7 @@ namespace Vellara.BarServices
 
                     using (ITransactionWrapper tr = database.TransactionManager.StartTransaction())
                     {
-                        double factor = UnitDrawingConverter.GetConversionFactor(database, Units.Meter, null);
+                        double factor = UnitDrawingConverter.GetConversionFactor(database, Units.Meters, null);
                         double diameterForExtremity = temp * factor;
 
                         p1 += new Vector3d(defaultsPalette.Coating, defaultsPalette.Coating, 0);

@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Colors;
-using Vellara.Extension;
 using Vellara.Wrappers.AutoCAD;
 
 namespace Vellara.DistributionDimServices
@@ -27,7 +26,7 @@ namespace Vellara.DistributionDimServices
                 pKeyOpts.Keywords.Add("Spans", DrawingStrings.Spans);
                 pKeyOpts.Keywords.Add("Bars", DrawingStrings.Rebars);
                 var drawingSysVars = new DrawingSystemVars(new DatabaseWrapper(doc.Database),
-                    "FERR", AddInProperties.Name);
+                    "FERR", Extension.AddInProperties.Name);
 
                 switch (drawingSysVars.GetDistributionDimTextFormat())
                 {

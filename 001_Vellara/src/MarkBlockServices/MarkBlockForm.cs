@@ -14,7 +14,6 @@ using Vellara.BarSeenFromEndServices;
 using Vellara.DistributionDimServices;
 using Vellara.DrawingPropertiesServices;
 using Vellara.Exceptions;
-using Vellara.Extension;
 
 namespace Vellara.MarkBlockServices
 {
@@ -76,7 +75,7 @@ namespace Vellara.MarkBlockServices
          // vérification des valeurs saisies
          if (string.IsNullOrEmpty(this.tbNumber?.Text))
          {
-            Messages.Warning(DrawingStrings.NoEmptyNumber);
+            Extension.Messages.Warning(DrawingStrings.NoEmptyNumber);
             e.Cancel = true;
             return;
          }
@@ -85,14 +84,14 @@ namespace Vellara.MarkBlockServices
          // refused.
          if (this.markBlock != null && !MarkBlock.IsAvailable(this.tbNumber.Text, this.markBlock.SupportEntity.Id))
          {
-            Messages.Warning(DrawingStrings.MarkIsAlreadyUsed);
+            Extension.Messages.Warning(DrawingStrings.MarkIsAlreadyUsed);
             e.Cancel = true;
             return;
          }
 
          if (string.IsNullOrEmpty(this.cbScale?.Text))
          {
-            Messages.Warning(DrawingStrings.NoEmptyScale);
+            Extension.Messages.Warning(DrawingStrings.NoEmptyScale);
             e.Cancel = true;
             return;
          }
@@ -100,7 +99,7 @@ namespace Vellara.MarkBlockServices
          // Only the invalid-scale case also moves focus back to the scale box.
          if (!Vellara.Scale.Validate(this.cbScale.Text))
          {
-            Messages.Error(DrawingStrings.WrongScale);
+            Extension.Messages.Error(DrawingStrings.WrongScale);
             this.cbScale.Select();
             e.Cancel = true;
             return;

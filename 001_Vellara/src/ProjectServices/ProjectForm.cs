@@ -4,7 +4,6 @@
  * Excel template paths typed in exist, then copies the control values back into the same instance.
  * The caller persists the instance after the dialog returns.
  */
-using Extension;
 using Vellara.Properties;
 using System;
 using System.IO;
@@ -94,13 +93,13 @@ namespace Vellara.ProjectServices
             // can correct it.
             if (!string.IsNullOrEmpty(tbExcelTemplate.Text) && !File.Exists(tbExcelTemplate.Text))
             {
-                Messages.Error(string.Format(Resources.ExcelTemplateNotExists, tbExcelTemplate.Text));
+                Extension.Messages.Error(string.Format(Resources.ExcelTemplateNotExists, tbExcelTemplate.Text));
                 e.Cancel = true;
                 return;
             }
             if (!string.IsNullOrEmpty(tbRebarGridExcelTemplate.Text) && !File.Exists(tbRebarGridExcelTemplate.Text))
             {
-                Messages.Error(string.Format(Resources.ExcelTemplateNotExists, tbRebarGridExcelTemplate.Text));
+                Extension.Messages.Error(string.Format(Resources.ExcelTemplateNotExists, tbRebarGridExcelTemplate.Text));
                 e.Cancel = true;
                 return;
             }

@@ -13,7 +13,6 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using Vellara.Extension;
 using Vellara.ProjectServices;
 using Vellara.Properties;
 using Vellara.Wrappers.AutoCAD;
@@ -98,13 +97,13 @@ namespace Vellara.RebarGridServices
             if (cbForegroundType.SelectedIndex == 0 &&
                 cbBackgroundType.SelectedIndex == 0)
             {
-                Messages.Warning(DrawingStrings.SelectOneTypeRebarGrid);
+                Extension.Messages.Warning(DrawingStrings.SelectOneTypeRebarGrid);
                 e.Cancel = true;
                 return;
             }
 
             //register XData so marks are registered with the drawing
-            XData.RegisterXDataApp();
+            Extension.XData.RegisterXDataApp();
 
             //store selected values in settings
             UserSettingsManager.Instance.Settings.LastUsedLowRebarGrid =
@@ -142,7 +141,7 @@ namespace Vellara.RebarGridServices
             if (RebarGridGroup.HasSameRebarGrids && RebarGridGroup.ForegroundRebarGrid.Revision !=
                 RebarGridGroup.BackgroundRebarGrid.Revision)
             {
-                Messages.Warning(DrawingStrings.SameRebarGridWithDifferentRevision);
+                Extension.Messages.Warning(DrawingStrings.SameRebarGridWithDifferentRevision);
                 RebarGridGroup.ForegroundRebarGrid.Reference =
                     RebarGridGroup.BackgroundRebarGrid.Reference =
                         string.Empty;

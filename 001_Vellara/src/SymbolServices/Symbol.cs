@@ -14,7 +14,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Vellara.BarServices;
 using Vellara.Exceptions;
-using Vellara.Extension;
 using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
@@ -185,7 +184,7 @@ namespace Vellara.SymbolServices
             return blockNameAsSeenInAutocad.ToString();
         }
 
-        private static string TextStyleName => AddInProperties.Name + "-Symbol";
+        private static string TextStyleName => Extension.AddInProperties.Name + "-Symbol";
         #endregion
 
         #region open symbol
@@ -864,7 +863,7 @@ namespace Vellara.SymbolServices
                 foreach (IObjectIdWrapper attRefId in br.AttributeCollection)
                 {
                     IAttributeReferenceWrapper attRef = (IAttributeReferenceWrapper)trOrOct.GetObject(attRefId, OpenMode.ForRead);
-                    double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, bar.Radius, Units.Centimeter, openCloseTransaction);
+                    double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, bar.Radius, Units.Centimeters, openCloseTransaction);
                     if (attRef.Tag == "R" && !attRef.TextString.Equals("R" + radiusInDrawingUnit, StringComparison.OrdinalIgnoreCase))
                     {
                         return false;
@@ -886,7 +885,7 @@ namespace Vellara.SymbolServices
                             continue;
                         }
 
-                        double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, radii[radiusIndex], Units.Centimeter, openCloseTransaction);
+                        double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, radii[radiusIndex], Units.Centimeters, openCloseTransaction);
                         if (!attRef.TextString.Equals("R" + radiusInDrawingUnit.ToString(CultureInfo.InvariantCulture)))
                         {
                             return false;
@@ -897,7 +896,7 @@ namespace Vellara.SymbolServices
                         // ReSharper disable once PossibleNullReferenceException
                         int segmentIndex = Convert.ToInt32(Encoding.ASCII.GetBytes(attRef.Tag)[0]) - 65;
                         int roundedLength = BarUtils.RoundLength(lengthsInCm[segmentIndex]);
-                        double roundedLengthInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, roundedLength, Units.Centimeter, openCloseTransaction);
+                        double roundedLengthInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(SupportEntity.Database, roundedLength, Units.Centimeters, openCloseTransaction);
                         if (!attRef.TextString.Equals(roundedLengthInDrawingUnit.ToString(CultureInfo.InvariantCulture)))
                         {
                             return false;
@@ -931,7 +930,7 @@ namespace Vellara.SymbolServices
                     if (attRef.Tag == "R")
                     {
                         attRef.UpgradeOpen();
-                        double radiusInCm = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, bar.Radius, Units.Centimeter);
+                        double radiusInCm = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, bar.Radius, Units.Centimeters);
                         attRef.TextString = "R" + radiusInCm;
                         return;
                     }
@@ -961,7 +960,7 @@ namespace Vellara.SymbolServices
                             throw;
                         }
 
-                        double lengthInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, lengthInCm, Units.Centimeter);
+                        double lengthInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, lengthInCm, Units.Centimeters);
                         attRef.TextString = lengthInDrawingUnit.ToString(CultureInfo.InvariantCulture);
                     }
                     else
@@ -977,7 +976,7 @@ namespace Vellara.SymbolServices
                             }
                             else
                             {
-                                double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, radiusInCm, Units.Centimeter);
+                                double radiusInDrawingUnit = UnitDrawingConverter.ConvertToDrawingUnitWithRounding(db, radiusInCm, Units.Centimeters);
                                 attRef.TextString = "R" + radiusInDrawingUnit.ToString(CultureInfo.InvariantCulture);
                             }
                         }
@@ -1006,18 +1005,18 @@ namespace Vellara.SymbolServices
 
             if (trOrOct == null) throw new NullVariableException("trOrOct");
             IBlockReferenceWrapper blockReference = (IBlockReferenceWrapper)trOrOct.GetObject(mb.SymbolBlockReferenceId, OpenMode.ForWrite);
-            DrawingSystemVars drawingSystemVars = new DrawingSystemVars(mb.SymbolBlockReferenceId.Database, "FERR", AddInProperties.Name, openCloseTransaction);
+            DrawingSystemVars drawingSystemVars = new DrawingSystemVars(mb.SymbolBlockReferenceId.Database, "FERR", Extension.AddInProperties.Name, openCloseTransaction);
             Units units = drawingSystemVars.GetUnits();
             double scale = 1.0d / mb.Scale.Value;
             switch (units)
             {
-                case Units.Centimeter:
+                case Units.Centimeters:
                     scale /= 10;
-                    goto case Units.Millimeter;
-                case Units.Meter:
+                    goto case Units.Millimeters;
+                case Units.Meters:
                     scale /= 1000;
-                    goto case Units.Millimeter;
-                case Units.Millimeter:
+                    goto case Units.Millimeters;
+                case Units.Millimeters:
                     blockReference.ScaleFactors = new Scale3d(scale);
                     blockReference.AttSync(openCloseTransaction);
                     return blockReference;
@@ -1078,7 +1077,7 @@ namespace Vellara.SymbolServices
                 }
             }
 
-            double gap = UnitDrawingConverter.ConvertToDrawingUnit(mb.SupportEntity.Database, 0.2, Units.Centimeter, openCloseTransaction) / mb.Scale.Value;
+            double gap = UnitDrawingConverter.ConvertToDrawingUnit(mb.SupportEntity.Database, 0.2, Units.Centimeters, openCloseTransaction) / mb.Scale.Value;
             if (initialPositioning)
             {
                 Autodesk.AutoCAD.Geometry.Point3d initialTransformationPoint = leaderOrientation == Orientation.Horizontal
