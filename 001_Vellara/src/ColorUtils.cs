@@ -5,14 +5,14 @@ namespace Vellara
 {
     internal static class ColorUtils
     {
-        public static Color SerializableColorToAcadColor(SerializableColor serializableColor)
+        public static Color SerializableColorToAcadColor(this SerializableColor serializableColor)
         {
             if (serializableColor == null)
             {
                 throw new ArgumentNullException(nameof(serializableColor));
             }
 
-            return Color.FromColorIndex(serializableColor.ColorMethod, (short) serializableColor.Color);
+            return Color.FromColorIndex((Autodesk.AutoCAD.Colors.ColorMethod) serializableColor.ColorMethod, (short) serializableColor.Color);
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Vellara
         /// </summary>
         private void cbEndExt_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this.nudEndExt.Enabled = (this.EndExtremityType == ExtremityType.Inclined);
+            this.nudEndExt.Enabled = (this.EndExtremityType == ExtremityType.CrookedWithDim);
         }
 
         /// <summary>
@@ -153,10 +153,10 @@ namespace Vellara
             Bitmap bm;
             switch (extremity)
             {
-                case ExtremityType.Inclined:
+                case ExtremityType.CrookedWithDim:
                     bm = Resources.CrookedWithDim24;
                     break;
-                case ExtremityType.Crooked:
+                case ExtremityType.CrookedWithPoints:
                     bm = Resources.CrookedWithPoints24;
                     break;
                 default:
@@ -232,7 +232,7 @@ namespace Vellara
         /// </summary>
         private void cbStartExt_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            this.nudStartExt.Enabled = (this.StartExtremityType == ExtremityType.Inclined);
+            this.nudStartExt.Enabled = (this.StartExtremityType == ExtremityType.CrookedWithDim);
         }
 
         /// <summary>

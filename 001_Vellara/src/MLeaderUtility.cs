@@ -4,7 +4,7 @@ namespace Vellara
 {
     public static class MLeaderUtility
     {
-        public static bool IsOnTheRight(Point3d arrowStartPoint,  Point3d markInsertionPoint)
+        public static bool IsOnTheRight(this Point3d arrowStartPoint,  Point3d markInsertionPoint)
         {
             if (DoubleExtensions.IsEqualTo(arrowStartPoint.X, markInsertionPoint.X, 1e-10))
             {

@@ -354,7 +354,7 @@ namespace Vellara.BarServices
                         double length = defaultsPalette.BendRadius / Math.Tan(Math.PI / 8) - defaultsPalette.BendRadius;
                         double width = polyline.HasWidth ? polyline.ConstantWidth : 0;
 
-                        if (defaultsPalette.StartExtremityType == ExtremityType.Hook)
+                        if (defaultsPalette.StartExtremityType == ExtremityType.CrookedWithDim)
                         {
                             Point2d firstPoint = polyline.GetPoint2dAt(0);
                             Point2d secondPoint = polyline.GetPoint2dAt(1);
@@ -365,7 +365,7 @@ namespace Vellara.BarServices
                             polyline.AddVertexAt(0, firstPoint + (v * (length + defaultsPalette.StartExtremityLength - (defaultsPalette.Diameter / 20))), 0, width, width);
                         }
 
-                        if (defaultsPalette.EndExtremityType == ExtremityType.Hook)
+                        if (defaultsPalette.EndExtremityType == ExtremityType.CrookedWithDim)
                         {
                             Point2d lastPoint = polyline.GetPoint2dAt(polyline.NumberOfVertices - 1);
                             Point2d secondLastPoint = polyline.GetPoint2dAt(polyline.NumberOfVertices - 2);

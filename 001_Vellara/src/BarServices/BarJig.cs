@@ -269,7 +269,7 @@ namespace Vellara.BarServices
 
 		    p2 -= retractVector;
 
-		    if (settings.EndExtremityType != ExtremityType.Arc)
+		    if (settings.EndExtremityType != ExtremityType.CrookedWithPoints)
 		    {
 			    return;
 		    }
@@ -325,7 +325,7 @@ namespace Vellara.BarServices
 			p1 += retractVector;
 			p1 += extensionVector;
 
-			if (struk != ExtremityType.Arc)
+			if (struk != ExtremityType.CrookedWithPoints)
 			{
 				return;
 			}

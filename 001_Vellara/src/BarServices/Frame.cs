@@ -18,7 +18,7 @@ namespace Vellara.BarServices
             if (defaultsPalette.StartExtremityType != defaultsPalette.EndExtremityType)
                 throw new UserErrorException(Properties.Resources.ExtremityTypeShouldBeTheSameForStartAndEnd);
 
-            if (defaultsPalette.StartExtremityType == ExtremityType.UserDefinedPoints)
+            if (defaultsPalette.StartExtremityType == ExtremityType.CrookedWithPoints)
                 throw new UserErrorException(@"Le type d'extrémité ""retours définis par des points"" n'est pas supporté pour cette commande.");
 
             bool eventsEnabled = EventManager.EventsEnabled;
@@ -64,14 +64,14 @@ namespace Vellara.BarServices
 
                     using (ITransactionWrapper tr = database.TransactionManager.StartTransaction())
                     {
-                        double factor = UnitDrawingConverter.GetConversionFactor(database, Units.Meters, null);
+                        double factor = UnitDrawingConverter.GetConversionFactor(database, Units.Millimeters, null);
                         double diameterForExtremity = temp * factor;
 
                         p1 += new Vector3d(defaultsPalette.Coating, defaultsPalette.Coating, 0);
                         p2 += new Vector3d(-defaultsPalette.Coating, -defaultsPalette.Coating, 0);
 
                         Point2dCollection point2DCollection;
-                        if (defaultsPalette.StartExtremityType == ExtremityType.Classic)
+                        if (defaultsPalette.StartExtremityType == ExtremityType.Straight)
                         {
                             var orP1 = new Point2d(p2.X, p2.Y);
                             point2DCollection = new Point2dCollection

@@ -238,7 +238,7 @@ namespace Vellara.CircularBarServices
       {
         throw new ArgumentNullException("database");
       }
-      return diameter * UnitDrawingConverter.GetConversionFactor(database, Units.Meters, null) * 30;
+      return diameter * UnitDrawingConverter.GetConversionFactor(database, Units.Millimeters, null) * 30;
     }
   }
 }

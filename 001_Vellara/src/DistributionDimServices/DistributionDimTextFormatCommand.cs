@@ -30,10 +30,10 @@ namespace Vellara.DistributionDimServices
 
                 switch (drawingSysVars.GetDistributionDimTextFormat())
                 {
-                    case DistributionDimTextFormatEnum.Span:
+                    case DistributionDimTextFormatEnum.MarkNbOfSpansStep:
                         pKeyOpts.Keywords.Default = "Spans";
                         break;
-                    case DistributionDimTextFormatEnum.Bars:
+                    case DistributionDimTextFormatEnum.MarkNbOfRebarsDiameterStep:
                         pKeyOpts.Keywords.Default = "Bars";
                         break;
                 }
@@ -45,10 +45,10 @@ namespace Vellara.DistributionDimServices
                     switch (pKeyRes.StringResult)
                     {
                         case "Spans":
-                            drawingSysVars.SetDistributionDimTextFormat(DistributionDimTextFormatEnum.Span);
+                            drawingSysVars.SetDistributionDimTextFormat(DistributionDimTextFormatEnum.MarkNbOfSpansStep);
                             break;
                         case "Bars":
-                            drawingSysVars.SetDistributionDimTextFormat(DistributionDimTextFormatEnum.Bars);
+                            drawingSysVars.SetDistributionDimTextFormat(DistributionDimTextFormatEnum.MarkNbOfRebarsDiameterStep);
                             break;
                     };
                 }

@@ -500,7 +500,7 @@ namespace Vellara.DistributionDimServices
 			{
 				prefix = "";
 			}
-			if (distributionDimTextFormat == DistributionDimTextFormatEnum.MarkAndRepartition)
+			if (distributionDimTextFormat == DistributionDimTextFormatEnum.MarkNbOfSpansStep)
 			{
 				return string.Format("{0}\\X({1}x{2})", mark, numberOfBars - 1, distribution);
 			}

@@ -20,7 +20,7 @@ namespace Vellara.DrawingConfigurationServices
     internal class DrawingConfigurationViewModel : NotifyPropertyChangedBase
     {
         private DistributionDimTextFormatEnum distributionDimTextFormat =
-            DistributionDimServices.DistributionDimTextFormatEnum.Slash;
+            DistributionDimServices.DistributionDimTextFormatEnum.MarkNbOfRebarsDiameterStep;
         /// <summary>
         /// One flag per mark type mode, where index i stands for the MarkTypeMode whose value is i;
         /// exactly one flag is expected to be true, and mode 0 is set at start.
@@ -36,7 +36,7 @@ namespace Vellara.DrawingConfigurationServices
         private Units drawingUnits = Vellara.Units.Centimeters;
         private IEnumerable<UnitsComboBoxDataItem> units;
 
-        public ICommand ConfigureDrawingCommand { get; }
+        public System.Windows.Input.ICommand ConfigureDrawingCommand { get; }
 
         public DistributionDimTextFormatEnum DistributionDimTextFormat
         {
@@ -202,7 +202,7 @@ namespace Vellara.DrawingConfigurationServices
             }
         }
 
-        public ICommand CancelCommand { get; }
+        public System.Windows.Input.ICommand CancelCommand { get; }
 
         public DrawingConfigurationViewModel()
         {

@@ -14,7 +14,7 @@ namespace Vellara.DrawingConfigurationServices
             {
                 switch (Value)
                 {
-                    case RebarGridDesignationTypes.Dimensions:
+                    case RebarGridDesignationTypes.Classic:
                         return "Dimensions (5/5/150/150 par exemple)";
                     case RebarGridDesignationTypes.Adets:
                         return "Adets";

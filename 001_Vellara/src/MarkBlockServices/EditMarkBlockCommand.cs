@@ -181,7 +181,7 @@ namespace Vellara.MarkBlockServices
                         Symbol.CreateOrUpdate(bar, this.hostApplicationServices, this.application, this.symbolUtilityServices);
                     }
 
-                    if (systemVars.GetDistributionDimTextFormat() == DistributionDimTextFormatEnum.StepAndCount)
+                    if (systemVars.GetDistributionDimTextFormat() == DistributionDimTextFormatEnum.MarkNbOfRebarsDiameterStep)
                     {
                         foreach (IObjectIdWrapper id in mb.AnnotationIds)
                         {
@@ -202,7 +202,7 @@ namespace Vellara.MarkBlockServices
                                     double step = dd.Step;
                                     int count = DistributionDimension.CalculateNumberOfBarsFromMeasurement(rd, step);
                                     string prefix = DistributionDimension.ExtractPrefix(rd.DimensionText);
-                                    rd.DimensionText = DistributionDimension.GetDimText(DistributionDimTextFormatEnum.StepAndCount, mb.Mark, step, count, bar, prefix);
+                                    rd.DimensionText = DistributionDimension.GetDimText(DistributionDimTextFormatEnum.MarkNbOfRebarsDiameterStep, mb.Mark, step, count, bar, prefix);
                                 }
                             }
                         }

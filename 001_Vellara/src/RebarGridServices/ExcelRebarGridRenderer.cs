@@ -40,7 +40,7 @@ namespace Vellara.RebarGridServices
             string typeRange;
             switch (drawingSystemVars.GetRebarGridDesignationType())
             {
-                case RebarGridDesignationTypes.StandardWXYZ:
+                case RebarGridDesignationTypes.Classic:
                     typeRange = "A2:C15";
                     break;
                 case RebarGridDesignationTypes.Adets:
@@ -274,7 +274,7 @@ namespace Vellara.RebarGridServices
             {
                 switch (rebarDesignationType)
                 {
-                    case RebarGridDesignationTypes.StandardWXYZ:
+                    case RebarGridDesignationTypes.Classic:
                         LateBinding.InvokeMethod(wwrReferenceSheet, "Delete");
                         break;
                     case RebarGridDesignationTypes.Adets:

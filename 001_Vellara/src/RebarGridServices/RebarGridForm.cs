@@ -384,10 +384,10 @@ namespace Vellara.RebarGridServices
 
             switch (rebarGridDesignationType)
             {
-                case RebarGridDesignationTypes.Euro:
+                case RebarGridDesignationTypes.Classic:
                     filePath = "RebarGrids.txt";
                     break;
-                case RebarGridDesignationTypes.Vellara:
+                case RebarGridDesignationTypes.Adets:
                     filePath = "RebarGrids_ADETS.txt";
                     break;
                 default:

@@ -467,7 +467,7 @@ namespace Vellara.RebarGridServices
             foreach (var entity in entityList)
             {
                 entity.LayerId = rebarGridLayerId;
-                entity.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                entity.Color = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, 256);
                 blockTableRecord.AppendEntity(entity);
                 database.TransactionManager.AddNewlyCreatedDBObject(entity);
 
@@ -516,7 +516,7 @@ namespace Vellara.RebarGridServices
                         text.HorizontalMode = TextHorizontalMode.TextCenter;
                         text.VerticalMode = TextVerticalMode.TextVerticalMid;
                         text.LayerId = CreateRebarGridLayerIfNotExists();
-                        text.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                        text.Color = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, 256);
                         text.AlignmentPoint = text.Position;
 
                         if (1 == iCount && (Vellara.Properties.Resources.None != gridGroup.ForegroundRebarGrid.Reference))
@@ -765,7 +765,7 @@ namespace Vellara.RebarGridServices
                 hat = database.NewHatch();
                 hat.LayerId = CreateRebarGridLayerIfNotExists();
 
-                hat.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                hat.Color = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, 256);
                 double deltaX;
 
                 if ((short)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("MEASUREMENT") == 1)

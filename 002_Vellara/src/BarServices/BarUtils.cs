@@ -7,7 +7,7 @@ namespace Vellara.BarServices
 {
     public static class BarUtils
     {
-        public static bool IsCircular(IEnumerable<Segment> segments)
+        public static bool IsCircular(this IEnumerable<Segment> segments)
         {
             if (segments == null)
             {
@@ -26,7 +26,7 @@ namespace Vellara.BarServices
             return firstSegment.Type == SegmentType.Arc;
         }
 
-        public static int RoundLength(double lengthInCm)
+        public static int RoundLength(this double lengthInCm)
         {
             var lengthIn10thOfMm = (int)Math.Round(lengthInCm * 10);
             var addOne = lengthIn10thOfMm % 10 > 5;
