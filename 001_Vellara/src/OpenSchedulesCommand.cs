@@ -34,7 +34,7 @@ namespace Vellara {
 				transaction.Commit();
 			}
 
-			var excelFileFullPath = Path.ChangeExtension(document.Name, ".xls");
+			var excelFileFullPath = Path.Combine(Path.GetDirectoryName(document.Name) ?? "", Path.GetFileNameWithoutExtension(document.Name) + "-bord.xls");
 			if(!File.Exists(excelFileFullPath)) {
 				var userSettings = UserSettingsManager.Instance.Settings;
 				if(string.IsNullOrEmpty(userSettings.ExcelTemplatesDirectory)) {

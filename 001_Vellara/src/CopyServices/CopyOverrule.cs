@@ -5,7 +5,7 @@ namespace Vellara.CopyServices {
 
     public override DBObject DeepClone(DBObject dbo, DBObject ownerObject, IdMapping idMap, bool isPrimary) {
       DBObject clone = base.DeepClone(dbo, ownerObject, idMap, isPrimary);
-      if (idMap.DeepCloneContext != DeepCloneType.Default) {
+      if (idMap.DeepCloneContext != DeepCloneType.Copy) {
         return clone;
       }
       if (!CustomObject.IsCustomObject(dbo)) {

@@ -62,6 +62,7 @@ namespace Vellara.DrawingConfigurationServices
 							.DistributionDimTextFormat);
 						drawingSystemVars.SetMarkTypeMode(drawingConfigurationViewModel.MarkTypeMode);
 						drawingSystemVars.SetRebarGridDesignationType(drawingConfigurationViewModel.RebarGridDesignationType);
+						Extension.XData.RegisterXDataApp();
 
 						// Culture.Name is what gets saved, so a setting that held "fr" holds fr-FR
 						// after this run.

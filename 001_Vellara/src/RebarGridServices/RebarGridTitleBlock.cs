@@ -92,7 +92,7 @@ namespace Vellara.RebarGridServices
 			if (pr.Status == PromptStatusWrapper.Cancel)
 				throw new CommandCanceledException();
 			br.Position = pr.Value.TransformBy(ed.CurrentUserCoordinateSystem);
-			br.AddAttributes(GetAttValues(rebarGridGroup.ForegroundRebarGrid.Revision));
+			br.AddAttributes(GetAttValues(rebarGridGroup.ForegroundRebarGrid.Revision, rebarGridGroup.BackgroundRebarGrid.Revision));
 			return br;
 		}
 		
@@ -364,9 +364,9 @@ namespace Vellara.RebarGridServices
 			return length;
 		}
 
-		public static Dictionary<string, string> GetAttValues(string revision)
+		public static Dictionary<string, string> GetAttValues(string foregroundRevision, string backgroundRevision)
 		{
-			return new Dictionary<string, string>(){{"IREV", revision} };
+			return new Dictionary<string, string>(){{"IREVS", foregroundRevision}, {"IREVI", backgroundRevision} };
 		}
 
 		public static bool IsRebarGridTitleBlock(IDBObjectWrapper dbo)
