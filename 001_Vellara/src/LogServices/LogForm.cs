@@ -91,18 +91,17 @@ namespace Vellara.LogServices
             // 
             this.lbMessage.Dock = DockStyle.Top;
             this.lbMessage.Name = "lbMessage";
-            this.lbMessage.Padding = new Padding(6);
+            this.lbMessage.Padding = new Padding(0, 6, 0, 6);
             this.lbMessage.Size = new Size(560, 48);
             this.lbMessage.TabIndex = 0;
             this.lbMessage.Visible = false;
             // 
             // lvEvents
             // 
-            this.lvEvents.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.lvEvents.Dock = DockStyle.Fill;
             this.lvEvents.Columns.AddRange(new[] { this.chLevel, this.chMessage });
             this.lvEvents.FullRowSelect = true;
             this.lvEvents.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            this.lvEvents.Location = new Point(6, 54);
             this.lvEvents.Name = "lvEvents";
             this.lvEvents.Size = new Size(548, 262);
             this.lvEvents.SmallImageList = this.ilLevels;
@@ -136,10 +135,11 @@ namespace Vellara.LogServices
             this.CancelButton = this.btClose;
             this.ClientSize = new Size(560, 355);
             this.Controls.Add(this.lvEvents);
-            this.Controls.Add(this.btClose);
             this.Controls.Add(this.lbMessage);
+            this.Controls.Add(this.btClose);
             this.MinimizeBox = false;
             this.MinimumSize = new Size(320, 200);
+            this.Padding = new Padding(6, 0, 6, 38);
             this.Name = "LogForm";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
