@@ -103,6 +103,11 @@ namespace AutoCADHost
             if (fileName.Status != PromptStatus.OK || fileName.StringResult.Trim().Length == 0)
                 return;
             var fullPath = Path.GetFullPath(fileName.StringResult.Trim());
+            if (document.IsReadOnly && string.Equals(fullPath, document.Name, StringComparison.OrdinalIgnoreCase))
+            {
+                document.Editor.WriteMessage("\nThe drawing was opened read-only: save it under another name.");
+                return;
+            }
             document.Database.SaveAs(fullPath, DwgVersion.Current);
             document.Name = fullPath;
             document.IsNamedDrawing = true;
