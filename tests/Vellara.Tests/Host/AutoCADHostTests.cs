@@ -1,5 +1,6 @@
-using System.Diagnostics;
+using System;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Vellara.Tests.Host
@@ -7,41 +8,65 @@ namespace Vellara.Tests.Host
 	public class AutoCADHostTests
 	{
 		/// <summary>
-		/// Starts the AutoCAD stand-in's console host as the README does, on the add-in as built and a one-line script.
+		/// Inside the host's application domain: takes the console output and closes with Cancel each modal dialog the
+		/// run shows (a WinForms timer that ticks inside the modal loop), noting its title.
+		/// </summary>
+		public class DialogCloser : MarshalByRefObject
+		{
+			private readonly StringWriter output = new StringWriter();
+
+			public string Output => output.ToString();
+
+			public void Start()
+			{
+				Console.SetOut(output);
+				var timer = new Timer { Interval = 200 };
+				timer.Tick += (sender, e) =>
+				{
+					foreach (Form form in Application.OpenForms)
+					{
+						if (form.Modal)
+						{
+							output.Write("\n[dialog closed: " + form.Text + "]");
+							form.DialogResult = DialogResult.Cancel;
+							return;
+						}
+					}
+				};
+				timer.Start();
+			}
+		}
+
+		/// <summary>
+		/// Runs the AutoCAD stand-in's console host as the README does (same program, arguments and folder) on the add-in
+		/// as built and a one-line script, in an application domain of its own.
 		/// </summary>
 		[Fact]
 		public void RunsTheScriptsCommandsOnANewDrawing()
 		{
 			var root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AutoCADHostTests).Assembly.Location), "..", "..", ".."));
+			var host = Path.Combine(root, "stubs", "AutoCAD", "Host", "bin", "Debug", "AutoCADHost.exe");
 			var script = Path.GetTempFileName();
+			var directory = Environment.CurrentDirectory;
+			var domain = AppDomain.CreateDomain("AutoCADHost", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(host) });
 			try
 			{
 				File.WriteAllText(script, "LIST\n");
-				var startInfo = new ProcessStartInfo("mono",
-					"\"" + Path.Combine(root, "stubs", "AutoCAD", "Host", "bin", "Debug", "AutoCADHost.exe") + "\" \"" +
-					Path.Combine(root, "001_Vellara", "bin", "Debug", "Vellara.dll") + "\" \"" + script + "\"")
-				{
-					UseShellExecute = false,
-					RedirectStandardOutput = true,
-					WorkingDirectory = Path.Combine(root, "001_Vellara", "bin", "Debug"),
-				};
-				startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-				using (var host = Process.Start(startInfo))
-				{
-					var output = host.StandardOutput.ReadToEndAsync();
-					if (!host.WaitForExit(120000))
-					{
-						host.Kill();
-						Assert.True(false, "The host did not end: " + output.Result);
-					}
-					Assert.Equal(0, host.ExitCode);
-					Assert.Contains("Vellara.dll: ", output.Result);
-					Assert.Contains("Command: LIST", output.Result);
-					Assert.Contains("0 entities.", output.Result);
-				}
+				Environment.CurrentDirectory = Path.Combine(root, "001_Vellara", "bin", "Debug");
+				var closer = (DialogCloser)domain.CreateInstanceFromAndUnwrap(typeof(DialogCloser).Assembly.Location, typeof(DialogCloser).FullName);
+				closer.Start();
+
+				var exitCode = domain.ExecuteAssembly(host, new[] { "Vellara.dll", script });
+
+				Assert.Equal(0, exitCode);
+				Assert.Contains("Vellara.dll: ", closer.Output);
+				Assert.Contains("Command: LIST", closer.Output);
+				Assert.Contains("0 entities.", closer.Output);
 			}
 			finally
 			{
+				Environment.CurrentDirectory = directory;
+				AppDomain.Unload(domain);
 				File.Delete(script);
 			}
 		}
