@@ -20,7 +20,7 @@ namespace Vellara
 			else if (parts1.Num.HasValue)
 				compareResult = parts1.Num.Value;
 			else if (parts2.Num.HasValue)
-				compareResult = parts2.Num.Value;
+				compareResult = -parts2.Num.Value;
 
 			// A missing letter part counts as 0, so "12" sorts before "12A": the numbers give 0,
 			// then the letter step gives -1.

@@ -17,6 +17,14 @@ namespace Vellara.Tests.Lib
 		}
 
 		[Fact]
+		public void ALetterMarkAndANumberedMarkCompareOppositeWaysRound()
+		{
+			var comparer = new MarkComparer();
+
+			Assert.Equal(-System.Math.Sign(comparer.Compare("B", "12")), System.Math.Sign(comparer.Compare("12", "B")));
+		}
+
+		[Fact]
 		public void RebarGridLetterMarksSortLikeSpreadsheetColumns()
 		{
 			var marks = new SortedDictionary<string, string>(new MarkComparer());
