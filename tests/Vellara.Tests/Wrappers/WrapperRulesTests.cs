@@ -37,6 +37,35 @@ namespace Vellara.Tests.Wrappers
 			}
 		}
 
+		// A distribution dimension attached to a block reference takes the first curve of its explosion and
+		// disposes the rest, telling them apart by reference (DistributionDimensionCircle): one explosion.
+		[Fact]
+		public void AnExplosionEnumeratedTwiceGivesTheSameObjects()
+		{
+			using (var db = new Database(true, true))
+			using (Transaction tr = db.TransactionManager.StartTransaction())
+			{
+				var blockTable = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
+				var block = new BlockTableRecord { Name = "HOOK" };
+				ObjectId blockId = blockTable.Add(block);
+				tr.AddNewlyCreatedDBObject(block, true);
+				var line = new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0));
+				block.AppendEntity(line);
+				tr.AddNewlyCreatedDBObject(line, true);
+				var modelSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+				var reference = new BlockReference(new Point3d(5, 5, 0), blockId);
+				modelSpace.AppendEntity(reference);
+				tr.AddNewlyCreatedDBObject(reference, true);
+
+				var wrapper = (IBlockReferenceWrapper)new BlockTableRecordWrapper(modelSpace).Single().GetObject(OpenMode.ForRead);
+				var parts = wrapper.Explode();
+
+				var curve = parts.OfType<ICurveWrapper>().First();
+				Assert.Equal(new Point3d(5, 5, 0), curve.StartPoint);
+				Assert.Empty(parts.Where(e => e != curve));
+			}
+		}
+
 		// Every prompt of the commands is tested against PromptStatusWrapper, cast from AutoCAD's PromptStatus.
 		[Fact]
 		public void PromptStatusesCastToTheWrapperStatusOfTheSameName()
