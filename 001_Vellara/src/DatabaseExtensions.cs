@@ -113,7 +113,7 @@ namespace Vellara
         /// <summary>
         /// Returns the dimension style of the distribution dimensions for that main scale and step (named by
         /// <see cref="DistributionDimStyleName"/>), created if the drawing has none, and sets its sizes: text,
-        /// arrows (oblique ticks) and gaps in millimetres on paper at the main scale, lengths measured as drawn.
+        /// arrows and gaps in millimetres on paper at the main scale, lengths measured as drawn.
         /// </summary>
         public static IObjectIdWrapper CreateOrUpdateDimStyle(this IDatabaseWrapper database, IApplicationWrapper application, double mainScale, double step)
         {
@@ -140,12 +140,6 @@ namespace Vellara
                 dimStyleId = dimStyleTable.Add(dimStyle);
                 tr.AddNewlyCreatedDBObject(dimStyle, true);
             }
-
-            IBlockTableWrapper blockTable = (IBlockTableWrapper)tr.GetObject(database.BlockTableId, OpenMode.ForRead);
-            if (!blockTable.Has("_Oblique"))
-                application.SetSystemVariable("DIMBLK", "_Oblique");
-            if (blockTable.Has("_Oblique"))
-                dimStyle.Dimblk = blockTable["_Oblique"];
 
             dimStyle.Dimscale = UnitDrawingConverter.ConvertToDrawingUnit(database, 1, Units.Millimeters) / mainScale;
             dimStyle.Dimlfac = 1;
