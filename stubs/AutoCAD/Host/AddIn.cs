@@ -45,12 +45,20 @@ namespace AutoCADHost
 
             foreach (var type in types)
             {
-                if (typeof(IExtensionApplication).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
-                    extensionApplications.Add((IExtensionApplication)Activator.CreateInstance(type));
-                foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                try
                 {
-                    foreach (CommandMethodAttribute attribute in method.GetCustomAttributes(typeof(CommandMethodAttribute), false))
-                        commands[attribute.GlobalName] = new AddInCommand(attribute.GlobalName, attribute.Flags, method);
+                    if (typeof(IExtensionApplication).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
+                        extensionApplications.Add((IExtensionApplication)Activator.CreateInstance(type));
+                    foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                    {
+                        foreach (CommandMethodAttribute attribute in method.GetCustomAttributes(typeof(CommandMethodAttribute), false))
+                            commands[attribute.GlobalName] = new AddInCommand(attribute.GlobalName, attribute.Flags, method);
+                    }
+                }
+                catch (TypeLoadException ex)
+                {
+                    // A type whose fields need an assembly missing here (WPF under Mono) is left out as well.
+                    Console.Error.WriteLine("Not loaded: " + ex.Message);
                 }
             }
         }
