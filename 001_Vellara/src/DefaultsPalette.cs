@@ -443,7 +443,7 @@ namespace Vellara
         }
         
         /// <summary>
-        /// When the combo box is hidden, as SetMarkTypeMode does outside the ByApp mode, the
+        /// When the combo box is hidden, as SetMarkTypeMode does in the Classic mode, the
         /// palette always reports Classic.
         /// </summary>
         public MarkType MarkType
@@ -663,7 +663,7 @@ namespace Vellara
         /// </summary>
         private void LoadMarkTypes()
         {
-            this.markTypes = new List<MarkType> { MarkType.Classic, MarkType.Full };
+            this.markTypes = new List<MarkType> { MarkType.HA, MarkType.DX };
             // The BindingList wraps markTypes rather than copying it. Code that edits markTypes
             // directly therefore has to rebind cbMarkType before the change shows.
             this.bindingListMarkTypes = new BindingList<MarkType>(this.markTypes);
@@ -764,16 +764,16 @@ namespace Vellara
         }
 
         /// <summary>
-        /// ByApp shows the mark-type combo box, and ByDim shows a fixed dimension-style preview
-        /// label in its place. Any other mode hides both, and MarkType then returns Classic.
+        /// HA_DX shows the mark-type combo box (HA or DX), and Classic shows a fixed Ø preview
+        /// label in its place; MarkType then returns Classic.
         /// </summary>
         private void SetMarkTypeMode(MarkTypeMode markTypeMode)
         {
-            this.cbMarkType.Visible = (MarkTypeMode.ByApp == markTypeMode);
-            this.lbDimDistText.Visible = (MarkTypeMode.ByDim == markTypeMode);
-            if (MarkTypeMode.ByDim == markTypeMode)
+            this.cbMarkType.Visible = (MarkTypeMode.HA_DX == markTypeMode);
+            this.lbDimDistText.Visible = (MarkTypeMode.Classic == markTypeMode);
+            if (MarkTypeMode.Classic == markTypeMode)
             {
-                this.lbDimDistText.Text = MarkBlock.GetText(MarkType.Dimensioning, this.NumberOfItems,
+                this.lbDimDistText.Text = MarkBlock.GetText(MarkType.Classic, this.NumberOfItems,
                     this.NumberOfBars, this.Diameter, 20.0).Replace("%%c", "Ø");
             }
         }

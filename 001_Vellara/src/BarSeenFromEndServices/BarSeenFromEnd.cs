@@ -247,9 +247,9 @@ namespace Vellara.BarSeenFromEndServices
             var p1 = barSeenFromEndPolyline.GetPoint3dAt(0);
             var p2 = barSeenFromEndPolyline.GetPoint3dAt(1);
             var point = p1 + (p1.GetVectorTo(p2) / 2);
-            foreach (var index in mLeader.GetLeaderIndexes())
+            foreach (int index in mLeader.GetLeaderIndexes())
             {
-                foreach (var lineIndex in mLeader.GetLeaderLineIndexes(index))
+                foreach (int lineIndex in mLeader.GetLeaderLineIndexes(index))
                 {
                     var vertex = mLeader.GetFirstVertex(lineIndex);
                     if (vertex.IsEqualTo(point))

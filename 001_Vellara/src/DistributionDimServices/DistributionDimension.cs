@@ -89,7 +89,7 @@ namespace Vellara.DistributionDimServices
 		{
 			get
 			{
-				return DistributionDimensionUtils.GetStepFromDimensionStyleName(this.RotatedDimension.DimensionStyleName);
+				return DistributionDimStyleName.GetStep(this.RotatedDimension.DimensionStyleName);
 			}
 		}
 
@@ -504,8 +504,8 @@ namespace Vellara.DistributionDimServices
 			{
 				return string.Format("{0}\\X({1}x{2})", mark, numberOfBars - 1, distribution);
 			}
-			string str = (markType == MarkType.PlainBar) ? "%%c" : markType.ToString();
-			string str2 = (markType == MarkType.PlainBar) ? "/" : " e=";
+			string str = (markType == MarkType.Classic) ? "%%c" : markType.ToString();
+			string str2 = (markType == MarkType.Classic) ? "/" : " e=";
 			return string.Format("{0}\\X{1}{2} {3}{4}{5}{6}", new object[]
 			{
 				mark,

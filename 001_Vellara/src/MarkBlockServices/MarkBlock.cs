@@ -193,8 +193,8 @@ namespace Vellara.MarkBlockServices {
                         text += $"/{horizontalDistribution}";
                     }
                     break;
-                case MarkType.International:
-                case MarkType.French:
+                case MarkType.HA:
+                case MarkType.DX:
                     text += $" {markType}{diameter}";
 
                     if (Math.Abs(horizontalDistribution) > Tolerance.Global.EqualPoint) {

@@ -11,6 +11,7 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.Wrappers.AutoCAD;
 using Vellara.ExcelServices;
+using Vellara.MarkBlockServices;
 using System;
 using System.Drawing.Imaging;
 using System.IO;
@@ -251,11 +252,11 @@ namespace Vellara.PartsListServices
 				tr.Commit();
 			}
 
-			// Classic mode sums Classic bars into RECAP, every other mode sums HA bars there, and
-			// ClassicDX also sums DX bars into RECAP-DX.
+			// Classic mode sums Classic bars into RECAP; HA_DX mode sums HA bars there and DX bars
+			// into RECAP-DX.
 			FillSummary("RECAP", markTypeMode == MarkTypeMode.Classic ? MarkType.Classic : MarkType.HA);
 
-			if (markTypeMode == MarkTypeMode.ClassicDX)
+			if (markTypeMode == MarkTypeMode.HA_DX)
 			{
 				FillSummary("RECAP-DX", MarkType.DX);
 			}
