@@ -1,7 +1,8 @@
 /*
  * Stand-in for AutoCAD's symbol tables and records (Autodesk.AutoCAD.DatabaseServices: SymbolTable, BlockTable,
  * LayerTable, LinetypeTable, TextStyleTable, DimStyleTable, RegAppTable, ViewTable and their records), written
- * from the add-in's callers. Names are case-insensitive; this[name] throws eKeyNotFound for a missing name;
+ * from the add-in's callers. Names are case-insensitive; a block named *U is numbered (*U1, *U2, ...), as AutoCAD
+ * names anonymous blocks; this[name] throws eKeyNotFound for a missing name;
  * enumeration yields the ids of the records that are not erased. BlockTableRecord is in BlockTableRecord.cs.
  */
 using System;
@@ -29,6 +30,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (string.IsNullOrEmpty(value.Name))
             {
                 throw new Runtime.Exception(ErrorStatus.InvalidInput, "eInvalidSymbolTableName");
+            }
+            if (this is BlockTable && value.Name == "*U")
+            {
+                // An anonymous block: AutoCAD numbers it (*U1, *U2, ...).
+                int number = 1;
+                while (Has("*U" + number)) number++;
+                value.Name = "*U" + number;
             }
             if (Has(value.Name))
             {
