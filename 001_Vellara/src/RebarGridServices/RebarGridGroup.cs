@@ -647,7 +647,7 @@ namespace Vellara.RebarGridServices
                     };
 
                     var polyline = (Vellara.Wrappers.AutoCAD.IPolylineWrapper)form.RebarGridGroup.OutlineId
-                        .GetObject(OpenMode.ForRead)
+                        .GetObject(OpenMode.ForRead, true)
                         .Clone();
                     blockTableRecord.AppendEntity(polyline);
                     transaction.AddNewlyCreatedDBObject(polyline, true);
