@@ -106,7 +106,7 @@ namespace Vellara.LogServices
             this.lvEvents.Size = new Size(548, 262);
             this.lvEvents.SmallImageList = this.ilLevels;
             this.lvEvents.TabIndex = 1;
-            this.lvEvents.View = View.Details;
+            this.lvEvents.View = System.Windows.Forms.View.Details;
             // 
             // chLevel
             // 
