@@ -1,5 +1,6 @@
 using System;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Vellara
 {

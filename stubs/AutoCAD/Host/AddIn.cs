@@ -51,8 +51,16 @@ namespace AutoCADHost
                         extensionApplications.Add((IExtensionApplication)Activator.CreateInstance(type));
                     foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
                     {
-                        foreach (CommandMethodAttribute attribute in method.GetCustomAttributes(typeof(CommandMethodAttribute), false))
-                            commands[attribute.GlobalName] = new AddInCommand(attribute.GlobalName, attribute.Flags, method);
+                        try
+                        {
+                            foreach (CommandMethodAttribute attribute in method.GetCustomAttributes(typeof(CommandMethodAttribute), false))
+                                commands[attribute.GlobalName] = new AddInCommand(attribute.GlobalName, attribute.Flags, method);
+                        }
+                        catch (System.IO.FileNotFoundException ex)
+                        {
+                            // A method whose signature needs an assembly missing here (WPF under Mono) is left out.
+                            Console.Error.WriteLine("Not loaded: " + type.FullName + "." + method.Name + ": " + ex.Message);
+                        }
                     }
                 }
                 catch (TypeLoadException ex)
