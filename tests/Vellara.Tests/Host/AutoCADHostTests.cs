@@ -38,8 +38,8 @@ namespace Vellara.Tests.Host
 		}
 
 		/// <summary>
-		/// Runs the AutoCAD stand-in's console host as the README does (same program, arguments and folder) on the add-in
-		/// as built and a one-line script, in an application domain of its own.
+		/// Starts the add-in in the AutoCAD stand-in's console host as the README does (same program, arguments and folder)
+		/// and runs the README's example script, in an application domain of its own.
 		/// </summary>
 		[Fact]
 		public void RunsTheScriptsCommandsOnANewDrawing()
@@ -51,7 +51,7 @@ namespace Vellara.Tests.Host
 			var domain = AppDomain.CreateDomain("AutoCADHost", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(host) });
 			try
 			{
-				File.WriteAllText(script, "LIST\n");
+				File.WriteAllText(script, "FERRUNITS\nMillimeters\nFERRUNITS\nCentimeters\nFERRDBREV\nLIST\nFERRDRAWBAR\n");
 				Environment.CurrentDirectory = Path.Combine(root, "001_Vellara", "bin", "Debug");
 				var closer = (DialogCloser)domain.CreateInstanceFromAndUnwrap(typeof(DialogCloser).Assembly.Location, typeof(DialogCloser).FullName);
 				closer.Start();
@@ -59,9 +59,17 @@ namespace Vellara.Tests.Host
 				var exitCode = domain.ExecuteAssembly(host, new[] { "Vellara.dll", script });
 
 				Assert.Equal(0, exitCode);
-				Assert.Contains("Vellara.dll: ", closer.Output);
-				Assert.Contains("Command: LIST", closer.Output);
-				Assert.Contains("0 entities.", closer.Output);
+				var output = closer.Output;
+				Assert.Contains("Vellara.dll: 36 command(s).", output);
+				Assert.Contains("Chargement Vellara", output);
+				// The second FERRUNITS offers the units the first one set as its default.
+				Assert.Contains("<Millimètres>: Centimeters", output);
+				Assert.Contains("FERRDBREV = 3", output);
+				Assert.Contains("Command: LIST\n0 entities.", output.Replace("\r", ""));
+				// Behind the licence check: the stand-in refuses, the registration dialog comes, the command stops.
+				var gated = output.Substring(output.IndexOf("Command: FERRDRAWBAR", StringComparison.Ordinal));
+				Assert.Contains("[dialog closed: ", gated);
+				Assert.DoesNotContain("point", gated);
 			}
 			finally
 			{
