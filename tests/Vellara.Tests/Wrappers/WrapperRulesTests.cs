@@ -76,17 +76,24 @@ namespace Vellara.Tests.Wrappers
 			}
 		}
 
-		// A distribution dimension's step (hence its bar count) is read back from its dimension style's
-		// name, which the migration to revision 3 also recognises.
+		// A distribution dimension's step (hence its bar count) is read back from the name of the dimension
+		// style that CreateOrUpdateDimStyle gives it, which the migration to revision 3 also recognises.
 		[Theory]
 		[InlineData(0.02, 15.0, "ZONE1-50-15")]
 		[InlineData(1.0, 150.0, "ZONE1-150")]
 		[InlineData(0.02, 12.5, "ZONE1-50-12.5")]
-		public void DistributionDimStyleNameGivesBackItsStep(double mainScale, double step, string name)
+		public void ADistributionDimensionGivesBackTheStepOfItsStyle(double mainScale, double step, string name)
 		{
-			Assert.Equal(name, DistributionDimStyleName.Create(mainScale, step));
-			Assert.Equal(step, DistributionDimStyleName.GetStep(name));
-			Assert.Equal(step % 1 == 0, Regex.IsMatch(name, @"^ZONE\d+-\d+(?:-\d+)?$"));
+			using (var db = new Database(true, true))
+			using (Transaction tr = db.TransactionManager.StartTransaction())
+			{
+				var dimension = new RotatedDimension { DimensionStyle = db.CreateOrUpdateDimStyle(mainScale, step) };
+
+				Assert.Equal(name, dimension.DimensionStyleName);
+				Assert.Equal(step, DistributionDimStyleName.GetStep(dimension.DimensionStyleName));
+				Assert.Equal(dimension.DimensionStyle, db.CreateOrUpdateDimStyle(mainScale, step));
+				Assert.Equal(step % 1 == 0, Regex.IsMatch(name, @"^ZONE\d+-\d+(?:-\d+)?$"));
+			}
 		}
 	}
 }
