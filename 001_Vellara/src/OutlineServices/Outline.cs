@@ -444,6 +444,7 @@ namespace Vellara.OutlineServices
 										previousRebarGridGroup.ForegroundRebarGrid
 											.Mark,
 									NetArea = coveredArea,
+									Revision = previousRebarGridGroup.ForegroundRebarGrid.Revision,
 									Position =
 										previousRebarGridGroup.ForegroundRebarGrid
 											.Position
@@ -460,6 +461,7 @@ namespace Vellara.OutlineServices
 										previousRebarGridGroup.BackgroundRebarGrid
 											.Mark,
 									NetArea = coveredArea,
+									Revision = previousRebarGridGroup.BackgroundRebarGrid.Revision,
 									Position =
 										previousRebarGridGroup.BackgroundRebarGrid
 											.Position
@@ -487,12 +489,6 @@ namespace Vellara.OutlineServices
 						previousRebarGridGroup.OutlineId =
 							newModelOutline.Id;
 						previousRebarGridGroup.SaveStateToDrawing();
-						// Erase grids.
-						RebarGridServices.RebarGridGroup.Erase
-						(
-							previousRebarGridGroup,
-							null
-						);
 						// Draw symbols.
 						if
 						(
@@ -545,6 +541,12 @@ namespace Vellara.OutlineServices
 								hostApplicationServices
 							);
 						}
+						// Erase grids.
+						RebarGridServices.RebarGridGroup.Erase
+						(
+							previousRebarGridGroup,
+							null
+						);
 						RebarGridServices.RebarGridGroup.InstallOrRemoveEventsHandlers
 						(
 							actualBlockRef,
@@ -635,6 +637,8 @@ namespace Vellara.OutlineServices
 				UserSettingsManager.Instance.Settings.
 				RebarGridTitleBlockLayer
 			);
+			br.AddAttributes(RebarGridServices.RebarGridTitleBlock.GetAttValues(newRebarGridGroup.ForegroundRebarGrid.Revision, newRebarGridGroup.BackgroundRebarGrid.Revision));
+			new RebarGridServices.RebarGridTitleBlock(br).SaveStateToDrawing();
 			newRebarGridGroup.TitleBlockId = br.Id;
 		}
 
