@@ -1360,7 +1360,7 @@ namespace Vellara.RebarGridServices
                             }
 
                             // On efface le treillis du même coup
-                            docLock.GetObject(br.Id, OpenMode.ForWrite).Erase();
+                            docLock.GetObject(br.Id, OpenMode.ForWrite, true).Erase();
                         }
 
                         docLock.Commit();
