@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Vellara.BarServices;
+using Vellara.CircularBarServices;
+using Vellara.Exceptions;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
 
@@ -8,6 +14,32 @@ namespace Vellara.Tests.Jobs
 {
 	public class BarJobTests
 	{
+		private static List<Polyline> Polylines(Job job)
+		{
+			using (var transaction = job.Database.TransactionManager.StartTransaction())
+			{
+				var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
+				return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<Polyline>().ToList();
+			}
+		}
+
+		/// <summary>Selects <paramref name="value"/> in the palette's combo box <paramref name="name"/> while <paramref name="action"/> runs.</summary>
+		private static void WithPalette(string name, object value, Action action)
+		{
+			_ = DefaultsPaletteSet.PaletteControl.StartExtremityType; // the palette fills its lists when first read
+			var comboBox = (ComboBox)DefaultsPaletteSet.PaletteControl.Controls.Find(name, true).Single();
+			object previous = comboBox.SelectedItem;
+			comboBox.SelectedItem = value;
+			try
+			{
+				action();
+			}
+			finally
+			{
+				comboBox.SelectedItem = previous;
+			}
+		}
+
 		[Fact]
 		public void FerrDrawBarDrawsABarPolylineThroughThePickedPoints()
 		{
@@ -15,15 +47,75 @@ namespace Vellara.Tests.Jobs
 			{
 				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
 
-				using (var transaction = job.Database.TransactionManager.StartTransaction())
-				{
-					var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
-					var bar = Assert.Single(modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<Polyline>());
-					Assert.NotNull(bar.GetXDataForApplication(XData.APP_NAME));
-					// The corner at 100,0 becomes a bend: two vertices joined by an arc.
-					Assert.Equal(4, bar.NumberOfVertices);
-					Assert.NotEqual(0, bar.GetBulgeAt(1));
-				}
+				var bar = Assert.Single(Polylines(job));
+				Assert.NotNull(bar.GetXDataForApplication(XData.APP_NAME));
+				// The corner at 100,0 becomes a bend: two vertices joined by an arc.
+				Assert.Equal(4, bar.NumberOfVertices);
+				Assert.NotEqual(0, bar.GetBulgeAt(1));
+				Assert.True(bar.GetStartWidthAt(0) > 0);
+			}
+		}
+
+		[Fact]
+		public void FerrDrawBarEndedAfterOnePointDrawsNothing()
+		{
+			using (var job = new Job())
+			{
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "");
+				Assert.Empty(Polylines(job));
+			}
+		}
+
+		[Fact]
+		public void FerrDrawFrameDrawsAClosedFrameInsideTheCornersByTheCoating()
+		{
+			using (var job = new Job())
+			{
+				job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50");
+
+				var frame = Assert.Single(Polylines(job));
+				Assert.NotNull(frame.GetXDataForApplication(XData.APP_NAME));
+				var points = Enumerable.Range(0, frame.NumberOfVertices).Select(frame.GetPoint2dAt).ToList();
+				double coating = DefaultsPaletteSet.PaletteControl.Coating;
+				Assert.Equal(coating, points.Min(p => p.X), 6);
+				Assert.Equal(100 - coating, points.Max(p => p.X), 6);
+				Assert.Equal(coating, points.Min(p => p.Y), 6);
+				Assert.Equal(50 - coating, points.Max(p => p.Y), 6);
+			}
+		}
+
+		[Fact]
+		public void FerrDrawFrameRefusesEndsDefinedByPoints()
+		{
+			using (var job = new Job())
+			{
+				WithPalette("cbStartExt", ExtremityType.CrookedWithPoints, () => WithPalette("cbEndExt", ExtremityType.CrookedWithPoints, () =>
+					Assert.Throws<UserErrorException>(() => job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50"))));
+				WithPalette("cbEndExt", ExtremityType.CrookedWithDim, () =>
+					Assert.Throws<UserErrorException>(() => job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50")));
+				Assert.Empty(Polylines(job));
+			}
+		}
+
+		[Fact]
+		public void FerrDrawStrappingDrawsAnArcBarAndAFullCircleOnEnter()
+		{
+			using (var job = new Job())
+			{
+				double coating = DefaultsPaletteSet.PaletteControl.Coating;
+				job.Run(new DrawCircularBarCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "50,0", "90");
+				var arc = Assert.Single(Polylines(job));
+				Assert.NotNull(arc.GetXDataForApplication(XData.APP_NAME));
+				Assert.Equal(4, arc.NumberOfVertices);
+				Assert.True(arc.GetPoint2dAt(1).IsEqualTo(new Point2d(50 - coating, 0)));
+				Assert.True(arc.GetPoint2dAt(2).IsEqualTo(new Point2d(0, 50 - coating)));
+				Assert.Equal(Math.Tan(Math.PI / 8), arc.GetBulgeAt(1), 6);
+
+				job.Run(new DrawCircularBarCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "200,0", "250,0", "");
+				var circle = Assert.Single(Polylines(job).Where(p => p.Handle != arc.Handle));
+				Assert.NotNull(circle.GetXDataForApplication(XData.APP_NAME));
+				Assert.Equal(3, circle.NumberOfVertices);
+				Assert.Equal(1, circle.GetBulgeAt(0), 6);
 			}
 		}
 	}
