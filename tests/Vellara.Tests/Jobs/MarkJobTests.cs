@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Vellara.BarServices;
+using Vellara.MarkBlockServices;
+using Vellara.Wrappers.AutoCAD;
+using Xunit;
+
+namespace Vellara.Tests.Jobs
+{
+	public class MarkJobTests
+	{
+		// A bar drawn by FERRDRAWBAR from 0,0 to 100,0 to 100,50, then marked by FERRINSMARK at 50,30.
+		private static string DrawMarkedBar(Job job)
+		{
+			job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+			string bar;
+			using (var transaction = job.Database.TransactionManager.StartTransaction())
+				bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
+			job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar, "50,0", "50,30");
+			return bar;
+		}
+
+		private static List<T> All<T>(Job job, Transaction transaction) where T : DBObject
+		{
+			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
+			return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
+		}
+
+		// Runs action while a timer answers the first window that opens (returns its text and controls' texts).
+		private static string Answering(Func<Form, bool> answer, Action action)
+		{
+			string shown = null;
+			using (var timer = new Timer { Interval = 100 })
+			{
+				timer.Tick += (s, e) =>
+				{
+					var form = Application.OpenForms.Cast<Form>().LastOrDefault();
+					if (form == null)
+						return;
+					// Mono's message box draws its text from a field: read it with the caption and the controls' texts.
+					var text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form);
+					shown = form.Text + "|" + text + "|" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text));
+					if (answer(form))
+						timer.Stop();
+				};
+				timer.Start();
+				action();
+			}
+			return shown;
+		}
+
+		private static bool Click(Form form, string button)
+		{
+			form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+			return true;
+		}
+
+		[Fact]
+		public void FerrInsMarkLayersTheBarAndAddsItsMarkBlockAndSymbolButRefusesABarAlreadyMarked()
+		{
+			using (var job = new Job())
+			{
+				string bar = DrawMarkedBar(job);
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal(UserSettingsManager.Instance.Settings.BarsLayer, All<Polyline>(job, transaction).Single().Layer);
+					var leader = All<MLeader>(job, transaction).Single();
+					Assert.Equal(UserSettingsManager.Instance.Settings.MarkBlockLayer, leader.Layer);
+					Assert.StartsWith(UserSettingsManager.Instance.Settings.MarkBlockName, ((BlockTableRecord)transaction.GetObject(leader.BlockContentId, OpenMode.ForRead)).Name);
+					var symbol = All<BlockReference>(job, transaction).Single();
+					Assert.StartsWith("FERR", symbol.Name);
+					Assert.NotEmpty(symbol.AttributeCollection);
+				}
+
+				string shown = Answering(form => Click(form, "OK"), () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar));
+				Assert.Contains(DrawingStrings.BarAlreadyLinked, shown);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Single(All<MLeader>(job, transaction));
+			}
+		}
+	}
+}
