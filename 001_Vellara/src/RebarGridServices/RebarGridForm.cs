@@ -190,11 +190,12 @@ namespace Vellara.RebarGridServices
             {
                 // Counts the layers that have a type now, to compare with
                 // initialNumberOfRebarGirdType. A transition from 0 layers, or from 2 to 1,
-                // changes no mark here.
+                // changes no other mark here. A layer set to None loses its mark (the
+                // original marks stay in the older*Mark fields).
                 int numberOfRebarGirdType = 0;
 
-                if (cbForegroundType.SelectedItem.ToString() != Resources.None) numberOfRebarGirdType++;
-                if (cbBackgroundType.SelectedItem.ToString() != Resources.None) numberOfRebarGirdType++;
+                if (cbForegroundType.SelectedItem.ToString() != Resources.None) numberOfRebarGirdType++; else RebarGridGroup.ForegroundRebarGrid.Mark = string.Empty;
+                if (cbBackgroundType.SelectedItem.ToString() != Resources.None) numberOfRebarGirdType++; else RebarGridGroup.BackgroundRebarGrid.Mark = string.Empty;
 
                 using (var tr = db.TransactionManager.StartTransaction())
                 {
