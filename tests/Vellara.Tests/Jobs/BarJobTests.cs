@@ -40,6 +40,62 @@ namespace Vellara.Tests.Jobs
 			}
 		}
 
+		/// <summary>A command that runs <see cref="Execute"/> as Cmds runs the jobs it calls directly (FERRFINDBAR).</summary>
+		private sealed class Direct : ICommand
+		{
+			private readonly Action action;
+			public Direct(Action action) { this.action = action; }
+			public void Execute() { action(); }
+		}
+
+		/// <summary>Runs <paramref name="action"/> and clicks <paramref name="button"/> in each message box it shows; returns their texts.</summary>
+		private static List<string> Answering(string button, Action action)
+		{
+			var shown = new List<string>();
+			using (var timer = new Timer { Interval = 50 })
+			{
+				timer.Tick += (s, e) =>
+				{
+					var box = Application.OpenForms.Cast<Form>().LastOrDefault();
+					var answer = box?.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button) ?? box?.Controls.OfType<Button>().FirstOrDefault();
+					if (answer == null) return;
+					shown.Add(string.Join(" ", box.Controls.OfType<Label>().Select(l => l.Text)) + box.Text);
+					answer.PerformClick();
+				};
+				timer.Start();
+				action();
+			}
+			return shown;
+		}
+
+		/// <summary>Draws a bar (FERRDRAWBAR) and gives it a mark block (FERRINSMARK); returns the bar.</summary>
+		private static Polyline BarWithMarkBlock(Job job)
+		{
+			job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+			var bar = Polylines(job).Last();
+			Answering("Yes", () => job.Run(new MarkBlockServices.InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl),
+				"handle:" + bar.Handle, "", "50,20"));
+			return bar;
+		}
+
+		[Fact]
+		public void FerrFindBarZoomsToTheBarOfTheMark()
+		{
+			using (var job = new Job())
+			{
+				BarWithMarkBlock(job);
+				Assert.Empty(Answering("OK", () => job.Run(new Direct(() => Bar.Find(ApplicationWrapper.Instance)), "1")));
+				var view = job.Document.Editor.GetCurrentView();
+				Assert.InRange(view.CenterPoint.X, 49, 51);
+				Assert.InRange(view.CenterPoint.Y, 24, 26);
+				Assert.InRange(view.Width, 100, 130);
+
+				// An unknown mark: a message box, the view stays.
+				Assert.Single(Answering("OK", () => job.Run(new Direct(() => Bar.Find(ApplicationWrapper.Instance)), "ZZ")));
+				Assert.Equal(view.CenterPoint, job.Document.Editor.GetCurrentView().CenterPoint);
+			}
+		}
+
 		[Fact]
 		public void FerrDrawBarDrawsABarPolylineThroughThePickedPoints()
 		{
