@@ -82,5 +82,48 @@ namespace Vellara.Tests.Jobs
 					Assert.Single(All<MLeader>(job, transaction));
 			}
 		}
+
+		// The mark block's attributes by tag.
+		private static Dictionary<string, string> Attributes(MLeader leader, Transaction transaction)
+		{
+			var block = (BlockTableRecord)transaction.GetObject(leader.BlockContentId, OpenMode.ForRead);
+			return block.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<AttributeDefinition>()
+				.ToDictionary(definition => definition.Tag, definition => leader.GetBlockAttribute(definition.ObjectId).TextString);
+		}
+
+		[Fact]
+		public void FerrEditMarkWritesTheFormsDiameterBarCountAndRemarkToTheBarAndTheMarkBlock()
+		{
+			using (var job = new Job())
+			{
+				DrawMarkedBar(job);
+				string leader;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					leader = "handle:" + All<MLeader>(job, transaction).Single().Handle;
+
+				Answering(form =>
+				{
+					if (!(form is MarkBlockForm))
+						return false;
+					var diameter = (ComboBox)form.Controls.Find("cbDiameter", true).Single();
+					diameter.SelectedIndex = diameter.Items.IndexOf("20");
+					((NumericUpDown)form.Controls.Find("nudBarCount", true).Single()).Value = 7;
+					form.Controls.Find("cbRemarks", true).Single().Text = "Filants";
+					return Click(form, "OK");
+				}, () => job.Run(new EditMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl), leader));
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal(20, new Bar(new PolylineWrapper(All<Polyline>(job, transaction).Single())).Diameter);
+					var markBlock = All<MLeader>(job, transaction).Single();
+					var mark = new MarkBlock(new MLeaderWrapper(markBlock));
+					Assert.Equal((20.0, 7, "Filants"), (mark.Diameter, mark.NumberOfBars, mark.Remark));
+					var attributes = Attributes(markBlock, transaction);
+					Assert.Contains("20", attributes["DIAM"]);
+					Assert.Equal("Filants", attributes["REMA"]);
+					Assert.False(mark.SymbolBlockReferenceId.IsInvalidOrErased());
+				}
+			}
+		}
 	}
 }
