@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Vellara.BarServices;
 using Vellara.DistributionDimServices;
 using Vellara.MarkBlockServices;
@@ -28,6 +32,26 @@ namespace Vellara.Tests.Jobs
 			return modelSpace.Cast<ObjectId>().Select(id => (Entity)transaction.GetObject(id, OpenMode.ForRead)).ToList();
 		}
 
+		/// <summary>
+		/// An AutoCAD command done to the drawing between its start and end events, as the host runs ERASE, MOVE or COPY
+		/// (the events are raised by the stand-in's own internal methods, which the host calls).
+		/// </summary>
+		private static void Command(Job job, string name, Action<Transaction> action)
+		{
+			Raise(job.Document, "RaiseCommandWillStart", name);
+			using (var transaction = job.Database.TransactionManager.StartTransaction())
+			{
+				action(transaction);
+				transaction.Commit();
+			}
+			Raise(job.Document, "RaiseCommandEnded", name);
+		}
+
+		private static void Raise(Document document, string method, string name)
+		{
+			typeof(Document).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(document, new object[] { name });
+		}
+
 		[Fact]
 		public void FerrDimDrawsADistributionDimensionLinkedToTheBarsMarkBlock()
 		{
@@ -51,9 +75,79 @@ namespace Vellara.Tests.Jobs
 					// The circle where the dimension line meets the bar's extension, the leader from the bar's end to it, the frame.
 					var circle = Assert.Single(entities.OfType<Circle>());
 					Assert.Equal(circle.Handle, dimension.CircleId.Handle);
-					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(120, 3.5, 0), circle.Center);
+					Assert.Equal(new Point3d(120, 3.5, 0), circle.Center);
 					Assert.Equal(Assert.Single(entities.OfType<Leader>()).Handle, dimension.LeaderId.Handle);
 					Assert.False(dimension.MarkFrameId.IsNull);
+				}
+			}
+		}
+
+		[Fact]
+		public void FerrDistDimTxtFmtSpansGivesTheNumberOfSpansToTheNextDimension()
+		{
+			using (var job = new Job())
+			{
+				job.Run(new DistributionDimTextFormatCommand(), "Spans");
+				DrawBarMarkAndDimension(job);
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal("1\\X(6x15)", Assert.Single(ModelSpace(transaction, job.Database).OfType<RotatedDimension>()).DimensionText);
+			}
+		}
+
+		[Fact]
+		public void StretchingADimensionRecountsItsBarsInItsTextAndMarkBlock()
+		{
+			using (var job = new Job())
+			{
+				DrawBarMarkAndDimension(job);
+
+				// The second extension line from 45 to 80: 125 of concrete, 9 bars.
+				Command(job, "GRIP_STRETCH", t =>
+				{
+					var dimension = ModelSpace(t, job.Database).OfType<RotatedDimension>().Single();
+					dimension.UpgradeOpen();
+					dimension.XLine2Point = new Point3d(50, 80, 0);
+				});
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var entities = ModelSpace(transaction, job.Database);
+					Assert.Equal("1\\X9 HA10 e=15", Assert.Single(entities.OfType<RotatedDimension>()).DimensionText);
+					Assert.Equal(9, new MarkBlock((IMLeaderWrapper)Assert.Single(entities.OfType<MLeader>()).CreateWrapper()).NumberOfBars);
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData(typeof(Polyline))]
+		[InlineData(typeof(MLeader))]
+		public void ErasingTheBarOrItsMarkBlockErasesTheDimensionWithItsCircleLeaderAndFrame(Type erased)
+		{
+			using (var job = new Job())
+			{
+				DrawBarMarkAndDimension(job);
+
+				var bar = default(Handle);
+				Command(job, "ERASE", t =>
+				{
+					bar = ModelSpace(t, job.Database).OfType<Polyline>().First().Handle;
+					var entity = ModelSpace(t, job.Database).First(e => e.GetType() == erased);
+					entity.UpgradeOpen();
+					entity.Erase();
+				});
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					// Erasing the bar erases its mark block and all; erasing the mark block leaves the bar, put on the layer of ignored bars.
+					var left = ModelSpace(transaction, job.Database).Where(e => !e.IsErased).ToList();
+					if (erased == typeof(Polyline))
+						Assert.Empty(left);
+					else
+					{
+						Assert.Equal(bar, Assert.Single(left).Handle);
+						Assert.Equal(UserSettingsManager.Instance.Settings.IgnoreLayer, left[0].Layer);
+					}
 				}
 			}
 		}
