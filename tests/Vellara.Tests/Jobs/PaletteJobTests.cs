@@ -1,5 +1,9 @@
+using System.Linq;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Vellara.BarServices;
 using Vellara.MarkBlockServices;
+using Vellara.Wrappers.AutoCAD;
 using Xunit;
 
 namespace Vellara.Tests.Jobs
@@ -17,17 +21,22 @@ namespace Vellara.Tests.Jobs
 				palette.UpdateToMatchDocument(job.Document);
 		}
 
+		private static void UseHaDxMarks(Job job)
+		{
+			using (job.Document.LockDocument())
+			using (var transaction = job.Database.TransactionManager.StartTransaction())
+			{
+				new DrawingSystemVars(job.Database, "FERR", Extension.AddInProperties.Name).SetMarkTypeMode(MarkTypeMode.HA_DX);
+				transaction.Commit();
+			}
+		}
+
 		[Fact]
 		public void FerrDefaultsPalShowsThePaletteMatchingTheDrawingThenHidesIt()
 		{
 			using (var job = new Job(Units.Millimeters))
 			{
-				using (job.Document.LockDocument())
-				using (var transaction = job.Database.TransactionManager.StartTransaction())
-				{
-					new DrawingSystemVars(job.Database, "FERR", Extension.AddInProperties.Name).SetMarkTypeMode(MarkTypeMode.HA_DX);
-					transaction.Commit();
-				}
+				UseHaDxMarks(job);
 				var palette = DefaultsPaletteSet.PaletteControl;
 				try
 				{
@@ -49,6 +58,68 @@ namespace Vellara.Tests.Jobs
 				finally
 				{
 					DefaultsPaletteSet.PaletteSet.Visible = false;
+					MatchNewDrawing(palette);
+				}
+			}
+		}
+	
+		/// <summary>The entity of type <typeparamref name="T"/> in the drawing's model space.</summary>
+		private static ObjectId Single<T>(Job job) where T : Entity
+		{
+			using (var transaction = job.Database.TransactionManager.StartTransaction())
+				return ((BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead))
+					.Cast<ObjectId>().Single(id => transaction.GetObject(id, OpenMode.ForRead) is T);
+		}
+
+		[Fact]
+		public void ThePaletteFollowsThePickFirstSelectionAndFerrSyncWithPalWritesItsValuesBack()
+		{
+			using (var job = new Job())
+			{
+				UseHaDxMarks(job);
+				var palette = DefaultsPaletteSet.PaletteControl;
+				var markTypes = Find<ComboBox>(palette, "cbMarkType");
+				var diameters = Find<ComboBox>(palette, "cbDiameters");
+				var mainScale = Find<ComboBox>(palette, "cbMainScale");
+				try
+				{
+					new Cmds().DefaultsPaletteSetToggleVisibility();
+					diameters.SelectedItem = 12.0;
+					markTypes.SelectedItem = MarkType.DX;
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
+					var barId = Single<Polyline>(job);
+					job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, palette),
+						"handle:" + barId.Handle, "50,0", "60,20");
+					var markId = Single<MLeader>(job);
+					diameters.SelectedItem = 8.0;
+					markTypes.SelectedItem = MarkType.HA;
+					mainScale.Text = "1/20";
+
+					job.Document.Editor.SetImpliedSelection(new[] { barId, markId });
+					Assert.Equal(12.0, palette.Diameter);
+					Assert.Equal(MarkType.DX, palette.MarkType);
+					Assert.Equal("1/50", palette.MainScale.ToString());
+
+					diameters.SelectedItem = 16.0;
+					markTypes.SelectedItem = MarkType.HA;
+					mainScale.Text = "1/20";
+					new Cmds().SynchronizeSelectionWithPalette();
+					using (var transaction = job.Database.TransactionManager.StartTransaction())
+					{
+						var bar = new Bar(new PolylineWrapper((Polyline)transaction.GetObject(barId, OpenMode.ForRead)));
+						Assert.Equal(16.0, bar.Diameter);
+						Assert.Equal(MarkType.HA, bar.MarkType);
+						var mark = new MarkBlock(new MLeaderWrapper((MLeader)transaction.GetObject(markId, OpenMode.ForRead)));
+						Assert.Equal(16.0, mark.Diameter);
+						Assert.Equal("1/20", mark.Scale.ToString());
+					}
+				}
+				finally
+				{
+					job.Document.Editor.SetImpliedSelection(new ObjectId[0]);
+					DefaultsPaletteSet.PaletteSet.Visible = false;
+					diameters.SelectedItem = 10.0;
+					mainScale.Text = "1/50";
 					MatchNewDrawing(palette);
 				}
 			}
