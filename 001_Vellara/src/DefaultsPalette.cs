@@ -1060,6 +1060,7 @@ namespace Vellara
                 }
                 coating *= c;
                 distStep *= (decimal) c;
+                dimDistStep *= (decimal) c;
                 dimCoating1 *= (decimal) c;
                 dimCoating2 *= (decimal) c;
 
@@ -1101,16 +1102,16 @@ namespace Vellara
 
                 // Minimum is updated before Value, because NumericUpDown throws
                 // ArgumentOutOfRangeException when Value falls outside Minimum to Maximum.
-                this.nudDistributionStep.Minimum *= (decimal) m;
+                this.nudDistributionStep.Minimum *= (decimal) (c * m);
                 this.nudDistributionStep.DecimalPlaces = places;
                 this.nudDistributionStep.Value = distStep * (decimal) m;
-                this.nudDimDistributionStep.Minimum *= (decimal) m;
+                this.nudDimDistributionStep.Minimum *= (decimal) (c * m);
                 this.nudDimDistributionStep.DecimalPlaces = places;
                 this.nudDimDistributionStep.Value = dimDistStep * (decimal) m;
-                this.nudDimCoating1.Minimum *= (decimal) m;
+                this.nudDimCoating1.Minimum *= (decimal) (c * m);
                 this.nudDimCoating1.DecimalPlaces = places; 
                 this.nudDimCoating1.Value = dimCoating1 * (decimal) m;
-                this.nudDimCoating2.Minimum *= (decimal) m;
+                this.nudDimCoating2.Minimum *= (decimal) (c * m);
                 this.nudDimCoating2.DecimalPlaces = places;
                 this.nudDimCoating2.Value = dimCoating2 * (decimal) m;
 
