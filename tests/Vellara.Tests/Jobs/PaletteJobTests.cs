@@ -54,6 +54,12 @@ namespace Vellara.Tests.Jobs
 
 					new Cmds().DefaultsPaletteSetToggleVisibility();
 					Assert.False(DefaultsPaletteSet.PaletteSet.Visible);
+
+					// Back on a drawing in centimetres, the lengths (and their boxes' minimums) return to centimetres.
+					Assert.Equal(150.0, palette.DimDistributionStep);
+					MatchNewDrawing(palette);
+					Assert.Equal(15.0, palette.DimDistributionStep);
+					Assert.Equal(3.5, palette.Coating);
 				}
 				finally
 				{
