@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Vellara.BalloonServices;
+using Vellara.BarSeenFromEndServices;
 using Vellara.BarServices;
 using Vellara.CircularBarServices;
 using Vellara.Exceptions;
+using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
 
@@ -172,6 +176,49 @@ namespace Vellara.Tests.Jobs
 				Assert.NotNull(circle.GetXDataForApplication(XData.APP_NAME));
 				Assert.Equal(3, circle.NumberOfVertices);
 				Assert.Equal(1, circle.GetBulgeAt(0), 6);
+			}
+		}
+
+		/// <summary>Ends a command as the host does (Document.CommandEnded), so that the reactors waiting for it run.</summary>
+		private static void EndCommand(Job job, string name)
+		{
+			typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { name });
+		}
+
+		private static MarkBlock MarkBlockOf(Polyline bar, Transaction transaction)
+		{
+			var barWrapper = new PolylineWrapper((Polyline)transaction.GetObject(bar.ObjectId, OpenMode.ForRead));
+			return new MarkBlock((IMLeaderWrapper)new Bar(barWrapper).MarkBlockMLeaderId.GetObject(OpenMode.ForRead, false));
+		}
+
+		[Fact]
+		public void FerrDrawBarSeenFromTheEndDrawsTheRowAndCountsItOnTheMarkBlock()
+		{
+			using (var job = new Job())
+			{
+				var bar = BarWithMarkBlock(job);
+				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+
+				double coating = DefaultsPaletteSet.PaletteControl.Coating;
+				var donuts = Polylines(job).Where(p => p.Handle != bar.Handle).OrderBy(p => p.GetPoint2dAt(0).X).ToList();
+				Assert.Equal(3, donuts.Count);
+				Assert.All(donuts, d => Assert.Equal(UserSettingsManager.Instance.Settings.BarsLayer, d.Layer));
+				Assert.All(donuts, d => Assert.Equal(bar.Handle.ToString(), d.GetXDataForApplication(XData.APP_NAME).AsArray()[2].Value.ToString()));
+				var centers = donuts.Select(d => (d.GetPoint2dAt(0).X + d.GetPoint2dAt(1).X) / 2).ToList();
+				Assert.Equal(new[] { coating, 50, 100 - coating }, centers.Select(x => Math.Round(x, 6)));
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(3, MarkBlockOf(bar, transaction).NumberOfBars);
+
+				// Erasing one of them takes it off the mark block's count once the command ends.
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					transaction.GetObject(donuts[0].ObjectId, OpenMode.ForWrite).Erase();
+					transaction.Commit();
+				}
+				EndCommand(job, "ERASE");
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(2, MarkBlockOf(bar, transaction).NumberOfBars);
 			}
 		}
 	}
