@@ -1,4 +1,6 @@
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.BarServices;
@@ -126,6 +128,86 @@ namespace Vellara.Tests.Jobs
 					DefaultsPaletteSet.PaletteSet.Visible = false;
 					diameters.SelectedItem = 10.0;
 					mainScale.Text = "1/50";
+					MatchNewDrawing(palette);
+				}
+			}
+		}
+	
+		/// <summary>What the owner-drawn extremity box draws for <paramref name="type"/> (the palette's DrawItem handler).</summary>
+		private static Bitmap ExtremityPicture(DefaultsPalette palette, ComboBox box, ExtremityType type)
+		{
+			var picture = new Bitmap(box.Width, box.ItemHeight);
+			using (var graphics = Graphics.FromImage(picture))
+				typeof(DefaultsPalette).GetMethod("cbExt_DrawItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(palette, new object[]
+				{
+					box, new DrawItemEventArgs(graphics, box.Font, new Rectangle(Point.Empty, picture.Size), (int)type, DrawItemState.None, Color.Black, Color.White)
+				});
+			return picture;
+		}
+
+		private static bool SamePixels(Bitmap a, Bitmap b) =>
+			Enumerable.Range(0, a.Width).All(x => Enumerable.Range(0, a.Height).All(y => a.GetPixel(x, y) == b.GetPixel(x, y)));
+
+		[Fact]
+		public void EachPaletteControlSetsTheValueTheDrawingCommandsUse()
+		{
+			using (var job = new Job())
+			{
+				UseHaDxMarks(job);
+				var palette = DefaultsPaletteSet.PaletteControl;
+				try
+				{
+					new Cmds().DefaultsPaletteSetToggleVisibility();
+					Find<ComboBox>(palette, "cbDiameters").SelectedItem = 12.0;
+					Find<ComboBox>(palette, "cbCoatings").SelectedItem = 2.5;
+					Find<CheckBox>(palette, "chFill").Checked = false;
+					Find<ComboBox>(palette, "cbMarkType").SelectedItem = MarkType.DX;
+					Find<ComboBox>(palette, "cbMainScale").Text = "1/20";
+					Find<ComboBox>(palette, "cbSectionScale").Text = "1/10";
+					Find<NumericUpDown>(palette, "nudDistributionStep").Value = 25;
+					var start = Find<ComboBox>(palette, "cbStartExt");
+					var end = Find<ComboBox>(palette, "cbEndExt");
+					start.SelectedItem = ExtremityType.CrookedWithDim;
+					Find<NumericUpDown>(palette, "nudStartExt").Value = 20;
+					end.SelectedItem = ExtremityType.CrookedWithPoints;
+
+					// Each extremity type has its own picture in the boxes.
+					var pictures = new[] { ExtremityType.Straight, ExtremityType.CrookedWithDim, ExtremityType.CrookedWithPoints }.Select(type => ExtremityPicture(palette, start, type)).ToArray();
+					Assert.False(SamePixels(pictures[0], pictures[1]) || SamePixels(pictures[1], pictures[2]) || SamePixels(pictures[0], pictures[2]));
+					Assert.Equal(2.5, palette.Coating);
+					Assert.Equal("1/10", palette.SectionScale.ToString());
+
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
+					var barId = Single<Polyline>(job);
+					job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, palette),
+						"handle:" + barId.Handle, "50,0", "60,20");
+					using (var transaction = job.Database.TransactionManager.StartTransaction())
+					{
+						var polyline = (Polyline)transaction.GetObject(barId, OpenMode.ForRead);
+						var bar = new Bar(new PolylineWrapper(polyline));
+						Assert.Equal(12.0, bar.Diameter);
+						Assert.False(bar.Filled);
+						Assert.Equal(MarkType.DX, bar.MarkType);
+						Assert.Equal(ExtremityType.CrookedWithDim, bar.StartExtremityType);
+						Assert.Equal(20.0, bar.StartExtremityLength);
+						Assert.Equal(ExtremityType.CrookedWithPoints, bar.EndExtremityType);
+						var mark = new MarkBlock(new MLeaderWrapper((MLeader)transaction.GetObject(Single<MLeader>(job), OpenMode.ForRead)));
+						Assert.Equal("1/20", mark.Scale.ToString());
+						Assert.Equal(25.0, mark.HorizontalDistribution);
+					}
+				}
+				finally
+				{
+					DefaultsPaletteSet.PaletteSet.Visible = false;
+					Find<ComboBox>(palette, "cbDiameters").SelectedItem = 10.0;
+					Find<ComboBox>(palette, "cbCoatings").SelectedItem = 3.5;
+					Find<CheckBox>(palette, "chFill").Checked = true;
+					Find<ComboBox>(palette, "cbMainScale").Text = "1/50";
+					Find<ComboBox>(palette, "cbSectionScale").Text = "1/25";
+					Find<NumericUpDown>(palette, "nudDistributionStep").Value = 0;
+					Find<ComboBox>(palette, "cbStartExt").SelectedItem = ExtremityType.Straight;
+					Find<ComboBox>(palette, "cbEndExt").SelectedItem = ExtremityType.Straight;
+					Find<NumericUpDown>(palette, "nudStartExt").Value = 10;
 					MatchNewDrawing(palette);
 				}
 			}
