@@ -9,6 +9,7 @@ using Vellara.BalloonServices;
 using Vellara.BarSeenFromEndServices;
 using Vellara.BarServices;
 using Vellara.CircularBarServices;
+using Vellara.DistributionDimServices;
 using Vellara.Exceptions;
 using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
@@ -221,5 +222,57 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal(2, MarkBlockOf(bar, transaction).NumberOfBars);
 			}
 		}
+
+		/// <summary>
+		/// FERRDRAWBARSEENFROMTHEEND refuses a bar already counted by a distribution dimension and FERRDRAWSECTION takes
+		/// only such a bar: each says so and asks for another bar.
+		/// </summary>
+		[Fact]
+		public void FerrDrawSectionTakesOnlyABarOfADistributionDimensionThatFerrDrawBarSeenFromTheEndRefuses()
+		{
+			using (var job = new Job())
+			{
+				var free = BarWithMarkBlock(job);
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,200", "100,200", "");
+				var dimensioned = Polylines(job).Last();
+				Answering("Yes", () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "handle:" + dimensioned.Handle, "", "150,260"));
+				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "handle:" + dimensioned.Handle, "50,150", "50,250", "120,200", "");
+
+				Assert.Throws<CommandCanceledException>(() => job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+					"handle:" + dimensioned.Handle, "*Cancel*"));
+				Assert.Contains("déjà liée à une cote de répartition", job.Output);
+
+				// The section's bars, its row and the balloon's position are asked; the balloon window (WPF) cannot open under
+				// Mono, so the command stops there and its transaction leaves the drawing as it was.
+				int polylines = Polylines(job).Count;
+				var section = new DrawSectionCommand(ApplicationWrapper.Instance, new HostServices(), DefaultsPaletteSet.PaletteControl, UserSettingsManager.Instance.Settings, new BalloonFactory());
+				var stop = Record.Exception(() => job.Run(section, "handle:" + free.Handle, "handle:" + dimensioned.Handle, "0,-100", "0", "50,-150"));
+				Assert.Contains("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stop).Message);
+				Assert.Contains("Position du repère: 50,-150", job.Output);
+				Assert.Equal(polylines, Polylines(job).Count);
+				Assert.Contains("n'est liée à aucune cote de répartition", job.Output);
+			}
+		}
+
+		[Fact]
+		public void FerrRakeTakesTheBarsSeenFromTheEndAndAsksForTheBalloonPosition()
+		{
+			using (var job = new Job())
+			{
+				var bar = BarWithMarkBlock(job);
+				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+
+				// The balloon window (WPF) cannot open under Mono: the command stops there, its transaction drops the balloon.
+				var stop = Record.Exception(() => job.Run(new RakeCommand(ApplicationWrapper.Instance, UserSettingsManager.Instance.Settings, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+					"ALL", "", "50,-150"));
+				Assert.Contains("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stop).Message);
+				Assert.Contains("Position du repère: 50,-150", job.Output);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Single(((BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead))
+						.Cast<ObjectId>().Where(id => transaction.GetObject(id, OpenMode.ForRead) is MLeader)); // the mark block's only
+			}
+		}
+
 	}
 }
