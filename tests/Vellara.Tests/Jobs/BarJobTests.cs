@@ -83,6 +83,15 @@ namespace Vellara.Tests.Jobs
 			return bar;
 		}
 
+		/// <summary>A bar with its mark block (<see cref="BarWithMarkBlock"/>) and three bars seen from the end from 0,-50 to 100,-50 (FERRDRAWBARSEENFROMTHEEND).</summary>
+		private static Polyline BarWithRowSeenFromTheEnd(Job job)
+		{
+			var bar = BarWithMarkBlock(job);
+				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+			return bar;
+		}
+
 		[Fact]
 		public void FerrFindBarZoomsToTheBarOfTheMark()
 		{
@@ -197,9 +206,7 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				var bar = BarWithMarkBlock(job);
-				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
-					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+				var bar = BarWithRowSeenFromTheEnd(job);
 
 				double coating = DefaultsPaletteSet.PaletteControl.Coating;
 				var donuts = Polylines(job).Where(p => p.Handle != bar.Handle).OrderBy(p => p.GetPoint2dAt(0).X).ToList();
@@ -259,9 +266,7 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				var bar = BarWithMarkBlock(job);
-				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
-					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+				var bar = BarWithRowSeenFromTheEnd(job);
 
 				// The balloon window (WPF) cannot open under Mono: the command stops there, its transaction drops the balloon.
 				var stop = Record.Exception(() => job.Run(new RakeCommand(ApplicationWrapper.Instance, UserSettingsManager.Instance.Settings, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
