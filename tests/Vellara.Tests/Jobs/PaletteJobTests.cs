@@ -1,4 +1,7 @@
+using System;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -210,6 +213,85 @@ namespace Vellara.Tests.Jobs
 					Find<NumericUpDown>(palette, "nudStartExt").Value = 10;
 					MatchNewDrawing(palette);
 				}
+			}
+		}
+	
+		/// <summary>
+		/// Inside the host's application domain: in the options dialog, notes what the add-in's tab loaded, changes each
+		/// setting and closes with OK; other modal dialogs (the licence's) are closed with Cancel.
+		/// </summary>
+		public class OptionsFiller : MarshalByRefObject
+		{
+			public string Loaded { get; private set; }
+
+			public bool Dirty { get; private set; }
+
+			public void Start(string directory)
+			{
+				var timer = new Timer { Interval = 200 };
+				timer.Tick += (sender, e) =>
+				{
+					foreach (Form form in Application.OpenForms)
+					{
+						if (!form.Modal)
+							continue;
+						if (form.Text != "Options")
+						{
+							form.DialogResult = DialogResult.Cancel;
+							return;
+						}
+						var useLibrary = Find<CheckBox>(form, "chUseLibrary");
+						var remarks = Find<TextBox>(form, "tbRemarks");
+						var language = Find<ComboBox>(form, "cbLangageSelect");
+						Loaded = useLibrary.Checked + "|" + language.Text + "|" + Find<TextBox>(form, "tbBlocksDirectory").Text + "|" + remarks.Lines.FirstOrDefault();
+						useLibrary.Checked = !useLibrary.Checked;
+						language.SelectedIndex = 1;
+						Dirty = form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(button => button.Text == "Appliquer").Enabled;
+						Find<TextBox>(form, "tbBlocksDirectory").Text = directory;
+						Find<TextBox>(form, "tbExcelTplDirectory").Text = directory;
+						remarks.Text = "Voir plan A\r\nVoir plan B";
+						((Button)form.AcceptButton).PerformClick();
+						return;
+					}
+				};
+				timer.Start();
+			}
+		}
+
+		[Fact]
+		public void TheOptionsTabLoadsTheSettingsAndSavesThemOnOk()
+		{
+			var root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(PaletteJobTests).Assembly.Location), "..", "..", ".."));
+			var host = Path.Combine(root, "stubs", "AutoCAD", "Host", "bin", "Debug", "AutoCADHost.exe");
+			var script = Path.GetTempFileName();
+			var directory = Environment.CurrentDirectory;
+			var settings = UserSettingsManager.Instance.Settings;
+			var savedSettings = File.ReadAllBytes(UserSettingsManager.SettingsFilePath);
+			var domain = AppDomain.CreateDomain("AutoCADHost", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(host) });
+			try
+			{
+				File.WriteAllText(script, "OPTIONS\n");
+				Environment.CurrentDirectory = Path.Combine(root, "001_Vellara", "bin", "Debug");
+				var filler = (OptionsFiller)domain.CreateInstanceFromAndUnwrap(typeof(OptionsFiller).Assembly.Location, typeof(OptionsFiller).FullName);
+				filler.Start(Path.GetTempPath());
+
+				Assert.Equal(0, domain.ExecuteAssembly(host, new[] { "Vellara.dll", script }));
+
+				Assert.Equal(settings.UseLibrary + "|" + new CultureInfo("fr").DisplayName + "|" + settings.BlocksDirectory + "|" + settings.Remarks.FirstOrDefault(), filler.Loaded);
+				Assert.True(filler.Dirty);
+				var saved = File.ReadAllText(UserSettingsManager.SettingsFilePath);
+				Assert.Contains("DefaultCultureForNewDrawing=\"nl\"", saved);
+				Assert.Contains("UseLibrary=\"" + (!settings.UseLibrary).ToString().ToLowerInvariant() + "\"", saved);
+				Assert.Contains("BlocksDirectory=\"" + Path.GetTempPath() + "\"", saved);
+				Assert.Contains("ExcelTemplatesDirectory=\"" + Path.GetTempPath() + "\"", saved);
+				Assert.Contains("<string>Voir plan B</string>", saved);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = directory;
+				AppDomain.Unload(domain);
+				File.Delete(script);
+				File.WriteAllBytes(UserSettingsManager.SettingsFilePath, savedSettings);
 			}
 		}
 	}
