@@ -267,12 +267,12 @@ namespace Vellara.DistributionDimServices
 						Bar bar = new Bar(barPolyline);
 						MarkBlock markBlock = new MarkBlock((IMLeaderWrapper)bar.MarkBlockMLeaderId.GetObject(OpenMode.ForWrite, false));
 						IRotatedDimensionWrapper rotatedDimension = database.NewRotatedDimension();
+						rotatedDimension.SetDatabaseDefaults();
 						rotatedDimension.XLine1Point = value;
 						rotatedDimension.XLine2Point = point2;
 						rotatedDimension.DimLinePoint = value.Add(value.GetVectorTo(point2) / 2.0);
 						rotatedDimension.DimensionStyle = item;
 						rotatedDimension.LayerId = database.GetOrCreateLayer(UserSettingsManager.Instance.Settings.DistributionDimLayer);
-						rotatedDimension.SetDatabaseDefaults();
 						DrawingSystemVars drawingSystemVars = new DrawingSystemVars(database, "FERR", Extension.AddInProperties.Name, null);
 						DistributionDimTextFormatEnum distributionDimTextFormat = drawingSystemVars.GetDistributionDimTextFormat();
 						double distribution = DefaultsPaletteSet.PaletteControl.DimDistributionStep;
