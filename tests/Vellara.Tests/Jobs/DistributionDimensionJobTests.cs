@@ -18,9 +18,13 @@ namespace Vellara.Tests.Jobs
 		/// <summary>
 		/// A straight bar (drawn from 0,0 to 100,0, it lies at 3.5 inside the concrete) with its mark block, then a
 		/// distribution dimension of the concrete from 50,-50 to 50,50 whose line is dragged to x = 120, past the bar's end.
+		/// The shared palette first matches the new drawing (classic marks: Ø written %%c), as when a drawing becomes current.
 		/// </summary>
 		private static void DrawBarMarkAndDimension(Job job)
 		{
+			using (job.Document.LockDocument())
+			using (job.Database.TransactionManager.StartTransaction())
+				DefaultsPaletteSet.PaletteControl.UpdateToMatchDocument(job.Document);
 			job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
 			job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "50,3.5", "", "150,60");
 			job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "50,3.5", "50,-50", "50,50", "120,0", "");
@@ -68,7 +72,7 @@ namespace Vellara.Tests.Jobs
 					// 90 of concrete between the coatings, a bar every 15 (the palette's step, kept in the style's name): 7 bars.
 					Assert.Equal(15, dimension.Step);
 					Assert.Equal(7, dimension.NumberOfBars);
-					Assert.Equal("1\\X7 HA10 e=15", rotatedDimension.DimensionText);
+					Assert.Equal("1\\X7 %%c10/15", rotatedDimension.DimensionText);
 					Assert.Equal(markBlock.BarId.Handle, dimension.BarId.Handle);
 					Assert.Contains(markBlock.AnnotationIds, id => id.Handle == rotatedDimension.Handle);
 					Assert.Equal(7, markBlock.NumberOfBars);
@@ -113,7 +117,7 @@ namespace Vellara.Tests.Jobs
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
 					var entities = ModelSpace(transaction, job.Database);
-					Assert.Equal("1\\X9 HA10 e=15", Assert.Single(entities.OfType<RotatedDimension>()).DimensionText);
+					Assert.Equal("1\\X9 %%c10/15", Assert.Single(entities.OfType<RotatedDimension>()).DimensionText);
 					Assert.Equal(9, new MarkBlock((IMLeaderWrapper)Assert.Single(entities.OfType<MLeader>()).CreateWrapper()).NumberOfBars);
 				}
 			}
@@ -148,6 +152,40 @@ namespace Vellara.Tests.Jobs
 						Assert.Equal(bar, Assert.Single(left).Handle);
 						Assert.Equal(UserSettingsManager.Instance.Settings.IgnoreLayer, left[0].Layer);
 					}
+				}
+			}
+		}
+
+		[Fact]
+		public void CopyingABarWithItsMarkAndDimensionLinksTheCopiesToEachOther()
+		{
+			using (var job = new Job())
+			{
+				DrawBarMarkAndDimension(job);
+
+				// COPY as the host runs it: the picked bar, mark block and dimension deep-cloned into the current space, the clones moved up 200.
+				Command(job, "COPY", t =>
+				{
+					var picked = ModelSpace(t, job.Database).Where(e => e is Polyline && e.Layer != UserSettingsManager.Instance.Settings.DistributionDimensionsMarkFrameLayer || e is MLeader || e is RotatedDimension).Select(e => e.ObjectId).ToArray();
+					var mapping = new IdMapping();
+					job.Database.DeepCloneObjects(new ObjectIdCollection(picked), job.Database.CurrentSpaceId, mapping, false);
+					foreach (IdPair pair in mapping)
+						if (pair.IsCloned && pair.IsPrimary && picked.Contains(pair.Key))
+							((Entity)t.GetObject(pair.Value, OpenMode.ForWrite)).TransformBy(Matrix3d.Displacement(new Vector3d(0, 200, 0)));
+				});
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var entities = ModelSpace(transaction, job.Database);
+					var copy = entities.OfType<RotatedDimension>().Single(d => d.XLine1Point.Y > 100);
+					var dimension = new DistributionDimension((IRotatedDimensionWrapper)copy.CreateWrapper());
+					var markBlock = new MarkBlock((IMLeaderWrapper)entities.OfType<MLeader>().Single(m => m.GeometricExtents.MinPoint.Y > 200).CreateWrapper());
+					Assert.Equal(markBlock.SupportEntity.Id.Handle, dimension.MLeaderId.Handle);
+					Assert.Equal(markBlock.BarId.Handle, dimension.BarId.Handle);
+					Assert.Contains(markBlock.AnnotationIds, id => id.Handle == copy.Handle);
+					Assert.Equal("2", markBlock.Mark);
+					Assert.Equal("2\\X7 %%c10/15", copy.DimensionText);
+					Assert.Equal(new Point3d(120, 203.5, 0), ((Circle)transaction.GetObject(((ObjectIdWrapper)dimension.CircleId).Id, OpenMode.ForRead)).Center);
 				}
 			}
 		}
