@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -94,6 +95,31 @@ namespace Vellara.Tests.RebarGrid
 				Assert.Equal("Treillis avant ST 25 C", loaded.ForegroundRebarGrid.Description);
 				tr.Commit();
 			}
+		}
+
+		// ERASE on a grid group: when the command ends, the group's handler erases its title block and outline too.
+		[Fact]
+		public void ErasingAGridGroupErasesItsTitleBlockAndOutlineWhenTheCommandEnds()
+		{
+			Document document = NewDrawing();
+			Database db = document.Database;
+			RebarGridGroup group;
+			using (Transaction tr = db.TransactionManager.StartTransaction())
+			{
+				group = SaveGroup(tr, db, 10, "A", 0.1, "B", "C");
+				RebarGridGroup.InstallOrRemoveEventsHandlers(group.RebarGridId.GetObject(OpenMode.ForRead), true);
+				tr.Commit();
+			}
+
+			using (Transaction tr = db.TransactionManager.StartTransaction())
+			{
+				group.RebarGridId.GetObject(OpenMode.ForWrite).Erase();
+				tr.Commit();
+			}
+			typeof(Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { "ERASE" });
+
+			Assert.True(group.TitleBlockId.IsErased);
+			Assert.True(group.OutlineId.IsErased);
 		}
 
 		// The Excel list has one row per mark: the number of grids, the net area of one grid (the sheet multiplies
