@@ -125,5 +125,40 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		// A command Cmds.cs runs as a static call (behind the licence check, without ICommand).
+		private sealed class Call : ICommand
+		{
+			private readonly Action action;
+
+			public Call(Action action) => this.action = action;
+
+			public void Execute() => action();
+		}
+
+		[Fact]
+		public void FerrFindMarkZoomsToTheMarkBlockOrSaysTheMarkIsNotFound()
+		{
+			using (var job = new Job())
+			{
+				DrawMarkedBar(job);
+				string mark;
+				Extents3d extents;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var leader = All<MLeader>(job, transaction).Single();
+					mark = new MarkBlock(new MLeaderWrapper(leader)).Mark;
+					extents = leader.GeometricExtents;
+				}
+
+				job.Run(new Call(MarkBlock.FindByMark), mark);
+				var view = job.Document.Editor.GetCurrentView();
+				Assert.Equal((extents.MinPoint.X + extents.MaxPoint.X) / 2, view.CenterPoint.X, 6);
+				Assert.Equal((extents.MinPoint.Y + extents.MaxPoint.Y) / 2, view.CenterPoint.Y, 6);
+
+				string shown = Answering(form => Click(form, "OK"), () => job.Run(new Call(MarkBlock.FindByMark), "Z99"));
+				Assert.Contains(string.Format(DrawingStrings.MarkNotFound, "Z99"), shown);
+			}
+		}
 	}
 }
