@@ -10,6 +10,7 @@ using Vellara.BarServices;
 using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
+using AcadApplication = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace Vellara.Tests.Jobs
 {
@@ -293,6 +294,36 @@ namespace Vellara.Tests.Jobs
 				File.Delete(script);
 				File.WriteAllBytes(UserSettingsManager.SettingsFilePath, savedSettings);
 			}
+		}
+	
+		/// <summary>Shows the countdown form as Extension's idle handler does for <paramref name="days"/> days left; returns what it showed.</summary>
+		private static string ShowCountdown(int days)
+		{
+			string shown = null;
+			var timer = new Timer { Interval = 100 };
+			timer.Tick += (sender, e) =>
+			{
+				var form = Application.OpenForms.OfType<CountdownForm>().SingleOrDefault(f => f.Modal);
+				if (form == null)
+					return;
+				timer.Stop();
+				shown = Find<Label>(form, "lbExplanations").Text + "|" + form.DaysRemaining + "|" + (Find<PictureBox>(form, "pbLogo").Image != null);
+				Find<Button>(form, "btClose").PerformClick();
+			};
+			timer.Start();
+			using (var countdownForm = new CountdownForm())
+			{
+				countdownForm.DaysRemaining = days;
+				AcadApplication.ShowModalDialog(AcadApplication.MainWindow.Handle, countdownForm, false);
+			}
+			return shown;
+		}
+
+		[Fact]
+		public void TheCountdownFormShowsTheDaysLeftAndTheLogo()
+		{
+			Assert.Equal("Votre code d'autorisation expirera dans 3 jour(s). A l'issue de cette période, vous devrez le renouveler.|3|True", ShowCountdown(3));
+			Assert.Equal(DrawingStrings.AuthCodeExpiresTomorrow + "|1|True", ShowCountdown(1));
 		}
 	}
 }
