@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.GraphicsInterface;
 using Vellara.BalloonServices;
 using Vellara.BarSeenFromEndServices;
 using Vellara.BarServices;
@@ -279,5 +280,90 @@ namespace Vellara.Tests.Jobs
 			}
 		}
 
+
+		[Fact]
+		public void ABarNotFilledIsDrawnAsItsTwoEdgesJoinedAtItsEnds()
+		{
+			using (var job = new Job())
+			{
+				var fill = (CheckBox)DefaultsPaletteSet.PaletteControl.Controls.Find("chFill", true).Single();
+				fill.Checked = false;
+				try
+				{
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+				}
+				finally
+				{
+					fill.Checked = true;
+				}
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,200", "100,200", "");
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var bars = Polylines(job).Select(p => (Polyline)transaction.GetObject(p.ObjectId, OpenMode.ForRead)).ToList();
+					var notFilled = new RecordingWorldDraw();
+					bars[0].WorldDraw(notFilled);
+					Assert.Equal(2, notFilled.Drawn.OfType<Polyline>().Count());
+					var ends = notFilled.Primitives.Where(p => p.Kind == DrawnKind.WorldLine && p.Drawable == null).ToList();
+					Assert.Equal(2, ends.Count);
+					Assert.All(ends, end => Assert.Equal(bars[0].ConstantWidth, end.Points[0].DistanceTo(end.Points[1]), 6));
+
+					var filled = new RecordingWorldDraw();
+					bars[1].WorldDraw(filled);
+					Assert.Empty(filled.Drawn.OfType<Polyline>());
+				}
+			}
+		}
+
+		private static List<Entity> ModelSpace(Job job, Transaction transaction)
+		{
+			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
+			return modelSpace.Cast<ObjectId>().Where(id => !id.IsErased).Select(id => (Entity)transaction.GetObject(id, OpenMode.ForRead)).ToList();
+		}
+
+		[Fact]
+		public void ErasingABarErasesItsMarkBlockSymbolAndAnnotationsWhenTheCommandEnds()
+		{
+			using (var job = new Job())
+			{
+				var bar = BarWithRowSeenFromTheEnd(job);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal(6, ModelSpace(job, transaction).Count); // the bar, its mark block and symbol, three bars seen from the end
+					transaction.GetObject(bar.ObjectId, OpenMode.ForWrite).Erase();
+					transaction.Commit();
+				}
+				EndCommand(job, "ERASE");
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Empty(ModelSpace(job, transaction));
+			}
+		}
+
+		[Fact]
+		public void ModifyingABarUpdatesTheLengthsOnItsSymbolWhenTheCommandEnds()
+		{
+			using (var job = new Job())
+			{
+				var bar = BarWithMarkBlock(job);
+				Func<string> lengths = () =>
+				{
+					using (var transaction = job.Database.TransactionManager.StartTransaction())
+					{
+						var symbol = Assert.Single(ModelSpace(job, transaction).OfType<BlockReference>());
+						return string.Join(",", symbol.AttributeCollection.Cast<ObjectId>().Select(id => (AttributeReference)transaction.GetObject(id, OpenMode.ForRead))
+							.Where(a => a.Tag.Length == 1).Select(a => a.Tag + "=" + a.TextString));
+					}
+				};
+				Assert.Equal("A=93,B=43", lengths());
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var polyline = (Polyline)transaction.GetObject(bar.ObjectId, OpenMode.ForWrite);
+					polyline.SetPointAt(3, polyline.GetPoint2dAt(3) + new Vector2d(0, 30));
+					transaction.Commit();
+				}
+				EndCommand(job, "STRETCH");
+				Assert.Equal("A=93,B=73", lengths());
+			}
+		}
 	}
 }
