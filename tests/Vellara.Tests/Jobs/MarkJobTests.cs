@@ -160,5 +160,28 @@ namespace Vellara.Tests.Jobs
 				Assert.Contains(string.Format(DrawingStrings.MarkNotFound, "Z99"), shown);
 			}
 		}
+
+		[Fact]
+		public void FerrRearrMarkLaysTheMarkBlocksOutInAFrameDrawnFromTwoCorners()
+		{
+			using (var job = new Job())
+			{
+				DrawMarkedBar(job);
+				job.Run(new Call(() => MarkBlock.Rearrange(ApplicationWrapper.Instance)), "ALL", "", "", "200,100", "400,0");
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var frame = All<Polyline>(job, transaction).Single(polyline => polyline.Layer == UserSettingsManager.Instance.Settings.MarkBlockFrameLayer);
+					Assert.True(frame.Closed);
+					Assert.Equal(4, frame.NumberOfVertices);
+					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point2d(200, 100), frame.GetPoint2dAt(0));
+					var leader = All<MLeader>(job, transaction).Single();
+					Assert.Equal(0, leader.LeaderCount);
+					var content = new MLeaderWrapper(leader).GetMLeaderBlockContentExtents();
+					Assert.InRange(content.MinPoint.X, 200, frame.GetPoint2dAt(2).X);
+					Assert.InRange(content.MinPoint.Y, frame.GetPoint2dAt(2).Y, 100);
+				}
+			}
+		}
 	}
 }
