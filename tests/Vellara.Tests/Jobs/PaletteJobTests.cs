@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.BarServices;
+using Vellara.DistributionDimServices;
+using Vellara.DrawingConfigurationServices;
 using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
@@ -57,6 +59,7 @@ namespace Vellara.Tests.Jobs
 					var configuration = Find<Label>(palette, "lbDrawingCfg").Text;
 					Assert.Contains("Unités: Millimètres", configuration);
 					Assert.Contains("Préfixe diamètre: " + Properties.Resources.MarkTypeModeHA_DX, configuration);
+					Assert.All(configuration.Split('\n'), line => Assert.False(line.Length == 0 || line.EndsWith(": "), configuration));
 
 					new Cmds().DefaultsPaletteSetToggleVisibility();
 					Assert.False(DefaultsPaletteSet.PaletteSet.Visible);
@@ -324,6 +327,37 @@ namespace Vellara.Tests.Jobs
 		{
 			Assert.Equal("Votre code d'autorisation expirera dans 3 jour(s). A l'issue de cette période, vous devrez le renouveler.|3|True", ShowCountdown(3));
 			Assert.Equal(DrawingStrings.AuthCodeExpiresTomorrow + "|1|True", ShowCountdown(1));
+		}
+	
+		/// <summary>
+		/// The drawing configuration window is WPF (absent under Mono); its view model, filled from the settings as
+		/// DrawingConfigurationManager fills it, runs: each choice the window lists has its text, the selected values are
+		/// among them, and the mark-type mode goes to the radio buttons' flags and back.
+		/// </summary>
+		[Fact]
+		public void TheDrawingConfigurationViewModelOffersEachChoiceWithItsText()
+		{
+			var settings = UserSettingsManager.Instance.Settings;
+			var viewModel = new DrawingConfigurationViewModel
+			{
+				Culture = new CultureInfo("fr-BE"),
+				DrawingUnits = (Units)settings.DrawingUnits,
+				DistributionDimTextFormat = (DistributionDimTextFormatEnum)settings.DistDimTextFormat,
+				MarkTypeMode = settings.MarkTypeMode,
+				RebarGridDesignationType = settings.RebarGridDesignationType
+			};
+
+			Assert.Contains(viewModel.Culture, viewModel.Cultures);
+			Assert.Equal(3, viewModel.Units.Count(item => !string.IsNullOrEmpty(item.DisplayValue)));
+			Assert.Contains(viewModel.DrawingUnits, viewModel.Units.Select(item => item.Value));
+			Assert.Equal(2, viewModel.DistributionDimTextFormats.Count(item => !string.IsNullOrEmpty(item.DisplayValue)));
+			Assert.Contains(viewModel.DistributionDimTextFormat, viewModel.DistributionDimTextFormats.Select(item => item.Value));
+			Assert.Equal(2, viewModel.RebarGridDesignations.Count(item => !string.IsNullOrEmpty(item.DisplayValue)));
+			Assert.Contains(viewModel.RebarGridDesignationType, viewModel.RebarGridDesignations.Select(item => item.Value));
+			Assert.Equal(settings.MarkTypeMode, viewModel.MarkTypeMode);
+			viewModel.MarkTypeMode = MarkTypeMode.HA_DX;
+			Assert.Equal(new[] { false, true }, viewModel.MarkTypeModeArray);
+			Assert.Equal(MarkTypeMode.HA_DX, viewModel.MarkTypeMode);
 		}
 	}
 }
