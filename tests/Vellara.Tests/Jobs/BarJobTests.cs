@@ -365,5 +365,27 @@ namespace Vellara.Tests.Jobs
 				Assert.Equal("A=93,B=73", lengths());
 			}
 		}
+
+		[Fact]
+		public void MovingABarMovesTheCircleOfItsDistributionDimensionWhenTheCommandEnds()
+		{
+			using (var job = new Job())
+			{
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
+				var bar = Polylines(job).Single();
+				Answering("Yes", () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "handle:" + bar.Handle, "", "150,60"));
+				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "handle:" + bar.Handle, "50,-50", "50,50", "120,0", "");
+				double y = bar.GetPoint2dAt(0).Y;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal(new Point3d(120, y, 0), Assert.Single(ModelSpace(job, transaction).OfType<Circle>()).Center);
+					((Entity)transaction.GetObject(bar.ObjectId, OpenMode.ForWrite)).TransformBy(Matrix3d.Displacement(new Vector3d(0, 10, 0)));
+					transaction.Commit();
+				}
+				EndCommand(job, "MOVE");
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(new Point3d(120, y + 10, 0), Assert.Single(ModelSpace(job, transaction).OfType<Circle>()).Center);
+			}
+		}
 	}
 }
