@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.BarServices;
+using Vellara.DrawingPropertiesServices;
 using Vellara.MarkBlockServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
@@ -180,6 +181,26 @@ namespace Vellara.Tests.Jobs
 					var content = new MLeaderWrapper(leader).GetMLeaderBlockContentExtents();
 					Assert.InRange(content.MinPoint.X, 200, frame.GetPoint2dAt(2).X);
 					Assert.InRange(content.MinPoint.Y, frame.GetPoint2dAt(2).Y, 100);
+				}
+			}
+		}
+
+		[Fact]
+		public void FerrCleanRevClearsTheMarkBlocksRevisionAndCountsIt()
+		{
+			using (var job = new Job())
+			{
+				new MyDrawingProperties(new DatabaseWrapper(job.Database)) { Revision = "B" }.Save();
+				DrawMarkedBar(job);
+
+				string shown = Answering(form => Click(form, "OK"), () => job.Run(new CleanRevisionCommand(ApplicationWrapper.Instance)));
+
+				Assert.Contains(DrawingStrings.OneRevisionRemoved, shown);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var leader = All<MLeader>(job, transaction).Single();
+					Assert.Equal("", new MarkBlock(new MLeaderWrapper(leader)).Revision);
+					Assert.Equal("", Attributes(leader, transaction)["IREV"]);
 				}
 			}
 		}
