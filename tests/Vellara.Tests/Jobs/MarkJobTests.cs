@@ -204,5 +204,27 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		[Fact]
+		public void FerrTriInsertsTheTriangleBlockAtTheBarsNearEndWithItsMarkLinkedToTheMarkBlock()
+		{
+			using (var job = new Job())
+			{
+				string bar = DrawMarkedBar(job);
+				job.Run(new Call(() => TriangleServices.Triangle.Create(ApplicationWrapper.Instance, new TriangleServices.TriangleJigFactory())), bar + "@0,0", "20,20");
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var triangle = All<BlockReference>(job, transaction).Single(reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
+					Assert.True(TriangleServices.Triangle.IsTriangle(new BlockReferenceWrapper(triangle)));
+					Assert.Equal(UserSettingsManager.Instance.Settings.TriangleLayer, triangle.Layer);
+					Assert.Equal(All<Polyline>(job, transaction).Single().GetPoint3dAt(0), triangle.Position);
+					var mark = new MarkBlock(new MLeaderWrapper(All<MLeader>(job, transaction).Single()));
+					var attribute = (AttributeReference)transaction.GetObject(triangle.AttributeCollection[0], OpenMode.ForRead);
+					Assert.Equal(mark.Mark, attribute.TextString);
+					Assert.Contains(mark.AnnotationIds, id => id.Handle == triangle.Handle);
+				}
+			}
+		}
 	}
 }
