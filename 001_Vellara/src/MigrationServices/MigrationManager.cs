@@ -177,7 +177,9 @@ namespace Vellara.MigrationServices
                 bt = (IBlockTableWrapper)db.BlockTableId.GetObject(OpenMode.ForRead);
 
                 var vars = new DrawingSystemVars(db, "FERR", Extension.AddInProperties.Name, null);
-                var s = vars.GetDatabaseRevision();
+                // A drawing of the previous version (its GE data and no VELLARA) holds no revision: it is at revision 0.
+                var regApps = (IRegAppTableWrapper)tr.GetObject(db.RegAppTableId, OpenMode.ForRead);
+                var s = !regApps.Has("VELLARA") && regApps.Has(OLD_APP_NAME) ? (short)0 : vars.GetDatabaseRevision();
 
                 bar2MarkBlock = new Dictionary<IObjectIdWrapper, IObjectIdWrapper>();
                 markBlock2Bar = new Dictionary<IObjectIdWrapper, IObjectIdWrapper>();
