@@ -888,26 +888,24 @@ namespace Vellara
                         else if (Triangle.IsTriangle(obj))
                         {
                             // A triangle's scale is derived from its X scale factor, the inverse
-                            // of what Synchronize writes. For example, X = 5 in centimetres gives
-                            // 0.1 / 5 = 0.02, which is 1/50. With units the switch does not list,
-                            // the value stays unset.
+                            // of what Synchronize writes, and compared like a mark block's. For
+                            // example, X = 5 in centimetres gives 0.1 / 5 = 0.02, which is 1/50.
                             IBlockReferenceWrapper triangle = (IBlockReferenceWrapper) obj;
+                            double triangleScale = 1 / triangle.ScaleFactors.X;
+                            switch (this.units)
+                            {
+                                case Units.Centimeters:
+                                    triangleScale *= 0.1;
+                                    break;
+                                case Units.Meters:
+                                    triangleScale *= 0.001;
+                                    break;
+                            }
                             if (!curScale.HasValue)
                             {
-                                switch (this.units)
-                                {
-                                    case Units.Centimeters:
-                                        curScale = 0.1 / triangle.ScaleFactors.X;
-                                        break;
-                                    case Units.Meters:
-                                        curScale = 0.001 / triangle.ScaleFactors.X;
-                                        break;
-                                    case Units.Millimeters:
-                                        curScale = 1 / triangle.ScaleFactors.X;
-                                        break;
-                                }
+                                curScale = triangleScale;
                             }
-                            else if (Math.Abs(triangle.ScaleFactors.X - (double) curScale) >
+                            else if (Math.Abs(triangleScale - (double) curScale) >
                                      Tolerance.Global.EqualPoint)
                             {
                                 scaleVaries = true;
