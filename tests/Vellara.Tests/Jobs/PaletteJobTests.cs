@@ -6,10 +6,12 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 using Vellara.BarServices;
 using Vellara.DistributionDimServices;
 using Vellara.DrawingConfigurationServices;
 using Vellara.MarkBlockServices;
+using Vellara.TriangleServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
 using AcadApplication = Autodesk.AutoCAD.ApplicationServices.Application;
@@ -79,11 +81,11 @@ namespace Vellara.Tests.Jobs
 		}
 	
 		/// <summary>The entity of type <typeparamref name="T"/> in the drawing's model space.</summary>
-		private static ObjectId Single<T>(Job job) where T : Entity
+		private static ObjectId Single<T>(Job job, Func<T, bool> where = null) where T : Entity
 		{
 			using (var transaction = job.Database.TransactionManager.StartTransaction())
 				return ((BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead))
-					.Cast<ObjectId>().Single(id => transaction.GetObject(id, OpenMode.ForRead) is T);
+					.Cast<ObjectId>().Single(id => transaction.GetObject(id, OpenMode.ForRead) is T entity && (where == null || where(entity)));
 		}
 
 		[Fact]
@@ -106,11 +108,16 @@ namespace Vellara.Tests.Jobs
 					job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, palette),
 						"handle:" + barId.Handle, "50,0", "60,20");
 					var markId = Single<MLeader>(job);
+					// FERRTRI (run as Cmds runs it behind the licence check): a triangle at the bar's end, at the main scale.
+					ScriptInput.Current.Enqueue("handle:" + barId.Handle + "\n0,10\n");
+					using (job.Document.LockDocument())
+						Triangle.Create(ApplicationWrapper.Instance, new TriangleJigFactory());
+					var triangleId = Single<BlockReference>(job, reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
 					diameters.SelectedItem = 8.0;
 					markTypes.SelectedItem = MarkType.HA;
 					mainScale.Text = "1/20";
 
-					job.Document.Editor.SetImpliedSelection(new[] { barId, markId });
+					job.Document.Editor.SetImpliedSelection(new[] { barId, markId, triangleId });
 					Assert.Equal(12.0, palette.Diameter);
 					Assert.Equal(MarkType.DX, palette.MarkType);
 					Assert.Equal("1/50", palette.MainScale.ToString());
@@ -127,6 +134,7 @@ namespace Vellara.Tests.Jobs
 						var mark = new MarkBlock(new MLeaderWrapper((MLeader)transaction.GetObject(markId, OpenMode.ForRead)));
 						Assert.Equal(16.0, mark.Diameter);
 						Assert.Equal("1/20", mark.Scale.ToString());
+						Assert.Equal(2.0, ((BlockReference)transaction.GetObject(triangleId, OpenMode.ForRead)).ScaleFactors.X, 9);
 					}
 				}
 				finally
