@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Vellara.RebarGridServices;
+using Vellara.Wrappers.AutoCAD;
+using Xunit;
+
+namespace Vellara.Tests.Jobs
+{
+	public class RebarGridJobTests
+	{
+		private static List<T> All<T>(Job job, Transaction transaction) where T : DBObject
+		{
+			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
+			return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
+		}
+
+		// Runs action while a timer fills the rebar grid form with fill (which returns what it read) and clicks OK.
+		private static string Filling(Func<RebarGridForm, string> fill, Action action)
+		{
+			string shown = null;
+			using (var timer = new Timer { Interval = 100 })
+			{
+				timer.Tick += (s, e) =>
+				{
+					var form = Application.OpenForms.OfType<RebarGridForm>().LastOrDefault();
+					if (form == null)
+						return;
+					timer.Stop();
+					shown = fill(form);
+					form.Controls.Find("btOk", true).Single().Select();
+					((Button)form.Controls.Find("btOk", true).Single()).PerformClick();
+				};
+				timer.Start();
+				action();
+			}
+			return shown;
+		}
+
+		private static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+		// FERRREBARGRID on a 200 x 100 cm outline: two types, the back one 10 % covering, revisions B and C.
+		private static void DrawGroup(Job job)
+		{
+			Filling(form =>
+			{
+				Find<ComboBox>(form, "cbForegroundType").SelectedIndex = 1;
+				Find<ComboBox>(form, "cbBackgroundType").SelectedIndex = 2;
+				Find<NumericUpDown>(form, "udBackgroundCovering").Value = 10;
+				Find<TextBox>(form, "tbForegroundRevision").Text = "B";
+				Find<TextBox>(form, "tbBackgroundRevision").Text = "C";
+				return null;
+			}, () => job.Run(new RebarGridGroupDrawCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices),
+				"0,0", "200,0", "200,100", "0,100", "", "100,50", "300,0"));
+		}
+
+		[Fact]
+		public void FerrRebarGridDrawsTheGroupWithItsHatchesAndTitleBlockOnThePickedOutline()
+		{
+			using (var job = new Job())
+			{
+				DrawGroup(job);
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var references = All<BlockReference>(job, transaction);
+					var group = new RebarGridGroup(new BlockReferenceWrapper(references.Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));
+					Assert.Equal(("A", "B"), (group.ForegroundRebarGrid.Mark, group.BackgroundRebarGrid.Mark));
+					Assert.Equal(2.0, group.ForegroundRebarGrid.NetArea, 9);
+					Assert.Equal(0.1, group.BackgroundRebarGrid.Covering, 9);
+					Assert.Equal(("B", "C"), (group.ForegroundRebarGrid.Revision, group.BackgroundRebarGrid.Revision));
+					var outline = All<Polyline>(job, transaction).Single();
+					Assert.Equal(20000, outline.Area, 6);
+					Assert.Equal(UserSettingsManager.Instance.Settings.OutlineLayer, outline.Layer);
+					var grid = references.Single(r => r.ObjectId.Handle == group.RebarGridId.Handle);
+					var hatches = ((BlockTableRecord)transaction.GetObject(grid.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>()
+						.Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<Hatch>().ToList();
+					Assert.Equal(new object[] { "NET", "NET" }, hatches.Select(h => typeof(Hatch).GetField("patternName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(h)));
+					Assert.Equal("HIDDEN", hatches[1].Linetype);
+					var titleBlock = references.Single(r => r.ObjectId.Handle == group.TitleBlockId.Handle);
+					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(300, 0, 0), titleBlock.Position);
+					Assert.NotNull(titleBlock.GetXDataForApplication("VELLARA"));
+				}
+			}
+		}
+	}
+}
