@@ -226,5 +226,35 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		[Fact]
+		public void FerrSectMarkWritesTheMarkBelowTheBarAndItsReactorPutsTheMarkBackWhenTheTextIsChanged()
+		{
+			using (var job = new Job())
+			{
+				string bar = DrawMarkedBar(job);
+				job.Run(new Call(() => SectionMark.Create(ApplicationWrapper.Instance, Extension.HostApplicationServices, DefaultsPaletteSet.PaletteControl)), bar + "@50,3.5", "50,-20");
+
+				string mark;
+				ObjectId textId;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var text = All<DBText>(job, transaction).Single();
+					mark = new MarkBlock(new MLeaderWrapper(All<MLeader>(job, transaction).Single())).Mark;
+					Assert.True(SectionMark.IsSectionMark(new DBTextWrapper(text)));
+					Assert.Equal((mark, UserSettingsManager.Instance.Settings.SectionMarkLayer, AttachmentPoint.TopCenter), (text.TextString, text.Layer, text.Justify));
+					textId = text.ObjectId;
+					text.UpgradeOpen();
+					text.TextString = "XX";
+					transaction.Commit();
+				}
+
+				string shown = Answering(form => Click(form, "OK"), () =>
+					typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(job.Document, new object[] { "PROPERTIES" }));
+				Assert.Contains(DrawingStrings.AnnotationMarkChangeNotAllowed, shown);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(mark, ((DBText)transaction.GetObject(textId, OpenMode.ForRead)).TextString);
+			}
+		}
 	}
 }
