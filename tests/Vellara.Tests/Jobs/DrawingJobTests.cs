@@ -196,6 +196,16 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal(2, rows.Count);
 					Assert.Equal("12", rows[1].Mark);
 
+					// The export first refreshes each symbol's picture: a cleaned drawing of the symbol in the block library
+					// (its WMF export needs AutoCAD's COM document, which the stand-in has not).
+					string drawing;
+					using (document.LockDocument())
+					using (document.Database.TransactionManager.StartTransaction())
+						drawing = Path.Combine(SymbolServices.Symbol.DwgThumbnailsDirectory, Path.GetFileNameWithoutExtension(rows[0].Symbol.WmfFileName) + ".dwg");
+					File.Delete(drawing);
+					SymbolServices.Symbol.UpdateWmfs(ApplicationWrapper.Instance, Extension.HostApplicationServices);
+					Assert.True(File.Exists(drawing));
+
 					var template = PathUtils.InjectCulture(Path.Combine(UserSettingsManager.Instance.Settings.ExcelTemplatesDirectory, UserSettingsManager.Instance.Settings.PartsListDefaultExcelTemplate), "fr-BE");
 					var output = Path.Combine(directory, "Plan12-bord.xls");
 					File.WriteAllText(output, "an older schedule");
