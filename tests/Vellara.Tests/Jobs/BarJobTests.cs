@@ -20,13 +20,23 @@ namespace Vellara.Tests.Jobs
 {
 	public class BarJobTests
 	{
+		// The commands as Cmds.cs builds them.
+		private static ICommand DrawBar() => new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory());
+		private static ICommand DrawFrame() => new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl);
+		private static ICommand DrawStrapping() => new DrawCircularBarCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl);
+		private static ICommand InsertMark() => new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl);
+		private static ICommand DrawBarSeenFromEnd() => new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory());
+
+		private static List<Entity> ModelSpace(Job job, Transaction transaction)
+		{
+			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
+			return modelSpace.Cast<ObjectId>().Where(id => !id.IsErased).Select(id => (Entity)transaction.GetObject(id, OpenMode.ForRead)).ToList();
+		}
+
 		private static List<Polyline> Polylines(Job job)
 		{
 			using (var transaction = job.Database.TransactionManager.StartTransaction())
-			{
-				var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
-				return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<Polyline>().ToList();
-			}
+				return ModelSpace(job, transaction).OfType<Polyline>().ToList();
 		}
 
 		/// <summary>Selects <paramref name="value"/> in the palette's combo box <paramref name="name"/> while <paramref name="action"/> runs.</summary>
@@ -54,7 +64,7 @@ namespace Vellara.Tests.Jobs
 			public void Execute() { action(); }
 		}
 
-		/// <summary>Runs <paramref name="action"/> and clicks <paramref name="button"/> in each message box it shows; returns their texts.</summary>
+		/// <summary>Runs <paramref name="action"/> and clicks <paramref name="button"/> in each message box it shows; returns their captions.</summary>
 		private static List<string> Answering(string button, Action action)
 		{
 			var shown = new List<string>();
@@ -65,7 +75,7 @@ namespace Vellara.Tests.Jobs
 					var box = Application.OpenForms.Cast<Form>().LastOrDefault();
 					var answer = box?.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button) ?? box?.Controls.OfType<Button>().FirstOrDefault();
 					if (answer == null) return;
-					shown.Add(string.Join(" ", box.Controls.OfType<Label>().Select(l => l.Text)) + box.Text);
+					shown.Add(box.Text);
 					answer.PerformClick();
 				};
 				timer.Start();
@@ -77,9 +87,9 @@ namespace Vellara.Tests.Jobs
 		/// <summary>Draws a bar (FERRDRAWBAR) and gives it a mark block (FERRINSMARK); returns the bar.</summary>
 		private static Polyline BarWithMarkBlock(Job job)
 		{
-			job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+			job.Run(DrawBar(), "0,0", "100,0", "100,50", "");
 			var bar = Polylines(job).Last();
-			Answering("Yes", () => job.Run(new MarkBlockServices.InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl),
+			Answering("Yes", () => job.Run(InsertMark(),
 				"handle:" + bar.Handle, "", "50,20"));
 			return bar;
 		}
@@ -88,8 +98,8 @@ namespace Vellara.Tests.Jobs
 		private static Polyline BarWithRowSeenFromTheEnd(Job job)
 		{
 			var bar = BarWithMarkBlock(job);
-				job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
-					"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
+			job.Run(DrawBarSeenFromEnd(),
+				"handle:" + bar.Handle, "0,-50", "100,-50", "3", "", "");
 			return bar;
 		}
 
@@ -116,7 +126,7 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+				job.Run(DrawBar(), "0,0", "100,0", "100,50", "");
 
 				var bar = Assert.Single(Polylines(job));
 				Assert.NotNull(bar.GetXDataForApplication(XData.APP_NAME));
@@ -132,7 +142,7 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "");
+				job.Run(DrawBar(), "0,0", "");
 				Assert.Empty(Polylines(job));
 			}
 		}
@@ -142,7 +152,7 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50");
+				job.Run(DrawFrame(), "0,0", "100,50");
 
 				var frame = Assert.Single(Polylines(job));
 				Assert.NotNull(frame.GetXDataForApplication(XData.APP_NAME));
@@ -161,9 +171,9 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				WithPalette("cbStartExt", ExtremityType.CrookedWithPoints, () => WithPalette("cbEndExt", ExtremityType.CrookedWithPoints, () =>
-					Assert.Throws<UserErrorException>(() => job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50"))));
+					Assert.Throws<UserErrorException>(() => job.Run(DrawFrame(), "0,0", "100,50"))));
 				WithPalette("cbEndExt", ExtremityType.CrookedWithDim, () =>
-					Assert.Throws<UserErrorException>(() => job.Run(new DrawFrameCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "100,50")));
+					Assert.Throws<UserErrorException>(() => job.Run(DrawFrame(), "0,0", "100,50")));
 				Assert.Empty(Polylines(job));
 			}
 		}
@@ -174,7 +184,7 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				double coating = DefaultsPaletteSet.PaletteControl.Coating;
-				job.Run(new DrawCircularBarCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "0,0", "50,0", "90");
+				job.Run(DrawStrapping(), "0,0", "50,0", "90");
 				var arc = Assert.Single(Polylines(job));
 				Assert.NotNull(arc.GetXDataForApplication(XData.APP_NAME));
 				Assert.Equal(4, arc.NumberOfVertices);
@@ -182,7 +192,7 @@ namespace Vellara.Tests.Jobs
 				Assert.True(arc.GetPoint2dAt(2).IsEqualTo(new Point2d(0, 50 - coating)));
 				Assert.Equal(Math.Tan(Math.PI / 8), arc.GetBulgeAt(1), 6);
 
-				job.Run(new DrawCircularBarCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl), "200,0", "250,0", "");
+				job.Run(DrawStrapping(), "200,0", "250,0", "");
 				var circle = Assert.Single(Polylines(job).Where(p => p.Handle != arc.Handle));
 				Assert.NotNull(circle.GetXDataForApplication(XData.APP_NAME));
 				Assert.Equal(3, circle.NumberOfVertices);
@@ -241,12 +251,12 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				var free = BarWithMarkBlock(job);
-				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,200", "100,200", "");
+				job.Run(DrawBar(), "0,200", "100,200", "");
 				var dimensioned = Polylines(job).Last();
-				Answering("Yes", () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "handle:" + dimensioned.Handle, "", "150,260"));
+				Answering("Yes", () => job.Run(InsertMark(), "handle:" + dimensioned.Handle, "", "150,260"));
 				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "handle:" + dimensioned.Handle, "50,150", "50,250", "120,200", "");
 
-				Assert.Throws<CommandCanceledException>(() => job.Run(new DrawBarSeenFromEndCommand(new HostServices(), UserSettingsManager.Instance.Settings, ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()),
+				Assert.Throws<CommandCanceledException>(() => job.Run(DrawBarSeenFromEnd(),
 					"handle:" + dimensioned.Handle, "*Cancel*"));
 				Assert.Contains("déjà liée à une cote de répartition", job.Output);
 
@@ -275,11 +285,9 @@ namespace Vellara.Tests.Jobs
 				Assert.Contains("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stop).Message);
 				Assert.Contains("Position du repère: 50,-150", job.Output);
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					Assert.Single(((BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead))
-						.Cast<ObjectId>().Where(id => transaction.GetObject(id, OpenMode.ForRead) is MLeader)); // the mark block's only
+					Assert.Single(ModelSpace(job, transaction).OfType<MLeader>()); // the mark block's only
 			}
 		}
-
 
 		[Fact]
 		public void ABarNotFilledIsDrawnAsItsTwoEdgesJoinedAtItsEnds()
@@ -290,13 +298,13 @@ namespace Vellara.Tests.Jobs
 				fill.Checked = false;
 				try
 				{
-					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
+					job.Run(DrawBar(), "0,0", "100,0", "100,50", "");
 				}
 				finally
 				{
 					fill.Checked = true;
 				}
-				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,200", "100,200", "");
+				job.Run(DrawBar(), "0,200", "100,200", "");
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
@@ -313,12 +321,6 @@ namespace Vellara.Tests.Jobs
 					Assert.Empty(filled.Drawn.OfType<Polyline>());
 				}
 			}
-		}
-
-		private static List<Entity> ModelSpace(Job job, Transaction transaction)
-		{
-			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
-			return modelSpace.Cast<ObjectId>().Where(id => !id.IsErased).Select(id => (Entity)transaction.GetObject(id, OpenMode.ForRead)).ToList();
 		}
 
 		[Fact]
@@ -371,9 +373,9 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
+				job.Run(DrawBar(), "0,0", "100,0", "");
 				var bar = Polylines(job).Single();
-				Answering("Yes", () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "handle:" + bar.Handle, "", "150,60"));
+				Answering("Yes", () => job.Run(InsertMark(), "handle:" + bar.Handle, "", "150,60"));
 				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "handle:" + bar.Handle, "50,-50", "50,50", "120,0", "");
 				double y = bar.GetPoint2dAt(0).Y;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
@@ -385,6 +387,20 @@ namespace Vellara.Tests.Jobs
 				EndCommand(job, "MOVE");
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Equal(new Point3d(120, y + 10, 0), Assert.Single(ModelSpace(job, transaction).OfType<Circle>()).Center);
+			}
+		}
+
+		[Fact]
+		public void FerrDrawBarSeenFromTheEndPlacesTheRowAtTheCenterDistanceGiven()
+		{
+			using (var job = new Job())
+			{
+				var bar = BarWithMarkBlock(job);
+				job.Run(DrawBarSeenFromEnd(),
+					"handle:" + bar.Handle, "0,-50", "Entre-distance", "20", "90", "3", "0", "0");
+				// Three bars every 20 upwards (90°) from the first point, no coating.
+				var centers = Polylines(job).Where(p => p.Handle != bar.Handle).Select(d => new LineSegment2d(d.GetPoint2dAt(0), d.GetPoint2dAt(1)).MidPoint);
+				Assert.Equal(new[] { (0.0, -50.0), (0.0, -30.0), (0.0, -10.0) }, centers.Select(c => (Math.Round(c.X, 6), Math.Round(c.Y, 6))).OrderBy(c => c.Item2));
 			}
 		}
 	}
