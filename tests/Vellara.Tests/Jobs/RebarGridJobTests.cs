@@ -85,5 +85,42 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		private static RebarGridGroup Group(Job job, Transaction transaction) =>
+			new RebarGridGroup(new BlockReferenceWrapper(All<BlockReference>(job, transaction).Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));
+
+		[Fact]
+		public void FerrEditRebarGridReopensTheFormWithTheStoredValuesAndSavesTheChanges()
+		{
+			using (var job = new Job())
+			{
+				DrawGroup(job);
+				string grid;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					grid = "handle:" + Group(job, transaction).RebarGridId.Handle;
+
+				string shown = Filling(form =>
+				{
+					string read = string.Join("|", Find<ComboBox>(form, "cbForegroundType").SelectedIndex, Find<ComboBox>(form, "cbBackgroundType").SelectedIndex,
+						(int)Find<NumericUpDown>(form, "udBackgroundCovering").Value, Find<TextBox>(form, "tbForegroundRevision").Text, Find<TextBox>(form, "tbBackgroundRevision").Text);
+					Find<NumericUpDown>(form, "udForegroundCovering").Value = 20;
+					Find<TextBox>(form, "tbBackgroundRevision").Text = "D";
+					Find<RadioButton>(form, "rbtTypeFront").Checked = true;
+					return read;
+				}, () => job.Run(new EditRebarGridGroupCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices), grid, "100,50", "300,0"));
+
+				Assert.Equal("1|2|10|B|C", shown);
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var group = Group(job, transaction);
+					Assert.Equal(("A", "B"), (group.ForegroundRebarGrid.Mark, group.BackgroundRebarGrid.Mark));
+					Assert.Equal(0.2, group.ForegroundRebarGrid.Covering, 9);
+					Assert.Equal(RebarGridPositionEnum.Front, group.ForegroundRebarGrid.Position);
+					Assert.Equal(("B", "D"), (group.ForegroundRebarGrid.Revision, group.BackgroundRebarGrid.Revision));
+					Assert.Equal(2.0, group.BackgroundRebarGrid.NetArea, 9);
+					Assert.Single(All<Polyline>(job, transaction));
+				}
+			}
+		}
 	}
 }
