@@ -256,5 +256,30 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal(mark, ((DBText)transaction.GetObject(textId, OpenMode.ForRead)).TextString);
 			}
 		}
+
+		[Fact]
+		public void FerrLeaderDrawsACircleAndALeaderAtThePointBothTiedToThePickedEntity()
+		{
+			using (var job = new Job())
+			{
+				string bar = DrawMarkedBar(job);
+				job.Run(new LeaderCommand(job.Document, DefaultsPaletteSet.PaletteControl), bar, "60,20");
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var barHandle = All<Polyline>(job, transaction).Single().Handle.ToString();
+					var circle = All<Circle>(job, transaction).Single();
+					var leader = All<Leader>(job, transaction).Single();
+					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(60, 20, 0), circle.Center);
+					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(60, 20, 0), leader.EndPoint);
+					foreach (var (entity, type) in new (Entity, CustomObjectType)[] { (circle, CustomObjectType.Circle), (leader, CustomObjectType.Leader) })
+					{
+						var xdata = entity.GetXDataForApplication(XData.APP_NAME).AsArray();
+						Assert.Equal((short)type, Convert.ToInt16(xdata[1].Value));
+						Assert.Equal(barHandle, xdata[2].Value.ToString());
+					}
+				}
+			}
+		}
 	}
 }
