@@ -155,7 +155,7 @@ namespace Vellara.Tests.Jobs
 		}
 
 		[Fact]
-		public void FerrAuditListsABarWithoutMarkAndSaysACleanDrawingIsClean()
+		public void FerrAuditSaysACleanDrawingIsCleanAndListsAMarkUsedTwice()
 		{
 			using (var job = new Job())
 			{
