@@ -122,5 +122,34 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		// STRETCH of the outline's right side to x = 400: when the command ends, the reactor rebuilds the group on 4 m².
+		[Fact]
+		public void ModifyingTheOutlineRebuildsTheGroupWithTheNewAreaWhenTheCommandEnds()
+		{
+			using (var job = new Job())
+			{
+				DrawGroup(job);
+				using (job.Document.LockDocument())
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var outline = (Polyline)transaction.GetObject(All<Polyline>(job, transaction).Single().ObjectId, OpenMode.ForWrite);
+					outline.SetPointAt(1, new Autodesk.AutoCAD.Geometry.Point2d(400, 0));
+					outline.SetPointAt(2, new Autodesk.AutoCAD.Geometry.Point2d(400, 100));
+					transaction.Commit();
+				}
+				typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(job.Document, new object[] { "STRETCH" });
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var group = Group(job, transaction);
+					Assert.Equal((4.0, 4.0), (Math.Round(group.ForegroundRebarGrid.NetArea, 9), Math.Round(group.BackgroundRebarGrid.NetArea, 9)));
+					Assert.Equal(("A", "B", "C"), (group.ForegroundRebarGrid.Mark, group.BackgroundRebarGrid.Mark, group.BackgroundRebarGrid.Revision));
+					Assert.Equal(40000, All<Polyline>(job, transaction).Single().Area, 6);
+					Assert.False(group.TitleBlockId.IsErased);
+					Assert.Equal(2, All<BlockReference>(job, transaction).Count);
+				}
+			}
+		}
 	}
 }
