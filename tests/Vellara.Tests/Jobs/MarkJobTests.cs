@@ -281,5 +281,36 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		[Fact]
+		public void FerrOpenSymbOpensTheSymbolBlocksDrawingExportedToTheSymbolsFolder()
+		{
+			using (var job = new Job())
+			{
+				DrawMarkedBar(job);
+				string symbol, name;
+				int count;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var reference = All<BlockReference>(job, transaction).Single();
+					(symbol, name) = ("handle:" + reference.Handle, reference.Name);
+					count = ((BlockTableRecord)transaction.GetObject(reference.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>().Count();
+				}
+
+				// A symbol drawing left by an earlier run would be opened as it is: the export runs on a new one.
+				System.IO.File.Delete(System.IO.Path.Combine(SymbolServices.Symbol.DwgSymbolsDirectory, name + ".dwg"));
+				job.Run(new Call(() => SymbolServices.Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "");
+
+				var opened = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+				Assert.NotSame(job.Document, opened);
+				Assert.EndsWith("DWG/" + name + ".dwg", opened.Name);
+				Assert.True(System.IO.File.Exists(opened.Name));
+				using (var transaction = opened.Database.TransactionManager.StartTransaction())
+				{
+					var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(opened.Database), OpenMode.ForRead);
+					Assert.Equal(count, modelSpace.Cast<ObjectId>().Count());
+				}
+			}
+		}
 	}
 }
