@@ -151,5 +151,40 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		// FERRXLSOUTREBARGRID after its licence check: the list built from the drawing has one row per mark, then the
+		// renderer saves the grid template as the schedule, then fills its title sheet; Mono's Marshal.ReleaseComObject
+		// refuses the Excel stand-in's objects: the render stops there, unsaved.
+		[Fact]
+		public void FerrXlsOutRebarGridListsTheMarksAndSavesTheGridTemplateAsTheSchedule()
+		{
+			var output = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xls");
+			try
+			{
+				using (var job = new Job())
+				{
+					DrawGroup(job);
+					RebarGridList list;
+					using (job.Document.LockDocument())
+						list = new RebarGridList();
+					Assert.Equal(new[] { "A", "B" }, list.Rows.Keys);
+					Assert.Equal((2.0, 0.2, "B"), (list.Rows["A"].NetArea, Math.Round(list.Rows["A"].Covering, 9), list.Rows["A"].Revisions));
+					Assert.Equal((0.1, "C"), (Math.Round(list.Rows["B"].Covering, 9), list.Rows["B"].Revisions));
+
+					var template = PathUtils.InjectCulture(System.IO.Path.Combine(UserSettingsManager.Instance.Settings.ExcelTemplatesDirectory, UserSettingsManager.Instance.Settings.RebarGridListDefaultExcelTemplate), "fr-BE");
+					var document = new DocumentWrapper(job.Document);
+					Assert.Throws<ArgumentException>(() => new ExcelRebarGridRenderer().Render(document, list, new ProjectServices.Project { Name = "Pont" }, template, output));
+					using (var excel = new ExcelServices.ExcelManager())
+					{
+						object garde = LateBinding.GetIndexedPropertyValue(LateBinding.GetPropertyValue(excel.OpenOrActivateWorkbook(output), "Worksheets"), "Item", "GARDE");
+						Assert.NotNull(LateBinding.GetIndexedPropertyValue(garde, "Range", "UNITNETAREA"));
+					}
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(output);
+			}
+		}
 	}
 }
