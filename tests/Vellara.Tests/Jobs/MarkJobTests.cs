@@ -312,5 +312,27 @@ namespace Vellara.Tests.Jobs
 				}
 			}
 		}
+
+		[Fact]
+		public void FerrBalloonRefusesABarWithoutMarkAndStopsAtItsOptionsWindowForAMarkedBar()
+		{
+			using (var job = new Job())
+			{
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
+				string bar;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
+				var refused = Record.Exception(() => job.Run(new BalloonServices.BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonServices.BalloonFactory()), bar));
+				Assert.Equal(DrawingStrings.BalloonWithoutMark, Assert.IsType<Exceptions.UserErrorException>(refused).Message);
+
+				job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar, "50,0", "50,30");
+				// The options window (WPF) cannot open under Mono: the command stops there, its transaction drops the balloon.
+				var stop = Record.Exception(() => job.Run(new BalloonServices.BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonServices.BalloonFactory()), bar, "20,0", "20,-30"));
+				Assert.Contains("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stop).Message);
+				Assert.EndsWith(DrawingStrings.BalloonInsPt + " 20,-30", job.Output.TrimEnd());
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Single(All<MLeader>(job, transaction));
+			}
+		}
 	}
 }
