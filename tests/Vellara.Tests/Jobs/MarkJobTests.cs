@@ -328,7 +328,8 @@ namespace Vellara.Tests.Jobs
 				job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar, "50,0", "50,30");
 				// The options window (WPF) cannot open under Mono: the command stops there, its transaction drops the balloon.
 				var stop = Record.Exception(() => job.Run(new BalloonServices.BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonServices.BalloonFactory()), bar, "20,0", "20,-30"));
-				Assert.Contains("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stop).Message);
+				// (Mono names the missing assembly the first time, and the type it cannot load after.)
+				Assert.True(stop is System.IO.FileNotFoundException || stop is TypeLoadException, stop?.ToString());
 				Assert.EndsWith(DrawingStrings.BalloonInsPt + " 20,-30", job.Output.TrimEnd());
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Single(All<MLeader>(job, transaction));
