@@ -57,8 +57,17 @@ namespace Vellara.Tests.Jobs
 					throw new InvalidOperationException("The drawing asks for a migration.");
 				// DrawingConfigurationManager.ConfigureDrawingIfNeeded comes next in Cmds; it names the configuration
 				// window (WPF, absent under Mono) and has nothing to do on a configured drawing, so it is not called.
+				Raise("RaiseCommandWillStart", command);
 				command.Execute();
 			}
+			Raise("RaiseCommandEnded", command);
+		}
+
+		/// <summary>The command's events, raised around it as the host's command runner raises them.</summary>
+		private void Raise(string method, ICommand command)
+		{
+			typeof(Document).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(Document, new object[] { command.GetType().Name });
 		}
 
 		public void Dispose()

@@ -101,6 +101,10 @@ namespace Vellara.Tests.RebarGrid
 		[Fact]
 		public void ErasingAGridGroupErasesItsTitleBlockAndOutlineWhenTheCommandEnds()
 		{
+			// The erase queue is shared by all drawings: the commands of earlier drawings end first, as they do in AutoCAD.
+			var raiseCommandEnded = typeof(Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (Document earlier in Application.DocumentManager)
+				raiseCommandEnded.Invoke(earlier, new object[] { "" });
 			Document document = NewDrawing();
 			Database db = document.Database;
 			RebarGridGroup group;
@@ -116,7 +120,7 @@ namespace Vellara.Tests.RebarGrid
 				group.RebarGridId.GetObject(OpenMode.ForWrite).Erase();
 				tr.Commit();
 			}
-			typeof(Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { "ERASE" });
+			raiseCommandEnded.Invoke(document, new object[] { "ERASE" });
 
 			Assert.True(group.TitleBlockId.IsErased);
 			Assert.True(group.OutlineId.IsErased);
