@@ -97,10 +97,11 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
-				DrawMarkedBar(job);
+				string bar = DrawMarkedBar(job);
+				job.Run(new DistributionDimServices.DistributionDimCreateCommand(ApplicationWrapper.Instance, new DistributionDimServices.DimJigFactory(), Extension.HostApplicationServices), bar + "@50,3.5", "50,-50", "50,50", "-30,0", "");
 				string leader;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					leader = "handle:" + All<MLeader>(job, transaction).Single().Handle;
+					leader = "handle:" + All<MLeader>(job, transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))).Handle;
 
 				Answering(form =>
 				{
@@ -115,14 +116,16 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					Assert.Equal(20, new Bar(new PolylineWrapper(All<Polyline>(job, transaction).Single())).Diameter);
-					var markBlock = All<MLeader>(job, transaction).Single();
+					Assert.Equal(20, new Bar(new PolylineWrapper(All<Polyline>(job, transaction).Single(p => p.Layer == UserSettingsManager.Instance.Settings.BarsLayer))).Diameter);
+					var markBlock = All<MLeader>(job, transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l)));
 					var mark = new MarkBlock(new MLeaderWrapper(markBlock));
 					Assert.Equal((20.0, 7, "Filants"), (mark.Diameter, mark.NumberOfBars, mark.Remark));
 					var attributes = Attributes(markBlock, transaction);
 					Assert.Contains("20", attributes["DIAM"]);
 					Assert.Equal("Filants", attributes["REMA"]);
 					Assert.False(mark.SymbolBlockReferenceId.IsInvalidOrErased());
+					// The linked distribution dimension's text (mark, bar count, diameter, step) follows.
+					Assert.Matches("^" + mark.Mark + @"\\X\d+ \S*20\b", All<RotatedDimension>(job, transaction).Single().DimensionText);
 				}
 			}
 		}
