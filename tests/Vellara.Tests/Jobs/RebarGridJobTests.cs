@@ -164,6 +164,25 @@ namespace Vellara.Tests.Jobs
 				using (var job = new Job())
 				{
 					DrawGroup(job);
+					// The command checks the licence again: the stand-in knows no code, so the registration form comes up
+					// and closing it ends the export there.
+					string shown = null;
+					using (var timer = new Timer { Interval = 100 })
+					{
+						timer.Tick += (s, e) =>
+						{
+							var form = Application.OpenForms.Cast<Form>().LastOrDefault();
+							if (form == null)
+								return;
+							timer.Stop();
+							shown = form.GetType().Name;
+							form.Close();
+						};
+						timer.Start();
+						job.Run(new RebarGridExportCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices));
+					}
+					Assert.Equal("RegisterForm", shown);
+
 					RebarGridList list;
 					using (job.Document.LockDocument())
 						list = new RebarGridList();
