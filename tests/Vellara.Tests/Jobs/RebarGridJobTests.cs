@@ -139,6 +139,8 @@ namespace Vellara.Tests.Jobs
 					transaction.Commit();
 				}
 				typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(job.Document, new object[] { "STRETCH" });
+				// The old group, erased by the reactor, is processed when the next command ends (its handler is added meanwhile).
+				typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(job.Document, new object[] { "REGEN" });
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
