@@ -338,5 +338,18 @@ namespace Vellara.Tests.Jobs
 					Assert.Single(All<MLeader>(job, transaction));
 			}
 		}
+
+		[Fact]
+		public void FerrLinkAnnStopsAtItsOwnLicenceCheckBeforeAskingForTheAnnotations()
+		{
+			using (var job = new Job())
+			{
+				// The command checks the licence again itself (the stand-in refuses every code): the registration
+				// dialog opens and, closed, ends the command before any prompt.
+				string shown = Answering(form => { form.Close(); return true; }, () => job.Run(new LinkAnnotationsToCommand(ApplicationWrapper.Instance), "ALL", ""));
+				Assert.Contains(Extension.AddInProperties.Name, shown);
+				Assert.DoesNotContain("annotations", job.Output);
+			}
+		}
 	}
 }
