@@ -313,6 +313,12 @@ namespace Vellara.Tests.Jobs
 					var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(opened.Database), OpenMode.ForRead);
 					Assert.Equal(count, modelSpace.Cast<ObjectId>().Count());
 				}
+
+				// Wmf: the drawing made for the WMF thumbnail is exported to its own folder and opened.
+				Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = job.Document;
+				System.IO.File.Delete(System.IO.Path.Combine(SymbolServices.Symbol.DwgThumbnailsDirectory, name + ".dwg"));
+				job.Run(new Call(() => SymbolServices.Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "Wmf");
+				Assert.EndsWith("DWG2WMF/" + name + ".dwg", Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name);
 			}
 		}
 
