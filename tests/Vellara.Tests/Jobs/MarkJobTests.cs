@@ -1,18 +1,28 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Vellara.BalloonServices;
 using Vellara.BarServices;
+using Vellara.DistributionDimServices;
 using Vellara.DrawingPropertiesServices;
 using Vellara.MarkBlockServices;
+using Vellara.SymbolServices;
+using Vellara.TriangleServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
+using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Vellara.Tests.Jobs
 {
 	public class MarkJobTests
 	{
+		private static ICommand InsertMark() => new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl);
+
 		// A bar drawn by FERRDRAWBAR from 0,0 to 100,0 to 100,50, then marked by FERRINSMARK at 50,30.
 		private static string DrawMarkedBar(Job job)
 		{
@@ -20,7 +30,7 @@ namespace Vellara.Tests.Jobs
 			string bar;
 			using (var transaction = job.Database.TransactionManager.StartTransaction())
 				bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
-			job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar, "50,0", "50,30");
+			job.Run(InsertMark(), bar, "50,0", "50,30");
 			return bar;
 		}
 
@@ -42,7 +52,7 @@ namespace Vellara.Tests.Jobs
 					if (form == null)
 						return;
 					// Mono's message box draws its text from a field: read it with the caption and the controls' texts.
-					var text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form);
+					var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form);
 					shown = form.Text + "|" + text + "|" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text));
 					if (answer(form))
 						timer.Stop();
@@ -77,7 +87,7 @@ namespace Vellara.Tests.Jobs
 					Assert.NotEmpty(symbol.AttributeCollection);
 				}
 
-				string shown = Answering(form => Click(form, "OK"), () => job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar));
+				string shown = Answering(form => Click(form, "OK"), () => job.Run(InsertMark(), bar));
 				Assert.Contains(DrawingStrings.BarAlreadyLinked, shown);
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Single(All<MLeader>(job, transaction));
@@ -98,7 +108,7 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				string bar = DrawMarkedBar(job);
-				job.Run(new DistributionDimServices.DistributionDimCreateCommand(ApplicationWrapper.Instance, new DistributionDimServices.DimJigFactory(), Extension.HostApplicationServices), bar + "@50,3.5", "50,-50", "50,50", "-30,0", "");
+				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), bar + "@50,3.5", "50,-50", "50,50", "-30,0", "");
 				string leader;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					leader = "handle:" + All<MLeader>(job, transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))).Handle;
@@ -178,7 +188,7 @@ namespace Vellara.Tests.Jobs
 					var frame = All<Polyline>(job, transaction).Single(polyline => polyline.Layer == UserSettingsManager.Instance.Settings.MarkBlockFrameLayer);
 					Assert.True(frame.Closed);
 					Assert.Equal(4, frame.NumberOfVertices);
-					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point2d(200, 100), frame.GetPoint2dAt(0));
+					Assert.Equal(new Point2d(200, 100), frame.GetPoint2dAt(0));
 					var leader = All<MLeader>(job, transaction).Single();
 					Assert.Equal(0, leader.LeaderCount);
 					var content = new MLeaderWrapper(leader).GetMLeaderBlockContentExtents();
@@ -214,12 +224,12 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				string bar = DrawMarkedBar(job);
-				job.Run(new Call(() => TriangleServices.Triangle.Create(ApplicationWrapper.Instance, new TriangleServices.TriangleJigFactory())), bar + "@0,0", "20,20");
+				job.Run(new Call(() => Triangle.Create(ApplicationWrapper.Instance, new TriangleJigFactory())), bar + "@0,0", "20,20");
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
 					var triangle = All<BlockReference>(job, transaction).Single(reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
-					Assert.True(TriangleServices.Triangle.IsTriangle(new BlockReferenceWrapper(triangle)));
+					Assert.True(Triangle.IsTriangle(new BlockReferenceWrapper(triangle)));
 					Assert.Equal(UserSettingsManager.Instance.Settings.TriangleLayer, triangle.Layer);
 					Assert.Equal(All<Polyline>(job, transaction).Single().GetPoint3dAt(0), triangle.Position);
 					var mark = new MarkBlock(new MLeaderWrapper(All<MLeader>(job, transaction).Single()));
@@ -253,7 +263,7 @@ namespace Vellara.Tests.Jobs
 				}
 
 				string shown = Answering(form => Click(form, "OK"), () =>
-					typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(job.Document, new object[] { "PROPERTIES" }));
+					typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { "PROPERTIES" }));
 				Assert.Contains(DrawingStrings.AnnotationMarkChangeNotAllowed, shown);
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Equal(mark, ((DBText)transaction.GetObject(textId, OpenMode.ForRead)).TextString);
@@ -273,8 +283,8 @@ namespace Vellara.Tests.Jobs
 					var barHandle = All<Polyline>(job, transaction).Single().Handle.ToString();
 					var circle = All<Circle>(job, transaction).Single();
 					var leader = All<Leader>(job, transaction).Single();
-					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(60, 20, 0), circle.Center);
-					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(60, 20, 0), leader.EndPoint);
+					Assert.Equal(new Point3d(60, 20, 0), circle.Center);
+					Assert.Equal(new Point3d(60, 20, 0), leader.EndPoint);
 					foreach (var (entity, type) in new (Entity, CustomObjectType)[] { (circle, CustomObjectType.Circle), (leader, CustomObjectType.Leader) })
 					{
 						var xdata = entity.GetXDataForApplication(XData.APP_NAME).AsArray();
@@ -301,13 +311,13 @@ namespace Vellara.Tests.Jobs
 				}
 
 				// A symbol drawing left by an earlier run would be opened as it is: the export runs on a new one.
-				System.IO.File.Delete(System.IO.Path.Combine(SymbolServices.Symbol.DwgSymbolsDirectory, name + ".dwg"));
-				job.Run(new Call(() => SymbolServices.Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "");
+				File.Delete(Path.Combine(Symbol.DwgSymbolsDirectory, name + ".dwg"));
+				job.Run(new Call(() => Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "");
 
-				var opened = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+				var opened = AcApplication.DocumentManager.MdiActiveDocument;
 				Assert.NotSame(job.Document, opened);
 				Assert.EndsWith("DWG/" + name + ".dwg", opened.Name);
-				Assert.True(System.IO.File.Exists(opened.Name));
+				Assert.True(File.Exists(opened.Name));
 				using (var transaction = opened.Database.TransactionManager.StartTransaction())
 				{
 					var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(opened.Database), OpenMode.ForRead);
@@ -315,10 +325,10 @@ namespace Vellara.Tests.Jobs
 				}
 
 				// Wmf: the drawing made for the WMF thumbnail is exported to its own folder and opened.
-				Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = job.Document;
-				System.IO.File.Delete(System.IO.Path.Combine(SymbolServices.Symbol.DwgThumbnailsDirectory, name + ".dwg"));
-				job.Run(new Call(() => SymbolServices.Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "Wmf");
-				Assert.EndsWith("DWG2WMF/" + name + ".dwg", Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name);
+				AcApplication.DocumentManager.MdiActiveDocument = job.Document;
+				File.Delete(Path.Combine(Symbol.DwgThumbnailsDirectory, name + ".dwg"));
+				job.Run(new Call(() => Symbol.OpenCmd(ApplicationWrapper.Instance)), symbol, "Wmf");
+				Assert.EndsWith("DWG2WMF/" + name + ".dwg", AcApplication.DocumentManager.MdiActiveDocument.Name);
 			}
 		}
 
@@ -331,14 +341,14 @@ namespace Vellara.Tests.Jobs
 				string bar;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
-				var refused = Record.Exception(() => job.Run(new BalloonServices.BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonServices.BalloonFactory()), bar));
+				var refused = Record.Exception(() => job.Run(new BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()), bar));
 				Assert.Equal(DrawingStrings.BalloonWithoutMark, Assert.IsType<Exceptions.UserErrorException>(refused).Message);
 
-				job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), bar, "50,0", "50,30");
+				job.Run(InsertMark(), bar, "50,0", "50,30");
 				// The options window (WPF) cannot open under Mono: the command stops there, its transaction drops the balloon.
-				var stop = Record.Exception(() => job.Run(new BalloonServices.BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonServices.BalloonFactory()), bar, "20,0", "20,-30"));
+				var stop = Record.Exception(() => job.Run(new BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()), bar, "20,0", "20,-30"));
 				// (Mono names the missing assembly the first time, and the type it cannot load after.)
-				Assert.True(stop is System.IO.FileNotFoundException || stop is TypeLoadException, stop?.ToString());
+				Assert.True(stop is FileNotFoundException || stop is TypeLoadException, stop?.ToString());
 				Assert.EndsWith(DrawingStrings.BalloonInsPt + " 20,-30", job.Output.TrimEnd());
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Single(All<MLeader>(job, transaction));
