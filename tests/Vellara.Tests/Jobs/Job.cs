@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -61,6 +63,13 @@ namespace Vellara.Tests.Jobs
 				command.Execute();
 			}
 			Raise("RaiseCommandEnded", command);
+		}
+
+		/// <summary>The objects of type <typeparamref name="T"/> in the drawing's model space.</summary>
+		public List<T> All<T>(Transaction transaction) where T : DBObject
+		{
+			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(Database), OpenMode.ForRead);
+			return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
 		}
 
 		/// <summary>The command's events, raised around it as the host's command runner raises them.</summary>

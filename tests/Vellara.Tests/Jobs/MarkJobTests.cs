@@ -29,15 +29,9 @@ namespace Vellara.Tests.Jobs
 			job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "100,50", "");
 			string bar;
 			using (var transaction = job.Database.TransactionManager.StartTransaction())
-				bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
+				bar = "handle:" + job.All<Polyline>(transaction).Single().Handle;
 			job.Run(InsertMark(), bar, "50,0", "50,30");
 			return bar;
-		}
-
-		private static List<T> All<T>(Job job, Transaction transaction) where T : DBObject
-		{
-			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
-			return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
 		}
 
 		// Runs action while a timer answers the first window that opens (returns its text and controls' texts).
@@ -78,11 +72,11 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					Assert.Equal(UserSettingsManager.Instance.Settings.BarsLayer, All<Polyline>(job, transaction).Single().Layer);
-					var leader = All<MLeader>(job, transaction).Single();
+					Assert.Equal(UserSettingsManager.Instance.Settings.BarsLayer, job.All<Polyline>(transaction).Single().Layer);
+					var leader = job.All<MLeader>(transaction).Single();
 					Assert.Equal(UserSettingsManager.Instance.Settings.MarkBlockLayer, leader.Layer);
 					Assert.StartsWith(UserSettingsManager.Instance.Settings.MarkBlockName, ((BlockTableRecord)transaction.GetObject(leader.BlockContentId, OpenMode.ForRead)).Name);
-					var symbol = All<BlockReference>(job, transaction).Single();
+					var symbol = job.All<BlockReference>(transaction).Single();
 					Assert.StartsWith("FERR", symbol.Name);
 					Assert.NotEmpty(symbol.AttributeCollection);
 				}
@@ -90,7 +84,7 @@ namespace Vellara.Tests.Jobs
 				string shown = Answering(form => Click(form, "OK"), () => job.Run(InsertMark(), bar));
 				Assert.Contains(DrawingStrings.BarAlreadyLinked, shown);
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					Assert.Single(All<MLeader>(job, transaction));
+					Assert.Single(job.All<MLeader>(transaction));
 			}
 		}
 
@@ -111,7 +105,7 @@ namespace Vellara.Tests.Jobs
 				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), bar + "@50,3.5", "50,-50", "50,50", "-30,0", "");
 				string leader;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					leader = "handle:" + All<MLeader>(job, transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))).Handle;
+					leader = "handle:" + job.All<MLeader>(transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))).Handle;
 
 				Answering(form =>
 				{
@@ -126,8 +120,8 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					Assert.Equal(20, new Bar(new PolylineWrapper(All<Polyline>(job, transaction).Single(p => p.Layer == UserSettingsManager.Instance.Settings.BarsLayer))).Diameter);
-					var markBlock = All<MLeader>(job, transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l)));
+					Assert.Equal(20, new Bar(new PolylineWrapper(job.All<Polyline>(transaction).Single(p => p.Layer == UserSettingsManager.Instance.Settings.BarsLayer))).Diameter);
+					var markBlock = job.All<MLeader>(transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l)));
 					var mark = new MarkBlock(new MLeaderWrapper(markBlock));
 					Assert.Equal((20.0, 7, "Filants"), (mark.Diameter, mark.NumberOfBars, mark.Remark));
 					var attributes = Attributes(markBlock, transaction);
@@ -135,7 +129,7 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal("Filants", attributes["REMA"]);
 					Assert.False(mark.SymbolBlockReferenceId.IsInvalidOrErased());
 					// The linked distribution dimension's text (mark, bar count, diameter, step) follows.
-					Assert.Matches("^" + mark.Mark + @"\\X\d+ \S*20\b", All<RotatedDimension>(job, transaction).Single().DimensionText);
+					Assert.Matches("^" + mark.Mark + @"\\X\d+ \S*20\b", job.All<RotatedDimension>(transaction).Single().DimensionText);
 				}
 			}
 		}
@@ -160,7 +154,7 @@ namespace Vellara.Tests.Jobs
 				Extents3d extents;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var leader = All<MLeader>(job, transaction).Single();
+					var leader = job.All<MLeader>(transaction).Single();
 					mark = new MarkBlock(new MLeaderWrapper(leader)).Mark;
 					extents = leader.GeometricExtents;
 				}
@@ -185,11 +179,11 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var frame = All<Polyline>(job, transaction).Single(polyline => polyline.Layer == UserSettingsManager.Instance.Settings.MarkBlockFrameLayer);
+					var frame = job.All<Polyline>(transaction).Single(polyline => polyline.Layer == UserSettingsManager.Instance.Settings.MarkBlockFrameLayer);
 					Assert.True(frame.Closed);
 					Assert.Equal(4, frame.NumberOfVertices);
 					Assert.Equal(new Point2d(200, 100), frame.GetPoint2dAt(0));
-					var leader = All<MLeader>(job, transaction).Single();
+					var leader = job.All<MLeader>(transaction).Single();
 					Assert.Equal(0, leader.LeaderCount);
 					var content = new MLeaderWrapper(leader).GetMLeaderBlockContentExtents();
 					Assert.InRange(content.MinPoint.X, 200, frame.GetPoint2dAt(2).X);
@@ -211,7 +205,7 @@ namespace Vellara.Tests.Jobs
 				Assert.Contains(DrawingStrings.OneRevisionRemoved, shown);
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var leader = All<MLeader>(job, transaction).Single();
+					var leader = job.All<MLeader>(transaction).Single();
 					Assert.Equal("", new MarkBlock(new MLeaderWrapper(leader)).Revision);
 					Assert.Equal("", Attributes(leader, transaction)["IREV"]);
 				}
@@ -228,11 +222,11 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var triangle = All<BlockReference>(job, transaction).Single(reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
+					var triangle = job.All<BlockReference>(transaction).Single(reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
 					Assert.True(Triangle.IsTriangle(new BlockReferenceWrapper(triangle)));
 					Assert.Equal(UserSettingsManager.Instance.Settings.TriangleLayer, triangle.Layer);
-					Assert.Equal(All<Polyline>(job, transaction).Single().GetPoint3dAt(0), triangle.Position);
-					var mark = new MarkBlock(new MLeaderWrapper(All<MLeader>(job, transaction).Single()));
+					Assert.Equal(job.All<Polyline>(transaction).Single().GetPoint3dAt(0), triangle.Position);
+					var mark = new MarkBlock(new MLeaderWrapper(job.All<MLeader>(transaction).Single()));
 					var attribute = (AttributeReference)transaction.GetObject(triangle.AttributeCollection[0], OpenMode.ForRead);
 					Assert.Equal(mark.Mark, attribute.TextString);
 					Assert.Contains(mark.AnnotationIds, id => id.Handle == triangle.Handle);
@@ -252,8 +246,8 @@ namespace Vellara.Tests.Jobs
 				ObjectId textId;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var text = All<DBText>(job, transaction).Single();
-					mark = new MarkBlock(new MLeaderWrapper(All<MLeader>(job, transaction).Single())).Mark;
+					var text = job.All<DBText>(transaction).Single();
+					mark = new MarkBlock(new MLeaderWrapper(job.All<MLeader>(transaction).Single())).Mark;
 					Assert.True(SectionMark.IsSectionMark(new DBTextWrapper(text)));
 					Assert.Equal((mark, UserSettingsManager.Instance.Settings.SectionMarkLayer, AttachmentPoint.TopCenter), (text.TextString, text.Layer, text.Justify));
 					textId = text.ObjectId;
@@ -280,9 +274,9 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var barHandle = All<Polyline>(job, transaction).Single().Handle.ToString();
-					var circle = All<Circle>(job, transaction).Single();
-					var leader = All<Leader>(job, transaction).Single();
+					var barHandle = job.All<Polyline>(transaction).Single().Handle.ToString();
+					var circle = job.All<Circle>(transaction).Single();
+					var leader = job.All<Leader>(transaction).Single();
 					Assert.Equal(new Point3d(60, 20, 0), circle.Center);
 					Assert.Equal(new Point3d(60, 20, 0), leader.EndPoint);
 					foreach (var (entity, type) in new (Entity, CustomObjectType)[] { (circle, CustomObjectType.Circle), (leader, CustomObjectType.Leader) })
@@ -305,7 +299,7 @@ namespace Vellara.Tests.Jobs
 				int count;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var reference = All<BlockReference>(job, transaction).Single();
+					var reference = job.All<BlockReference>(transaction).Single();
 					(symbol, name) = ("handle:" + reference.Handle, reference.Name);
 					count = ((BlockTableRecord)transaction.GetObject(reference.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>().Count();
 				}
@@ -340,7 +334,7 @@ namespace Vellara.Tests.Jobs
 				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "100,0", "");
 				string bar;
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					bar = "handle:" + All<Polyline>(job, transaction).Single().Handle;
+					bar = "handle:" + job.All<Polyline>(transaction).Single().Handle;
 				var refused = Record.Exception(() => job.Run(new BalloonCommand(ApplicationWrapper.Instance, DefaultsPaletteSet.PaletteControl, new BalloonFactory()), bar));
 				Assert.Equal(DrawingStrings.BalloonWithoutMark, Assert.IsType<Exceptions.UserErrorException>(refused).Message);
 
@@ -351,7 +345,7 @@ namespace Vellara.Tests.Jobs
 				Assert.True(stop is FileNotFoundException || stop is TypeLoadException, stop?.ToString());
 				Assert.EndsWith(DrawingStrings.BalloonInsPt + " 20,-30", job.Output.TrimEnd());
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
-					Assert.Single(All<MLeader>(job, transaction));
+					Assert.Single(job.All<MLeader>(transaction));
 			}
 		}
 

@@ -11,12 +11,6 @@ namespace Vellara.Tests.Jobs
 {
 	public class RebarGridJobTests
 	{
-		private static List<T> All<T>(Job job, Transaction transaction) where T : DBObject
-		{
-			var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForRead);
-			return modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
-		}
-
 		// Runs action while a timer fills the rebar grid form with fill (which returns what it read) and clicks OK.
 		private static string Filling(Func<RebarGridForm, string> fill, Action action)
 		{
@@ -65,13 +59,13 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var references = All<BlockReference>(job, transaction);
+					var references = job.All<BlockReference>(transaction);
 					var group = new RebarGridGroup(new BlockReferenceWrapper(references.Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));
 					Assert.Equal(("A", "B"), (group.ForegroundRebarGrid.Mark, group.BackgroundRebarGrid.Mark));
 					Assert.Equal(2.0, group.ForegroundRebarGrid.NetArea, 9);
 					Assert.Equal(0.1, group.BackgroundRebarGrid.Covering, 9);
 					Assert.Equal(("B", "C"), (group.ForegroundRebarGrid.Revision, group.BackgroundRebarGrid.Revision));
-					var outline = All<Polyline>(job, transaction).Single();
+					var outline = job.All<Polyline>(transaction).Single();
 					Assert.Equal(20000, outline.Area, 6);
 					Assert.Equal(UserSettingsManager.Instance.Settings.OutlineLayer, outline.Layer);
 					var grid = references.Single(r => r.ObjectId.Handle == group.RebarGridId.Handle);
@@ -87,7 +81,7 @@ namespace Vellara.Tests.Jobs
 		}
 
 		private static RebarGridGroup Group(Job job, Transaction transaction) =>
-			new RebarGridGroup(new BlockReferenceWrapper(All<BlockReference>(job, transaction).Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));
+			new RebarGridGroup(new BlockReferenceWrapper(job.All<BlockReference>(transaction).Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));
 
 		[Fact]
 		public void FerrEditRebarGridReopensTheFormWithTheStoredValuesAndSavesTheChanges()
@@ -118,7 +112,7 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal(RebarGridPositionEnum.Front, group.ForegroundRebarGrid.Position);
 					Assert.Equal(("B", "D"), (group.ForegroundRebarGrid.Revision, group.BackgroundRebarGrid.Revision));
 					Assert.Equal(2.0, group.BackgroundRebarGrid.NetArea, 9);
-					Assert.Single(All<Polyline>(job, transaction));
+					Assert.Single(job.All<Polyline>(transaction));
 				}
 			}
 		}
@@ -133,7 +127,7 @@ namespace Vellara.Tests.Jobs
 				using (job.Document.LockDocument())
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					var outline = (Polyline)transaction.GetObject(All<Polyline>(job, transaction).Single().ObjectId, OpenMode.ForWrite);
+					var outline = (Polyline)transaction.GetObject(job.All<Polyline>(transaction).Single().ObjectId, OpenMode.ForWrite);
 					outline.SetPointAt(1, new Autodesk.AutoCAD.Geometry.Point2d(400, 0));
 					outline.SetPointAt(2, new Autodesk.AutoCAD.Geometry.Point2d(400, 100));
 					transaction.Commit();
@@ -147,9 +141,9 @@ namespace Vellara.Tests.Jobs
 					var group = Group(job, transaction);
 					Assert.Equal((4.0, 4.0), (Math.Round(group.ForegroundRebarGrid.NetArea, 9), Math.Round(group.BackgroundRebarGrid.NetArea, 9)));
 					Assert.Equal(("A", "B", "C"), (group.ForegroundRebarGrid.Mark, group.BackgroundRebarGrid.Mark, group.BackgroundRebarGrid.Revision));
-					Assert.Equal(40000, All<Polyline>(job, transaction).Single().Area, 6);
+					Assert.Equal(40000, job.All<Polyline>(transaction).Single().Area, 6);
 					Assert.False(group.TitleBlockId.IsErased);
-					Assert.Equal(2, All<BlockReference>(job, transaction).Count);
+					Assert.Equal(2, job.All<BlockReference>(transaction).Count);
 				}
 			}
 		}
