@@ -274,9 +274,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Extents3d? bounds = (id.Object as Entity)?.Bounds;
                 if (id.IsValid && !id.IsErased && bounds.HasValue)
                 {
-                    Extents3d extents = result ?? bounds.Value;
-                    extents.AddExtents(bounds.Value);
-                    result = extents;
+                    result = Extents3d.Add(result, bounds.Value);
                 }
             }
             return result;

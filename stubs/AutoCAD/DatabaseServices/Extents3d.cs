@@ -41,6 +41,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 			}
 		}
 
+		/// <summary>The box holding <paramref name="total"/> (none yet: nothing) and <paramref name="extents"/>.</summary>
+		internal static Extents3d Add(Extents3d? total, Extents3d extents)
+		{
+			var sum = total ?? extents;
+			sum.AddExtents(extents);
+			return sum;
+		}
+
 		/// <summary>Transforms the eight corners and boxes them again.</summary>
 		public void TransformBy(Matrix3d matrix)
 		{

@@ -181,7 +181,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     var moved = extents.Value;
                     moved.TransformBy(transform);
-                    result = Add(result, moved);
+                    result = Extents3d.Add(result, moved);
                 }
             }
             foreach (var id in attributes.Ids)
@@ -191,22 +191,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     var extents = attribute.Bounds;
                     if (extents.HasValue)
                     {
-                        result = Add(result, extents.Value);
+                        result = Extents3d.Add(result, extents.Value);
                     }
                 }
             }
             return result;
-        }
-
-        private static Extents3d Add(Extents3d? total, Extents3d extents)
-        {
-            if (!total.HasValue)
-            {
-                return extents;
-            }
-            var sum = total.Value;
-            sum.AddExtents(extents);
-            return sum;
         }
 
         /// <summary>Moves the insert and its attributes.</summary>

@@ -227,12 +227,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var extents = entity.Bounds;
                 if (extents.HasValue)
                 {
-                    var sum = extents.Value;
-                    if (result.HasValue)
-                    {
-                        sum.AddExtents(result.Value);
-                    }
-                    result = sum;
+                    result = Extents3d.Add(result, extents.Value);
                 }
             }
             return result;

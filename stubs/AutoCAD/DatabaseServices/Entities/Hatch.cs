@@ -97,12 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         var extents = boundary.Bounds;
                         if (extents.HasValue)
                         {
-                            var sum = extents.Value;
-                            if (result.HasValue)
-                            {
-                                sum.AddExtents(result.Value);
-                            }
-                            result = sum;
+                            result = Extents3d.Add(result, extents.Value);
                         }
                     }
                 }

@@ -289,11 +289,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     {
                         var moved = extents.Value;
                         moved.TransformBy(transform);
-                        if (result.HasValue)
-                        {
-                            moved.AddExtents(result.Value);
-                        }
-                        result = moved;
+                        result = Extents3d.Add(result, moved);
                     }
                 }
             }
