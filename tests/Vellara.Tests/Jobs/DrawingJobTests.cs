@@ -151,6 +151,10 @@ namespace Vellara.Tests.Jobs
 				job.Run(new VersionCommand());
 				Assert.Contains(Extension.AddInProperties.Name, job.Output);
 				Assert.Contains(Extension.AddInProperties.Version, job.Output);
+				// The build's date and time, as the PE header holds it (a deterministic build puts a hash there).
+				var built = File.GetLastWriteTime(typeof(VersionCommand).Assembly.Location);
+				var shown = DateTime.Parse(job.Output.Substring(job.Output.LastIndexOf('(') + 1).TrimEnd(')', '\n', '\r'));
+				Assert.InRange(shown, built.AddDays(-1), built.AddMinutes(1));
 			}
 		}
 
