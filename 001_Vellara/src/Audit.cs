@@ -432,7 +432,7 @@ namespace Vellara
                 this.log.Add(m);
 
                 dbo.UpgradeOpen();
-                bar.MoveToConstruction(DefaultsPaletteSet.PaletteControl);
+                bar.MoveToConstruction(DefaultsPaletteSet.PaletteControl, this.openCloseTransaction);
             }
             else if (bar.MarkBlockMLeaderId.IsErased)
             {
@@ -442,7 +442,7 @@ namespace Vellara
                 this.log.Add(m);
 
                 dbo.UpgradeOpen();
-                bar.MoveToConstruction(DefaultsPaletteSet.PaletteControl);
+                bar.MoveToConstruction(DefaultsPaletteSet.PaletteControl, this.openCloseTransaction);
             }
             else
             {

@@ -173,6 +173,37 @@ namespace Vellara.Tests.Jobs
 				var log = Assert.Single(problems);
 				Assert.StartsWith("LogForm|", log);
 				Assert.Contains("|Le repère 2 est utilisé plus d'une fois.", log);
+
+				// The drawing saved, one mark block erased where the add-in is not loaded, the drawing reopened.
+				var directory = NewDirectory();
+				try
+				{
+					var document = SaveAndOpen(job, directory);
+					using (var database = new Database(false, true))
+					{
+						database.ReadDwgFile(document.Name, FileShare.Read, true, "");
+						using (var transaction = database.TransactionManager.StartTransaction())
+						{
+							var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForRead);
+							modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForWrite)).OfType<MLeader>().First().Erase();
+							transaction.Commit();
+						}
+						database.SaveAs(document.Name, DwgVersion.Current);
+					}
+					document = AcadApplication.DocumentManager.Open(document.Name, false);
+					AcadApplication.DocumentManager.MdiActiveDocument = document;
+					var lost = Answering(form => form.Close(), () => { using (document.LockDocument()) new AuditCommand(ApplicationWrapper.Instance).Execute(); });
+					Assert.Matches("\\|La barre [0-9A-F]+ n'a pas de repère|\\|Le repère de la barre [0-9A-F]+ a été effacé", Assert.Single(lost));
+					using (var transaction = document.Database.TransactionManager.StartTransaction())
+					{
+						var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(document.Database), OpenMode.ForRead);
+						Assert.Contains(modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<Polyline>(), bar => bar.Layer == UserSettingsManager.Instance.Settings.IgnoreLayer);
+					}
+				}
+				finally
+				{
+					Directory.Delete(directory, true);
+				}
 			}
 		}
 
