@@ -28,8 +28,15 @@ namespace Vellara
                 return;
             }
 
-            EnableOrDisableOverruling(e);
-            Document doc = e.Document;
+            MatchDocument(e.Document);
+        }
+
+        /// <summary>
+        /// Matches the overrules and the palette to the drawing, whether it becomes current or is current when the add-in loads.
+        /// </summary>
+        public static void MatchDocument(Document doc)
+        {
+            EnableOrDisableOverruling(doc);
 
             using (DocumentLock docLock = doc.LockDocument())
             {
@@ -46,7 +53,7 @@ namespace Vellara
             {
                 throw new NullMemberException("Document");
             }
-            EnableOrDisableOverruling(e);
+            EnableOrDisableOverruling(e.Document);
 
             if (!InstallEventsHandlersOnDocumentCreation)
             { // must not install handlers, e.g., we are implementing an AutoCAD command
@@ -82,21 +89,16 @@ namespace Vellara
                 Trace.WriteLine(ex);
             }
         }
-        private static void EnableOrDisableOverruling(DocumentCollectionEventArgs e)
+        private static void EnableOrDisableOverruling(Document doc)
         {
-            if (e == null)
+            if (doc == null)
             {
-                throw new ArgumentNullException("e");
-            }
-            if (e.Document == null)
-            {
-                throw new NullMemberException("Document");
+                throw new ArgumentNullException("doc");
             }
             try
             {
                 DefaultsPaletteSet.Show();
 
-                Document doc = e.Document;
                 using (DocumentLock docLock = doc.LockDocument())
                 {
                     using (OpenCloseTransaction tr = doc.TransactionManager.StartOpenCloseTransaction())

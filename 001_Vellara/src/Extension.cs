@@ -189,7 +189,10 @@ namespace Vellara
             if (application == null)
                 throw new ArgumentNullException("application");
             if (application.DocumentManager.MdiActiveDocument != null)
+            {
                 EventManager.InstallOrRemoveEventsHandlers(application.DocumentManager.MdiActiveDocument, true);
+                EventManager.MatchDocument(((DocumentWrapper)application.DocumentManager.MdiActiveDocument).Document);
+            }
         }
 
         /// <summary>

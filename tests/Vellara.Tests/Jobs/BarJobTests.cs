@@ -138,6 +138,18 @@ namespace Vellara.Tests.Jobs
 		}
 
 		[Fact]
+		public void FerrDrawBarRightAfterTheStartTakesTheMarkTypeModeOfTheCurrentDrawing()
+		{
+			// The palette as a drawing in HA/DX mode left it.
+			typeof(DefaultsPalette).GetMethod("SetMarkTypeMode", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DefaultsPaletteSet.PaletteControl, new object[] { MarkTypeMode.HA_DX });
+			using (var job = new Job()) // a Classic drawing (the settings' default), current when the add-in loads
+			{
+				job.Run(DrawBar(), "0,0", "100,0", "");
+				Assert.Equal(MarkType.Classic, (MarkType)new Bar(new PolylineWrapper(Assert.Single(Polylines(job)))).MarkType);
+			}
+		}
+
+		[Fact]
 		public void FerrDrawBarEndedAfterOnePointDrawsNothing()
 		{
 			using (var job = new Job())
