@@ -625,13 +625,13 @@ namespace Vellara.MarkBlockServices {
             switch (units) {
                 case Units.Centimeters:
                     axisOffset /= 10.0;
-                    goto case Units.Meters;
-                case Units.Millimeters:
+                    goto case Units.Millimeters;
+                case Units.Meters:
                     axisOffset /= 1000.0;
-                    goto case Units.Meters;
+                    goto case Units.Millimeters;
                 default:
                     throw new NotSupportedException($"Units {units} not supported.");
-                case Units.Meters:
+                case Units.Millimeters:
                     if (arrowStartPoint.HasValue) {
                         if (DoubleExtensions.IsEqualTo(arrowStartPoint.Value.X, markInsertionPoint.X, 1e-10)) {
                             mLeader.BlockRotation = Math.PI / 2;

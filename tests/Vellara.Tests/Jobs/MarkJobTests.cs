@@ -88,6 +88,22 @@ namespace Vellara.Tests.Jobs
 			}
 		}
 
+		[Fact]
+		public void FerrInsMarkPutsTheMarkBlockFourMillimetresOnPaperPastTheMarkPointInAMillimetreDrawing()
+		{
+			using (var job = new Job(Units.Millimeters))
+			{
+				job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,0", "1000,0", "");
+				string bar;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					bar = "handle:" + job.All<Polyline>(transaction).Single().Handle;
+				job.Run(InsertMark(), bar, "500,0", "700,300");
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(700 + 4 * DefaultsPaletteSet.PaletteControl.MainScale.Inverse, job.All<MLeader>(transaction).Single().BlockPosition.X, 6);
+			}
+		}
+
 		// The mark block's attributes by tag.
 		private static Dictionary<string, string> Attributes(MLeader leader, Transaction transaction)
 		{
