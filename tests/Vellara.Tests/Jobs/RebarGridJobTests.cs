@@ -76,9 +76,35 @@ namespace Vellara.Tests.Jobs
 					var titleBlock = references.Single(r => r.ObjectId.Handle == group.TitleBlockId.Handle);
 					Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(300, 0, 0), titleBlock.Position);
 					Assert.NotNull(titleBlock.GetXDataForApplication("VELLARA"));
+					// The mark letters of the group and of the title block are centred in their circles, and no two texts
+					// of a block overlap (the title block's two rows each side).
+					var marks = references.SelectMany(r => Texts(transaction, r, out var circles).Where(t => t.TextString == "A" || t.TextString == "B")
+						.Select(t => circles.Any(c => c.Center.DistanceTo(Middle(t)) < c.Radius / 10))).ToList();
+					Assert.Equal(new[] { true, true, true, true }, marks);
+					foreach (var reference in references)
+					{
+						var texts = Texts(transaction, reference, out _);
+						Assert.DoesNotContain(texts, t => texts.Any(o => o != t && Overlap(t.GeometricExtents, o.GeometricExtents)));
+					}
 				}
 			}
 		}
+
+		// The texts (attribute definitions aside) and circles of the block of reference.
+		private static List<DBText> Texts(Transaction transaction, BlockReference reference, out List<Circle> circles)
+		{
+			var entities = ((BlockTableRecord)transaction.GetObject(reference.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>()
+				.Select(id => transaction.GetObject(id, OpenMode.ForRead)).ToList();
+			circles = entities.OfType<Circle>().ToList();
+			return entities.OfType<DBText>().Where(t => !(t is AttributeDefinition) && t.TextString.Length > 0).ToList();
+		}
+
+		private static Autodesk.AutoCAD.Geometry.Point3d Middle(DBText text) =>
+			new Autodesk.AutoCAD.Geometry.Point3d((text.GeometricExtents.MinPoint.X + text.GeometricExtents.MaxPoint.X) / 2,
+				(text.GeometricExtents.MinPoint.Y + text.GeometricExtents.MaxPoint.Y) / 2, 0);
+
+		private static bool Overlap(Extents3d a, Extents3d b) =>
+			a.MinPoint.X < b.MaxPoint.X && b.MinPoint.X < a.MaxPoint.X && a.MinPoint.Y < b.MaxPoint.Y && b.MinPoint.Y < a.MaxPoint.Y;
 
 		private static RebarGridGroup Group(Job job, Transaction transaction) =>
 			new RebarGridGroup(new BlockReferenceWrapper(job.All<BlockReference>(transaction).Single(r => RebarGridGroup.IsRebarGridGroup(new BlockReferenceWrapper(r)))));

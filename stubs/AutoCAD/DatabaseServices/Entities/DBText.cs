@@ -53,13 +53,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TextHorizontalMode HorizontalMode
         {
             get => horizontalMode;
-            set { AssertWriteEnabled(); horizontalMode = value; Align(); }
+            set { AssertWriteEnabled(); horizontalMode = value; }
         }
 
         public TextVerticalMode VerticalMode
         {
             get => verticalMode;
-            set { AssertWriteEnabled(); verticalMode = value; Align(); }
+            set { AssertWriteEnabled(); verticalMode = value; }
         }
 
         public double WidthFactor
@@ -112,7 +112,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 horizontalMode = column == 0 ? TextHorizontalMode.TextLeft : column == 1 ? TextHorizontalMode.TextCenter : TextHorizontalMode.TextRight;
                 verticalMode = code <= 3 ? TextVerticalMode.TextTop : code <= 6 ? TextVerticalMode.TextVerticalMid
                     : code <= 9 ? TextVerticalMode.TextBottom : TextVerticalMode.TextBase;
-                Align();
             }
         }
 
