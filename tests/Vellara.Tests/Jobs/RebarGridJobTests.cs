@@ -227,5 +227,28 @@ namespace Vellara.Tests.Jobs
 				System.IO.File.Delete(output);
 			}
 		}
+
+		// A drawing set to ADETS designations exports through an ADETS grid template (named by its project): GARDE names
+		// the designation and wire-count columns that the renderer reads, within the table and apart from the type's four
+		// merged columns. A classic template names none, or the renderer would read its references as ADETS ones.
+		[Fact]
+		public void TheAdetsGridTemplatesNameTheDesignationAndWireCountColumnsThatTheClassicOnesLack()
+		{
+			using (var excel = new ExcelServices.ExcelManager())
+				foreach (var culture in new[] { "fr-BE", "fr-FR", "nl-BE" })
+				{
+					object Garde(string template) => LateBinding.GetIndexedPropertyValue(LateBinding.GetPropertyValue(excel.OpenOrActivateWorkbook(PathUtils.InjectCulture(
+						System.IO.Path.Combine(UserSettingsManager.Instance.Settings.ExcelTemplatesDirectory, template), culture)), "Worksheets"), "Item", "GARDE");
+					int Column(object sheet, string name) => (int)LateBinding.GetPropertyValue(LateBinding.GetIndexedPropertyValue(sheet, "Range", name), "Column");
+					var adets = Garde("Vellara-RebarGrid-ADETS-Template.xls");
+					foreach (var name in new[] { "DESIGNATION", "NBRE_FILS" })
+					{
+						int column = Column(adets, name);
+						Assert.InRange(column, Column(adets, "MARK") + 1, Column(adets, "REVISION") - 1);
+						Assert.False(column >= Column(adets, "TYPE") && column < Column(adets, "TYPE") + 4, culture + " " + name);
+					}
+					Assert.ThrowsAny<ApplicationException>(() => Column(Garde(UserSettingsManager.Instance.Settings.RebarGridListDefaultExcelTemplate), "DESIGNATION"));
+				}
+		}
 	}
 }
