@@ -134,6 +134,10 @@ namespace Vellara.Tests.Jobs
 				Assert.Equal(4, bar.NumberOfVertices);
 				Assert.NotEqual(0, bar.GetBulgeAt(1));
 				Assert.True(bar.GetStartWidthAt(0) > 0);
+
+				// Crooked by points at its start: the first leg slants off the bend, whose arc still keeps to the coating.
+				WithPalette("cbStartExt", ExtremityType.CrookedWithPoints, () => job.Run(DrawBar(), "0,200", "100,200", "100,250", ""));
+				Assert.Equal(200 + DefaultsPaletteSet.PaletteControl.Coating, Polylines(job).Last().GeometricExtents.MinPoint.Y, 6);
 			}
 		}
 
@@ -413,6 +417,12 @@ namespace Vellara.Tests.Jobs
 				// Three bars every 20 upwards (90°) from the first point, no coating.
 				var centers = Polylines(job).Where(p => p.Handle != bar.Handle).Select(d => new LineSegment2d(d.GetPoint2dAt(0), d.GetPoint2dAt(1)).MidPoint);
 				Assert.Equal(new[] { (0.0, -50.0), (0.0, -30.0), (0.0, -10.0) }, centers.Select(c => (Math.Round(c.X, 6), Math.Round(c.Y, 6))).OrderBy(c => c.Item2));
+
+				// Enter for the last point: one bar, at the first point.
+				job.Run(DrawBarSeenFromEnd(), "handle:" + bar.Handle, "50,-80", "");
+				var one = Polylines(job).Last();
+				var center = new LineSegment2d(one.GetPoint2dAt(0), one.GetPoint2dAt(1)).MidPoint;
+				Assert.Equal((50.0, -80.0), (Math.Round(center.X, 6), Math.Round(center.Y, 6)));
 			}
 		}
 	}

@@ -81,7 +81,10 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal(circle.Handle, dimension.CircleId.Handle);
 					Assert.Equal(new Point3d(120, 3.5, 0), circle.Center);
 					Assert.Equal(Assert.Single(entities.OfType<Leader>()).Handle, dimension.LeaderId.Handle);
-					Assert.False(dimension.MarkFrameId.IsNull);
+					// The frame is centred on the mark, the first line of the text, written above the line (at x = 120, 12.5 high).
+					var frame = (Polyline)transaction.GetObject(((ObjectIdWrapper)dimension.MarkFrameId).Id, OpenMode.ForRead);
+					var centre = new LineSegment2d(frame.GetPoint2dAt(0), frame.GetPoint2dAt(2)).MidPoint;
+					Assert.Equal((107.5, 0.0), (Math.Round(centre.X, 6), Math.Round(centre.Y, 6)));
 				}
 			}
 		}

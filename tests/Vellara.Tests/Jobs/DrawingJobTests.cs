@@ -217,6 +217,14 @@ namespace Vellara.Tests.Jobs
 				{
 					DrawMarkedBar(job);
 					DrawMarkedBar(job, 200);
+					// A language and a revision other than a new drawing's, which the saved drawing must keep.
+					using (job.Document.LockDocument())
+					using (var transaction = job.Database.TransactionManager.StartTransaction())
+					{
+						new DrawingSystemVars(job.Database, "FERR", Extension.AddInProperties.Name).SetCulture(new System.Globalization.CultureInfo("nl-BE"));
+						new MyDrawingProperties(new DatabaseWrapper(job.Database)) { Revision = "B" }.Save();
+						transaction.Commit();
+					}
 					var document = SaveAndOpen(job, directory);
 					var documentWrapper = new DocumentWrapper(document);
 					PartsList partsList;
@@ -226,6 +234,14 @@ namespace Vellara.Tests.Jobs
 						SetFirstMark(document, "12");
 						var selection = documentWrapper.Editor.SelectAll(MarkBlock.CreateSelectionFilter());
 						partsList = new PartsList(selection.Value);
+						// What the export reads of the reopened drawing: its language (a drawing variable), its revision (a drawing
+						// property) and a bar's real length for its weight, 1.3407 m (the bend's arc included) at 0.617 kg/m.
+						using (document.Database.TransactionManager.StartTransaction())
+						{
+							Assert.Equal("nl-BE", new DrawingSystemVars(document.Database, "FERR", Extension.AddInProperties.Name).GetCulture().Name);
+							Assert.Equal("B", new MyDrawingProperties(documentWrapper.Database).Revision);
+							Assert.Equal(0.827, partsList.Cast<PartsListRow>().First().TotalWeight, 6);
+						}
 					}
 					var rows = partsList.Cast<PartsListRow>().ToList();
 					Assert.Equal(2, rows.Count);

@@ -86,6 +86,28 @@ namespace Vellara.Tests.Jobs
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					Assert.Single(job.All<MLeader>(transaction));
 			}
+
+			// A polyline that is no bar, not made one when asked: the command aborts its transaction, so the polyline keeps
+			// its layer and the bars layer made for it goes.
+			using (var job = new Job())
+			{
+				ObjectId id;
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var polyline = new Polyline();
+					polyline.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
+					polyline.AddVertexAt(1, new Point2d(100, 0), 0, 0, 0);
+					id = ((BlockTableRecord)transaction.GetObject(job.Database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(polyline);
+					transaction.AddNewlyCreatedDBObject(polyline, true);
+					transaction.Commit();
+				}
+				Answering(form => Click(form, "No"), () => job.Run(InsertMark(), "handle:" + id.Handle, "50,0", "50,30"));
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal("0", job.All<Polyline>(transaction).Single().Layer);
+					Assert.False(((LayerTable)transaction.GetObject(job.Database.LayerTableId, OpenMode.ForRead)).Has(UserSettingsManager.Instance.Settings.BarsLayer));
+				}
+			}
 		}
 
 		[Fact]
@@ -190,6 +212,8 @@ namespace Vellara.Tests.Jobs
 		{
 			using (var job = new Job())
 			{
+				// Nothing selected: it says so and stops.
+				Assert.Contains(Properties.Resources.NoMarkBlockSelected, Answering(form => Click(form, "OK"), () => job.Run(new Call(() => MarkBlock.Rearrange(ApplicationWrapper.Instance)), "")));
 				DrawMarkedBar(job);
 				job.Run(new Call(() => MarkBlock.Rearrange(ApplicationWrapper.Instance)), "ALL", "", "", "200,100", "400,0");
 

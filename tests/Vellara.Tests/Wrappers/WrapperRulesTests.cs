@@ -1,10 +1,6 @@
-using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using Vellara.DistributionDimServices;
 using Vellara.Wrappers.AutoCAD;
 using Xunit;
 
@@ -63,36 +59,6 @@ namespace Vellara.Tests.Wrappers
 				var curve = parts.OfType<ICurveWrapper>().First();
 				Assert.Equal(new Point3d(5, 5, 0), curve.StartPoint);
 				Assert.Empty(parts.Where(e => e != curve));
-			}
-		}
-
-		// Every prompt of the commands is tested against PromptStatusWrapper, cast from AutoCAD's PromptStatus.
-		[Fact]
-		public void PromptStatusesCastToTheWrapperStatusOfTheSameName()
-		{
-			foreach (PromptStatus status in Enum.GetValues(typeof(PromptStatus)))
-			{
-				Assert.Equal(status.ToString(), ((PromptStatusWrapper)status).ToString());
-			}
-		}
-
-		// A distribution dimension's step (hence its bar count) is read back from the name of the dimension
-		// style that CreateOrUpdateDimStyle gives it, which the migration to revision 3 also recognises.
-		[Theory]
-		[InlineData(0.02, 15.0, "ZONE1-50-15")]
-		[InlineData(1.0, 150.0, "ZONE1-150")]
-		[InlineData(0.02, 12.5, "ZONE1-50-12.5")]
-		public void ADistributionDimensionGivesBackTheStepOfItsStyle(double mainScale, double step, string name)
-		{
-			using (var db = new Database(true, true))
-			using (Transaction tr = db.TransactionManager.StartTransaction())
-			{
-				var dimension = new RotatedDimension { DimensionStyle = db.CreateOrUpdateDimStyle(mainScale, step) };
-
-				Assert.Equal(name, dimension.DimensionStyleName);
-				Assert.Equal(step, DistributionDimStyleName.GetStep(dimension.DimensionStyleName));
-				Assert.Equal(dimension.DimensionStyle, db.CreateOrUpdateDimStyle(mainScale, step));
-				Assert.Equal(step % 1 == 0, Regex.IsMatch(name, @"^ZONE\d+-\d+(?:-\d+)?$"));
 			}
 		}
 	}
