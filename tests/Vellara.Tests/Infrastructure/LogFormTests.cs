@@ -14,21 +14,17 @@ namespace Vellara.Tests.Infrastructure
 		{
 			var shown = new List<string>();
 			using (var form = new LogForm())
-			using (var timer = new Timer { Interval = 100 })
 			{
 				form.AddEvents(new List<LogEvent> { new LogEvent("Pas de fer", LogLevel.Error), new LogEvent("Repère vide", LogLevel.Warning) });
 				form.Text = "Audit";
 				form.Message = "Problèmes trouvés :";
-				timer.Tick += (s, e) =>
+				Modal.Answering<LogForm>(open =>
 				{
-					timer.Stop();
-					var open = Application.OpenForms.OfType<LogForm>().Single();
 					shown.AddRange(open.Controls.OfType<Label>().Select(l => l.Text));
 					shown.AddRange(open.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.Text + ": " + i.SubItems[1].Text));
 					open.Controls.OfType<Button>().Single().PerformClick();
-				};
-				timer.Start();
-				Assert.Equal(DialogResult.OK, form.ShowDialog());
+					return true;
+				}, () => Assert.Equal(DialogResult.OK, form.ShowDialog()));
 			}
 			Assert.Equal(new[] { "Problèmes trouvés :", "Erreur: Pas de fer", "Avertissement: Repère vide" }, shown);
 		}

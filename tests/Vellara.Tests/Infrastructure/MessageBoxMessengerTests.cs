@@ -10,24 +10,15 @@ namespace Vellara.Tests.Infrastructure
 		private static bool Answer(string button, out string caption)
 		{
 			string shown = null;
-			using (var timer = new Timer { Interval = 100 })
+			bool answer = false;
+			Modal.Answering<Form>(box =>
 			{
-				timer.Tick += (s, e) =>
-				{
-					var box = Application.OpenForms.Cast<Form>().LastOrDefault();
-					if (box == null)
-					{
-						return;
-					}
-					timer.Stop();
-					shown = box.Text;
-					box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == button).PerformClick();
-				};
-				timer.Start();
-				bool answer = MessageBoxMessenger.Instance.Confirm("Continuer ?");
-				caption = shown;
-				return answer;
-			}
+				shown = box.Text;
+				box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == button).PerformClick();
+				return true;
+			}, () => answer = MessageBoxMessenger.Instance.Confirm("Continuer ?"));
+			caption = shown;
+			return answer;
 		}
 
 		[Fact]

@@ -68,19 +68,14 @@ namespace Vellara.Tests.Jobs
 		private static List<string> Answering(string button, Action action)
 		{
 			var shown = new List<string>();
-			using (var timer = new Timer { Interval = 50 })
+			Modal.Answering<Form>(box =>
 			{
-				timer.Tick += (s, e) =>
-				{
-					var box = Application.OpenForms.Cast<Form>().LastOrDefault();
-					var answer = box?.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button) ?? box?.Controls.OfType<Button>().FirstOrDefault();
-					if (answer == null) return;
-					shown.Add(box.Text);
-					answer.PerformClick();
-				};
-				timer.Start();
-				action();
-			}
+				var answer = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button) ?? box.Controls.OfType<Button>().FirstOrDefault();
+				if (answer == null) return false;
+				shown.Add(box.Text);
+				answer.PerformClick();
+				return false;
+			}, action);
 			return shown;
 		}
 

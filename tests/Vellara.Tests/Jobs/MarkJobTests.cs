@@ -38,22 +38,13 @@ namespace Vellara.Tests.Jobs
 		private static string Answering(Func<Form, bool> answer, Action action)
 		{
 			string shown = null;
-			using (var timer = new Timer { Interval = 100 })
+			Modal.Answering<Form>(form =>
 			{
-				timer.Tick += (s, e) =>
-				{
-					var form = Application.OpenForms.Cast<Form>().LastOrDefault();
-					if (form == null)
-						return;
-					// Mono's message box draws its text from a field: read it with the caption and the controls' texts.
-					var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form);
-					shown = form.Text + "|" + text + "|" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text));
-					if (answer(form))
-						timer.Stop();
-				};
-				timer.Start();
-				action();
-			}
+				// Mono's message box draws its text from a field: read it with the caption and the controls' texts.
+				var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form);
+				shown = form.Text + "|" + text + "|" + string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text));
+				return answer(form);
+			}, action);
 			return shown;
 		}
 

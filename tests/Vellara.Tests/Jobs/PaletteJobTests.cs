@@ -311,22 +311,21 @@ namespace Vellara.Tests.Jobs
 		private static string ShowCountdown(int days)
 		{
 			string shown = null;
-			var timer = new Timer { Interval = 100 };
-			timer.Tick += (sender, e) =>
+			Modal.Answering<CountdownForm>(form =>
 			{
-				var form = Application.OpenForms.OfType<CountdownForm>().SingleOrDefault(f => f.Modal);
-				if (form == null)
-					return;
-				timer.Stop();
+				if (!form.Modal)
+					return false;
 				shown = Find<Label>(form, "lbExplanations").Text + "|" + form.DaysRemaining + "|" + (Find<PictureBox>(form, "pbLogo").Image != null);
 				Find<Button>(form, "btClose").PerformClick();
-			};
-			timer.Start();
-			using (var countdownForm = new CountdownForm())
+				return true;
+			}, () =>
 			{
-				countdownForm.DaysRemaining = days;
-				AcadApplication.ShowModalDialog(AcadApplication.MainWindow.Handle, countdownForm, false);
-			}
+				using (var countdownForm = new CountdownForm())
+				{
+					countdownForm.DaysRemaining = days;
+					AcadApplication.ShowModalDialog(AcadApplication.MainWindow.Handle, countdownForm, false);
+				}
+			});
 			return shown;
 		}
 

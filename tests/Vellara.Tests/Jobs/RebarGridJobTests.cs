@@ -15,21 +15,13 @@ namespace Vellara.Tests.Jobs
 		private static string Filling(Func<RebarGridForm, string> fill, Action action)
 		{
 			string shown = null;
-			using (var timer = new Timer { Interval = 100 })
+			Modal.Answering<RebarGridForm>(form =>
 			{
-				timer.Tick += (s, e) =>
-				{
-					var form = Application.OpenForms.OfType<RebarGridForm>().LastOrDefault();
-					if (form == null)
-						return;
-					timer.Stop();
-					shown = fill(form);
-					form.Controls.Find("btOk", true).Single().Select();
-					((Button)form.Controls.Find("btOk", true).Single()).PerformClick();
-				};
-				timer.Start();
-				action();
-			}
+				shown = fill(form);
+				form.Controls.Find("btOk", true).Single().Select();
+				((Button)form.Controls.Find("btOk", true).Single()).PerformClick();
+				return true;
+			}, action);
 			return shown;
 		}
 
@@ -189,20 +181,12 @@ namespace Vellara.Tests.Jobs
 					// The command checks the licence again: the stand-in knows no code, so the registration form comes up
 					// and closing it ends the export there.
 					string shown = null;
-					using (var timer = new Timer { Interval = 100 })
+					Modal.Answering<Form>(form =>
 					{
-						timer.Tick += (s, e) =>
-						{
-							var form = Application.OpenForms.Cast<Form>().LastOrDefault();
-							if (form == null)
-								return;
-							timer.Stop();
-							shown = form.GetType().Name;
-							form.Close();
-						};
-						timer.Start();
-						job.Run(new RebarGridExportCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices));
-					}
+						shown = form.GetType().Name;
+						form.Close();
+						return true;
+					}, () => job.Run(new RebarGridExportCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices)));
 					Assert.Equal("RegisterForm", shown);
 
 					RebarGridList list;
