@@ -117,7 +117,10 @@ namespace Vellara
                                     this.ProcessDistributionDimWhereMarkBlockIdIsNull(this.application, distributionDimension, dbo, rotatedDimension);
                                 }
 
-                                this.RestoreLinkBetweenMarkBlockAndDim(this.application, distributionDimension, rotatedDimension);
+                                if (!distributionDimension.MLeaderId.IsNull)
+                                {
+                                    this.RestoreLinkBetweenMarkBlockAndDim(this.application, distributionDimension, rotatedDimension);
+                                }
                             }
 
                             if (Annotation.IsAnnotation(dbo) && this.ProcessAnnotation(dbo))

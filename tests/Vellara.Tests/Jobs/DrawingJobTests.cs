@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Vellara.BarServices;
+using Vellara.DistributionDimServices;
 using Vellara.DrawingPropertiesServices;
 using Vellara.MarkBlockServices;
 using Vellara.PartsListServices;
@@ -164,6 +165,7 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				DrawMarkedBar(job);
+				var first = LastBar(job.Database);
 				var clean = Answering(form => form.Close(), () => job.Run(new AuditCommand(ApplicationWrapper.Instance)));
 				Assert.Contains("|" + DrawingStrings.NoErrorFound + "|", Assert.Single(clean));
 
@@ -173,6 +175,8 @@ namespace Vellara.Tests.Jobs
 				var log = Assert.Single(problems);
 				Assert.StartsWith("LogForm|", log);
 				Assert.Contains("|Le repère 2 est utilisé plus d'une fois.", log);
+				// The first bar, whose mark block goes below, gets a distribution dimension.
+				job.Run(new DistributionDimCreateCommand(ApplicationWrapper.Instance, new DimJigFactory(), Extension.HostApplicationServices), "handle:" + first, "50,-50", "50,50", "-30,0", "");
 
 				// The drawing saved, one mark block erased where the add-in is not loaded, the drawing reopened.
 				var directory = NewDirectory();
