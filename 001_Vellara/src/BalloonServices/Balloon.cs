@@ -197,8 +197,8 @@ namespace Vellara.BalloonServices
 							// in "3 %%c12 /150". Spacing is left out when its flag is off or it is
 							// not positive, and an empty option set writes an empty string.
 							if (this.Options.HasFlag(BalloonOptions.NumberOfBars)) { components.Add(this.NumberOfBars.ToString()); }
-							if (this.Options.HasFlag(BalloonOptions.Diameter)) { components.Add($"%%c{this.BarDiameter}"); }
-							if (this.Options.HasFlag(BalloonOptions.HorizontalDistribution) && this.BarHorizontalDistribution > 0) { components.Add($"/{this.BarHorizontalDistribution}"); }
+							if (this.Options.HasFlag(BalloonOptions.Diameter)) { components.Add("%%c" + this.BarDiameter.ToString(CultureInfo.InvariantCulture)); }
+							if (this.Options.HasFlag(BalloonOptions.HorizontalDistribution) && this.BarHorizontalDistribution > 0) { components.Add("/" + this.BarHorizontalDistribution.ToString(CultureInfo.InvariantCulture)); }
 							SetAttributeValue(mLeader, matrixForDisplacement, attDef, string.Join(" ", components));
 						}
 					}
