@@ -170,7 +170,7 @@ namespace Vellara.BarSeenFromEndServices
                     throw new CommandCanceledException();
 
                 case PromptStatusWrapper.OK:
-                    return Vector3d.XAxis.RotateBy(result.Value, Vector3d.ZAxis);
+                    return Vector3d.XAxis.RotateBy(result.Value, Vector3d.ZAxis).TransformBy(editor.CurrentUserCoordinateSystem);
 
                 default:
                     throw new NotSupportedException($"Not supported status: {result.Status}");
