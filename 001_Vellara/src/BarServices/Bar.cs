@@ -1576,6 +1576,10 @@ namespace Vellara.BarServices
 
                 reportManager.HandleUnexpectedException(Extension.Messenger, exc);
             }
+            finally
+            {
+                ModifiedPolylineIds.Remove(documentName.ToUpperInvariant());
+            }
         }
 
         /// <summary>
