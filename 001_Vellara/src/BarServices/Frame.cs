@@ -55,7 +55,7 @@ namespace Vellara.BarServices
                     foreach (string co in UserSettingsManager.Instance.Settings.Coverings)
                         if (co.StartsWith(defaultsPalette.Diameter.ToString(CultureInfo.InvariantCulture)))
                         {
-                            int.TryParse(co.Substring(co.IndexOf(',') + 1), out temp);
+                            if (!int.TryParse(co.Substring(co.IndexOf(',') + 1), out temp)) temp = -1;
                             break;
                         }
 
@@ -67,6 +67,9 @@ namespace Vellara.BarServices
                         double factor = UnitDrawingConverter.GetConversionFactor(database, Units.Millimeters, null);
                         double diameterForExtremity = temp * factor;
 
+                        var minCorner = new Point3d(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), p1.Z);
+                        p2 = new Point3d(Math.Max(p1.X, p2.X), Math.Max(p1.Y, p2.Y), p2.Z);
+                        p1 = minCorner;
                         p1 += new Vector3d(defaultsPalette.Coating, defaultsPalette.Coating, 0);
                         p2 += new Vector3d(-defaultsPalette.Coating, -defaultsPalette.Coating, 0);
 

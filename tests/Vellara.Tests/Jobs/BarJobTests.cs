@@ -158,12 +158,14 @@ namespace Vellara.Tests.Jobs
 			}
 		}
 
-		[Fact]
-		public void FerrDrawFrameDrawsAClosedFrameInsideTheCornersByTheCoating()
+		[Theory]
+		[InlineData("0,0", "100,50")]
+		[InlineData("100,50", "0,0")]
+		public void FerrDrawFrameDrawsAClosedFrameInsideTheCornersByTheCoating(string firstCorner, string oppositeCorner)
 		{
 			using (var job = new Job())
 			{
-				job.Run(DrawFrame(), "0,0", "100,50");
+				job.Run(DrawFrame(), firstCorner, oppositeCorner);
 
 				var frame = Assert.Single(Polylines(job));
 				Assert.NotNull(frame.GetXDataForApplication(XData.APP_NAME));
