@@ -180,13 +180,12 @@ namespace Vellara.CircularBarServices
 
       double polylineWidth = Bar.GetPolylineWidth(database, diameter, null);
       IPolylineWrapper polyline = database.NewPolyline(3);
-      IBlockTableWrapper blockTable = (IBlockTableWrapper)database.BlockTableId.GetObject(OpenMode.ForRead, false);
       if(topTransaction == null)
       {
         throw new NullVariableException("tr");
       }
 
-      ((IBlockTableRecordWrapper)topTransaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite, false))
+      ((IBlockTableRecordWrapper)database.CurrentSpaceId.GetObject(OpenMode.ForWrite, false))
         .AppendEntity(polyline);
       topTransaction.AddNewlyCreatedDBObject(polyline, true);
       polyline.AddVertexAt(0, new Point2d(center.X - radius, center.Y), 1, polylineWidth, polylineWidth);
