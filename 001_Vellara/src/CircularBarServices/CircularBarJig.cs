@@ -95,6 +95,7 @@ namespace Vellara.CircularBarServices
           PromptPointResult startAngle = prompts.AcquirePoint(startAngleOptions);
           if(startAngle.Status == PromptStatus.OK)
           {
+            double previousStartAngle = StartAngle;
             using(Plane plane = new Plane(Point3d.Origin, Vector3d.ZAxis))
             {
               StartAngle = center.GetVectorTo(startAngle.Value).AngleOnPlane(plane);
@@ -104,7 +105,7 @@ namespace Vellara.CircularBarServices
             {
               double temp = rad - coating;
 
-              if(temp.IsEqualTo(Radius, 1e-10))
+              if(temp.IsEqualTo(Radius, 1e-10) && StartAngle.IsEqualTo(previousStartAngle, 1e-10))
               {
                 return SamplerStatus.NoChange;
               }
@@ -137,7 +138,6 @@ namespace Vellara.CircularBarServices
               Type = CircularBarType.Circle;
               return SamplerStatus.Cancel;
             case PromptStatus.OK:
-              double sweepAngle = GetSweepAngle(StartAngle, EndAngle);
               if(endAngle.Value < Tolerance.Global.EqualPoint)
               {
                 EndAngle = 2 * System.Math.PI;
@@ -146,6 +146,7 @@ namespace Vellara.CircularBarServices
               {
                 EndAngle = endAngle.Value;
               }
+              double sweepAngle = GetSweepAngle(StartAngle, EndAngle);
 
               if(sweepAngle < Tolerance.Global.EqualPoint)
               {
