@@ -50,6 +50,7 @@ namespace Vellara
         /// </summary>
         public static void Hide()
         {
+            if (!PaletteSet.Visible) { return; }
             PaletteSet.Visible = false;
             hidden = true;
         }
