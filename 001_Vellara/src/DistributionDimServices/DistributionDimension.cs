@@ -691,8 +691,7 @@ namespace Vellara.DistributionDimServices
 							{
 								if (!attachedEntityId.IsInvalidOrErased())
 								{
-									DistributionDimension distributionDimension2 = list.FirstOrDefault((DistributionDimension d) => object.Equals((d != null) ? d.AttachedEntityId : null, attachedEntityId));
-									if (distributionDimension2 != null)
+									foreach (DistributionDimension distributionDimension2 in list.Where((DistributionDimension d) => object.Equals((d != null) ? d.AttachedEntityId : null, attachedEntityId)))
 									{
 										distributionDimension2.UpdateCircleAndLeader(null);
 									}
@@ -827,17 +826,10 @@ namespace Vellara.DistributionDimServices
 							}
 							foreach (IObjectIdWrapper attachedEntityId in DistributionDimension.erasedAttachedEntityIds[key])
 							{
-								DistributionDimension distributionDimension2 = list.FirstOrDefault((DistributionDimension d) => object.Equals((d != null) ? d.AttachedEntityId : null, attachedEntityId));
-								if (distributionDimension2 != null)
+								foreach (DistributionDimension distributionDimension2 in list.Where((DistributionDimension d) => object.Equals((d != null) ? d.AttachedEntityId : null, attachedEntityId)))
 								{
 									distributionDimension2.RotatedDimension.UpgradeOpen();
-								}
-								if (distributionDimension2 != null)
-								{
 									distributionDimension2.RotatedDimension.Erase(true);
-								}
-								if (distributionDimension2 != null)
-								{
 									distributionDimension2.EraseDependents();
 								}
 							}
