@@ -68,6 +68,9 @@ namespace Vellara.DistributionDimServices
                     var curve = entities.OfType<ICurveWrapper>().FirstOrDefault();
                     if (curve == null)
                     {
+                        entities
+                            .ToArray()
+                            .ForEach(e => e?.Dispose());
                         return (null, false);
                     }
                     entity = curve;
