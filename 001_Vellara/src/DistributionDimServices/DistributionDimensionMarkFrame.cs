@@ -76,8 +76,8 @@ namespace Vellara.DistributionDimServices
             
             polyline.Closed = true;
 
-            if (UserSettingsManager.Instance.Settings.MarkBlockLayer == null)
-                throw new Exceptions.NullMemberException(nameof(UserSettingsManager.Instance.Settings.MarkBlockLayer));
+            if (UserSettingsManager.Instance.Settings.DistributionDimensionsMarkFrameLayer == null)
+                throw new Exceptions.NullMemberException(nameof(UserSettingsManager.Instance.Settings.DistributionDimensionsMarkFrameLayer));
             
             polyline.LayerId = dimension.Database.GetOrCreateLayer(UserSettingsManager.Instance.Settings.
                 DistributionDimensionsMarkFrameLayer);
