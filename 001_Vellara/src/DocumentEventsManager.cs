@@ -132,6 +132,12 @@ namespace Vellara
             }
         }
 
+        private static void DocumentCommandCancelled(object sender, CommandEventArgs e)
+        {
+            // A cancelled audit does not reach DocumentCommandEnded, so events are switched back on here.
+            if (e.GlobalCommandName == "AUDIT") { EventManager.EventsEnabled = true; }
+        }
+
         private static void DocumentCommandWillStart(object sender, CommandEventArgs e)
         {
             if (!Enabled) { return; }
@@ -247,6 +253,7 @@ namespace Vellara
                 {
                     // ReSharper disable PossibleUnintendedLinearSearchInSet
                     document.CommandEnded += DocumentCommandEnded;
+                    document.CommandCancelled += DocumentCommandCancelled;
                     document.CommandWillStart += DocumentCommandWillStart;
                     document.ImpliedSelectionChanged += DocumentImpliedSelectionChanged;
 
@@ -256,7 +263,7 @@ namespace Vellara
                     database.BeginSave += DatabaseOnBeginSave;
                     // ReSharper restore PossibleUnintendedLinearSearchInSet
 
-                    document.UserData.Add(eventHandlersInstalled, true);
+                    document.UserData[eventHandlersInstalled] = true;
                 }
                 else
                 {
@@ -266,6 +273,7 @@ namespace Vellara
                     {
                         // ReSharper disable PossibleUnintendedLinearSearchInSet
                         document.CommandEnded -= DocumentCommandEnded;
+                        document.CommandCancelled -= DocumentCommandCancelled;
                         document.CommandWillStart -= DocumentCommandWillStart;
                         document.ImpliedSelectionChanged -= DocumentImpliedSelectionChanged;
 

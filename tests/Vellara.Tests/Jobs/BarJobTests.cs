@@ -342,6 +342,9 @@ namespace Vellara.Tests.Jobs
 			using (var job = new Job())
 			{
 				var bar = BarWithRowSeenFromTheEnd(job);
+				// An audit cancelled before it ends leaves the reactors on.
+				foreach (var raise in new[] { "RaiseCommandWillStart", "RaiseCommandCancelled" })
+					typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { "AUDIT" });
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
 					Assert.Equal(6, ModelSpace(job, transaction).Count); // the bar, its mark block and symbol, three bars seen from the end

@@ -26,6 +26,11 @@ namespace Vellara.Wrappers.AutoCAD
    add => this.Document.CommandEnded += value;
    remove => this.Document.CommandEnded -= value;
   }
+  public event CommandEventHandler CommandCancelled
+  {
+   add => this.Document.CommandCancelled += value;
+   remove => this.Document.CommandCancelled -= value;
+  }
   public event CommandEventHandler CommandWillStart
   {
    add => this.Document.CommandWillStart += value;

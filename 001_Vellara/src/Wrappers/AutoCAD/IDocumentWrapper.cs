@@ -16,6 +16,7 @@ namespace Vellara.Wrappers.AutoCAD
         void CloseAndDiscard();
         object GetAcadDocument();
         event CommandEventHandler CommandEnded;
+        event CommandEventHandler CommandCancelled;
         event CommandEventHandler CommandWillStart;
         event EventHandler ImpliedSelectionChanged;
         void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand);
