@@ -138,7 +138,7 @@ namespace Vellara
                 if (!File.Exists(templateFileName))
                 {
                     // Answering No, or cancelling the file dialog, ends the export. Otherwise the
-                    // chosen file is used as the template for this run.
+                    // chosen file is used for this run and saved as the project's template.
                     if (MessageBox.Show(string.Format(Resources.ExcelTemplateDoNotExists, templateFileName), Extension.Messages.WindowTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         using (OpenFileDialog dlg = new OpenFileDialog())
@@ -147,6 +147,9 @@ namespace Vellara
 
                             if (dlg.ShowDialog() != DialogResult.OK) { return; }
                             templateFileName = dlg.FileName;
+
+                            if (exportType == ExportType.Bar) { project.PartsListExcelTemplate = templateFileName; }
+                            else { project.RebarGridListExcelTemplate = templateFileName; }
 
                             project.Save();
                         }
