@@ -43,7 +43,7 @@ namespace Vellara {
 						CustomObjectType.Circle),
 					new TypedValue(
 						(int) DxfCode.ExtendedDataHandle,
-						supportEntity.Id));
+						supportEntity.Handle));
 
 				var leader = database.CreateLeader(location, supportEntity);
 				var newDimStyleId = database.CreateOrUpdateDimStyle(
@@ -58,7 +58,7 @@ namespace Vellara {
 						CustomObjectType.Leader),
 					new TypedValue(
 						(int) DxfCode.ExtendedDataHandle,
-						supportEntity.Id));
+						supportEntity.Handle));
 
 				transaction.Commit();
 			}
