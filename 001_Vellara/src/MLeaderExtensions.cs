@@ -18,7 +18,10 @@ namespace Vellara
             var extents = ml.GetContentGeomExtents();
 
             var extentsAttributes = GetMLeaderAttributesExtents(ml, openCloseTransaction);
-            extents.AddExtents(extentsAttributes);
+            if (extentsAttributes.MinPoint != Point3d.Origin || extentsAttributes.MaxPoint != Point3d.Origin)
+            {
+                extents.AddExtents(extentsAttributes);
+            }
 
             return extents;
         }
