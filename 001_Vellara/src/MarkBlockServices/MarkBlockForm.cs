@@ -117,8 +117,8 @@ namespace Vellara.MarkBlockServices
             this.markBlock.NumberOfItems = (int) this.nudBarItemCount.Value;
          if (this.nudBarCount != null)
             this.markBlock.NumberOfBars = (int) this.nudBarCount.Value;
-         if (this.cbDiameter != null)
-            this.markBlock.Diameter = double.Parse(this.cbDiameter.SelectedItem?.ToString() ?? "0.0", CultureInfo.InvariantCulture);
+         if (this.cbDiameter != null && this.cbDiameter.SelectedItem != null)
+            this.markBlock.Diameter = double.Parse(this.cbDiameter.SelectedItem.ToString(), CultureInfo.InvariantCulture);
          if (this.nudHorizontalDistribution != null)
             this.markBlock.HorizontalDistribution = (double) this.nudHorizontalDistribution.Value;
          // When the checkbox is unchecked, the block keeps its previous revision.

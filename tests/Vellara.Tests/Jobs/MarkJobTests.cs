@@ -160,6 +160,21 @@ namespace Vellara.Tests.Jobs
 					// The linked distribution dimension's text (mark, bar count, diameter, step) follows.
 					Assert.Matches("^" + mark.Mark + @"\\X\d+ \S*20\b", job.All<RotatedDimension>(transaction).Single().DimensionText);
 				}
+
+				// A diameter the settings no longer list is kept when the form is confirmed.
+				var diameters = UserSettingsManager.Instance.Settings.Diameters;
+				int index = diameters.IndexOf(20);
+				diameters.RemoveAt(index);
+				try
+				{
+					Answering(form => form is MarkBlockForm && Click(form, "OK"), () => job.Run(new EditMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl), leader));
+				}
+				finally
+				{
+					diameters.Insert(index, 20);
+				}
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal(20, new MarkBlock(new MLeaderWrapper(job.All<MLeader>(transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))))).Diameter);
 			}
 		}
 
