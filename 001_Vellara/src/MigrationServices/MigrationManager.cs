@@ -370,7 +370,6 @@ namespace Vellara.MigrationServices
 
                             var newValues = new List<TypedValue>();
                             newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
-                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
                             newValues.Add(new TypedValue(1005, values[1].Value));   // Bar handle
 
                             if (values.Length > 2 && "0" != (string)values[2].Value)
@@ -388,7 +387,6 @@ namespace Vellara.MigrationServices
                             if (values.Length != 0)
                             {
                                 var newValues = new List<TypedValue>();
-                                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
                                 newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
                                 newValues.Add(new TypedValue(1005, values[1].Value));   // Bar handle
 
@@ -490,7 +488,7 @@ namespace Vellara.MigrationServices
 
                     if (o is IMLeaderWrapper)
                     {
-                        if (values.Length != 3 || values[1].TypeCode != (int)DxfCode.ExtendedDataHandle || values[2].TypeCode != (int)DxfCode.ExtendedDataHandle)
+                        if (values.Length < 3 || values[1].TypeCode != (int)DxfCode.ExtendedDataHandle || values[2].TypeCode != (int)DxfCode.ExtendedDataHandle)
                         {
                             // Try to fix references to the bar
                             if (!markBlock2Bar.ContainsKey(o.Id) && MarkBlock.IsMarkBlock(o))
