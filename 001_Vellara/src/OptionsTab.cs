@@ -112,35 +112,39 @@ namespace Vellara
 
         private void btBrowseBlocksDirectory_Click(object sender, EventArgs e)
         {
-            var dialog = new FolderBrowserDialog
+            using (var dialog = new FolderBrowserDialog
             {
                 Description = DrawingStrings.SelectBlocksDirectory
-            };
-            var dirName = UserSettingsManager.Instance.Settings.BlocksDirectory;
-            // The dialog starts in the saved folder only when it still exists; an unsaved path
-            // typed in the text box is not used as the start.
-            if (Directory.Exists(dirName)) dialog.SelectedPath = dirName;
-            var result = dialog.ShowDialog();
-            // Cancel leaves the text box unchanged.
-            if (result == DialogResult.Cancel) return;
+            })
+            {
+                var dirName = UserSettingsManager.Instance.Settings.BlocksDirectory;
+                // The dialog starts in the saved folder only when it still exists; an unsaved path
+                // typed in the text box is not used as the start.
+                if (Directory.Exists(dirName)) dialog.SelectedPath = dirName;
+                var result = dialog.ShowDialog();
+                // Cancel leaves the text box unchanged.
+                if (result == DialogResult.Cancel) return;
 
-            // Only the text box changes here; the path is stored when OK or Apply calls
-            // SaveSettings.
-            tbBlocksDirectory.Text = dialog.SelectedPath;
+                // Only the text box changes here; the path is stored when OK or Apply calls
+                // SaveSettings.
+                tbBlocksDirectory.Text = dialog.SelectedPath;
+            }
         }
 
         private void btBrowseExcelTplDir_Click(object sender, EventArgs e)
         {
-            var dialog = new FolderBrowserDialog
+            using (var dialog = new FolderBrowserDialog
             {
                 Description = DrawingStrings.SelectExcelTemplatesDirectory
-            };
-            var dirName = UserSettingsManager.Instance.Settings.ExcelTemplatesDirectory;
-            if (Directory.Exists(dirName)) dialog.SelectedPath = dirName;
-            var result = dialog.ShowDialog();
-            if (result == DialogResult.Cancel) return;
+            })
+            {
+                var dirName = UserSettingsManager.Instance.Settings.ExcelTemplatesDirectory;
+                if (Directory.Exists(dirName)) dialog.SelectedPath = dirName;
+                var result = dialog.ShowDialog();
+                if (result == DialogResult.Cancel) return;
 
-            tbExcelTplDirectory.Text = dialog.SelectedPath;
+                tbExcelTplDirectory.Text = dialog.SelectedPath;
+            }
         }
 
         private void cbLanguageSelect_SelectedIndexChanged(object sender, EventArgs e)
