@@ -556,11 +556,14 @@ namespace Vellara.OutlineServices
 						trans.Commit();
 					}
 				}
-				modifiedOutlines.Clear();
 			}
 			catch (System.Exception e)
 			{
 				Trace.WriteLine(e);
+			}
+			finally
+			{
+				modifiedOutlines.Clear();
 			}
 		}
 
