@@ -24,7 +24,7 @@ namespace Vellara
             polyline.MaximizeMemory();
             for (int i = 1; i < (polyline.NumberOfVertices - 1); i++)
             {
-                if (polyline.GetBulgeAt(i) > Tolerance.Global.EqualPoint)
+                if (Math.Abs(polyline.GetBulgeAt(i)) > Tolerance.Global.EqualPoint)
                 {
                     CircularArc2d arc = polyline.GetArcSegment2dAt(i);
                     if (Math.Abs(newRadius - arc.Radius) < 1e-06)
