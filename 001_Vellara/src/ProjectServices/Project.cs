@@ -72,14 +72,14 @@ namespace Vellara.ProjectServices
         public string SteelType { get; set; }      
         /// <summary>
         /// Places the file in the active drawing's folder, named Extension.AddInProperties.Name
-        /// plus ".fpj". It is null when GetDirectoryName returns null.
+        /// plus ".fpj". It is null when GetDirectoryName returns null or an empty string.
         /// </summary>
         public static string XmlFileName 
         {
             get
             {
                 string filePath = Path.GetDirectoryName(ACAD.DocumentManager.MdiActiveDocument.Name);
-                return (filePath == null) ? null : Path.Combine(filePath, Extension.AddInProperties.Name + ".fpj");
+                return String.IsNullOrEmpty(filePath) ? null : Path.Combine(filePath, Extension.AddInProperties.Name + ".fpj");
             }
         }
 
@@ -155,7 +155,7 @@ namespace Vellara.ProjectServices
                 decimal result;
                 // If the text does not parse, result is 0, so the covering becomes 0 instead of
                 // keeping its default.
-                decimal.TryParse((string)customPropertyTable[ROOT_KEY + "." + "RebarGridCoveringDefaultValue"], out result);         
+                decimal.TryParse((string)customPropertyTable[ROOT_KEY + "." + "RebarGridCoveringDefaultValue"], NumberStyles.Number, CultureInfo.InvariantCulture, out result);         
                 project.RebarGridCoveringDefaultValue = (double)result;
             }
             if (customPropertyTable.Contains(ROOT_KEY + "." + "GroupRebarGridByType"))
