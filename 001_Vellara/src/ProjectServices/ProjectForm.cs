@@ -55,15 +55,17 @@ namespace Vellara.ProjectServices
         /// </summary>
         private void Browse(TextBox textBox)
         {
-            var dlg = new OpenFileDialog { Filter = Resources.ExcelWorkbookFilter, FileName = textBox.Text };
-            if (!string.IsNullOrEmpty(textBox.Text))
+            using (var dlg = new OpenFileDialog { Filter = Resources.ExcelWorkbookFilter, FileName = textBox.Text })
             {
-                string dlgInitialDir = Path.GetDirectoryName(textBox.Text);
-                if (!string.IsNullOrEmpty(dlgInitialDir))
-                    dlg.InitialDirectory = dlgInitialDir;
+                if (!string.IsNullOrEmpty(textBox.Text))
+                {
+                    string dlgInitialDir = Path.GetDirectoryName(textBox.Text);
+                    if (!string.IsNullOrEmpty(dlgInitialDir))
+                        dlg.InitialDirectory = dlgInitialDir;
+                }
+                if (dlg.ShowDialog() != DialogResult.OK) return;
+                textBox.Text = dlg.FileName;
             }
-            if (dlg.ShowDialog() != DialogResult.OK) return;
-            textBox.Text = dlg.FileName;
         }
 
         private void btBrowse_Click(object sender, EventArgs e)
