@@ -83,16 +83,16 @@ namespace Vellara {
 					barSeenFromEndPositions.Add(center);
 				}
 
+				if(barPolyline is null) {
+					throw new NullMemberException(nameof(barPolyline));
+				}
+
 				var rakeMarkPosition = GetRakeMarkPositionFromUser(
 					"\nPosition du repère: ",
 					barSeenFromEndPositions);
 
 				var mark = GetMark(barPolyline!);
 				var arrowTargetPoint = barSeenFromEndPositions.First();
-
-				if(barPolyline is null) {
-					throw new NullMemberException(nameof(barPolyline));
-				}
 
 				var bar = new Bar(barPolyline);
 
