@@ -23,8 +23,11 @@ namespace Vellara.RebarGridServices
         {
             string cell1Range = string.Format("{0}{1}", MarkUtils.NumToAlpha(firstCol), rowIndex);
             string cell2Range = string.Format("{0}{1}", MarkUtils.NumToAlpha(lastCol), rowIndex);
-            object cellsRangeBorders = LateBinding.GetPropertyValue(LateBinding.GetIndexedPropertyValue(sheet, "Range", cell1Range, cell2Range), "Borders");
+            object cellsRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", cell1Range, cell2Range);
+            object cellsRangeBorders = LateBinding.GetPropertyValue(cellsRange, "Borders");
             LateBinding.SetPropertyValue(cellsRangeBorders, "LineStyle", 1);
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(cellsRangeBorders);
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(cellsRange);
             InsertNewRowBehind(rowIndex);
             return rowIndex+1;
         }
@@ -107,15 +110,18 @@ namespace Vellara.RebarGridServices
                     {
                         object markRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "MARK");
                         markCol = (int)LateBinding.GetPropertyValue(markRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(markRange);
 
                         object typeRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "TYPE");
                         typeCol = (int)LateBinding.GetPropertyValue(typeRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(typeRange);
 
                         designationCol = 0;
                         try
                         {
                             object designationRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "DESIGNATION");
                             designationCol = (int)LateBinding.GetPropertyValue(designationRange, "Column");
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(designationRange);
                         }
                         catch (ApplicationException applicationException) when (IsInvalidFlagsException(applicationException))
                         {
@@ -126,6 +132,7 @@ namespace Vellara.RebarGridServices
                         {
                             object nbOfWiresRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "NBRE_FILS");
                             nbOfWiresCol = (int)LateBinding.GetPropertyValue(nbOfWiresRange, "Column");
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(nbOfWiresRange);
                         }
                         catch (ApplicationException applicationException) when (IsInvalidFlagsException(applicationException))
                         {
@@ -134,27 +141,35 @@ namespace Vellara.RebarGridServices
 
                         object numberRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "NB");
                         numberCol = (int)LateBinding.GetPropertyValue(numberRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(numberRange);
 
                         object unitNetAreaRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "UNITNETAREA");
                         unitNetAreaCol = (int)LateBinding.GetPropertyValue(unitNetAreaRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(unitNetAreaRange);
 
                         object netAreaRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "NETAREA");
                         netAreaCol = (int)LateBinding.GetPropertyValue(netAreaRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(netAreaRange);
 
                         object coveringRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "RECOVERY");
                         coveringCol = (int)LateBinding.GetPropertyValue(coveringRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(coveringRange);
 
                         object coveringAreaRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "RECOVERYAREA");
                         recoveryAreaCol = (int)LateBinding.GetPropertyValue(coveringAreaRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(coveringAreaRange);
 
                         object unitWeightRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "UNITWEIGHT");
                         unitWeightCol = (int)LateBinding.GetPropertyValue(unitWeightRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(unitWeightRange);
 
                         object totalWeightMarkRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "TOTALWEIGHTMARK");
                         totalWeightMarkCol = (int)LateBinding.GetPropertyValue(totalWeightMarkRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(totalWeightMarkRange);
 
                         object revisionRange = LateBinding.GetIndexedPropertyValue(sheet, "Range", "REVISION");
                         revCol = (int)LateBinding.GetPropertyValue(revisionRange, "Column");
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(revisionRange);
                     }
 
                     int startIndex = (int)LateBinding.GetPropertyValue(LateBinding.GetIndexedPropertyValue(sheet, "Range", "MARK"), "Row") + 3;
