@@ -114,7 +114,7 @@ namespace Vellara.RebarGridServices
 			short prevVal = (Int16)Application.GetSystemVariable("DRAGP1");
 			try{
 				double valSW = prevVal * 1.5;
-				Application.SetSystemVariable("DRAGP1", (Int16)Math.Max(valSW, 32767));
+				Application.SetSystemVariable("DRAGP1", (Int16)Math.Min(valSW, 32767));
 				pr = ed.Drag(this);
 			}finally{
 				// Tenter de redonner à son état initial draqp1 même s'il y a
