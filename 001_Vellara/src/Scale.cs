@@ -69,11 +69,11 @@ namespace Vellara
 
 			Match match = Regex.Match( scale, @"^([0-9\.]+)(?:\/([0-9\.]+))?$" );
 			if( match.Success ) {
-				if( double.Parse( match.Groups[ 1 ].Value, NumberStyles.Float, CultureInfo.InvariantCulture ).Equals( 0 ) )
+				if( !double.TryParse( match.Groups[ 1 ].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double numerator ) || numerator.Equals( 0 ) )
 					return false;
 
 				if( !string.IsNullOrEmpty( match.Groups[ 2 ].Value ) )
-					if( double.Parse( match.Groups[ 2 ].Value, NumberStyles.Float, CultureInfo.InvariantCulture ).Equals( 0 ) )
+					if( !double.TryParse( match.Groups[ 2 ].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double denominator ) || denominator.Equals( 0 ) )
 						return false;
 
 				return true;
@@ -99,10 +99,10 @@ namespace Vellara
 		/// </returns>
 		public string ToString( string separator ) {
 			if( !( Value < 1 ) ) {
-				return Value.ToString();
+				return Value.ToString( CultureInfo.InvariantCulture );
 			}
 
-			return $"1{separator}{1.0 / Value}";
+			return $"1{separator}{( 1.0 / Value ).ToString( CultureInfo.InvariantCulture )}";
 		}
 	}
 }
