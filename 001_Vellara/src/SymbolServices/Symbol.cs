@@ -706,6 +706,8 @@ namespace Vellara.SymbolServices
                 if (GetNameForBar(bar) != br.Name)
                 {
                     mb.SymbolBlockReferenceId = InsertBlock(application, hostApplicationServices, symbolUtilityServices, bar, br.OwnerId, br.Position, mb.Scale.Value);
+                    Symbol symbol = new Symbol((IBlockReferenceWrapper)mb.SymbolBlockReferenceId.GetObject(OpenMode.ForWrite, false), bar);
+                    symbol.SaveStateToDrawing();
                     UpdateScaleAndPosition(mb, bar);
                     br.UpgradeOpen();
                     br.Erase();
@@ -723,7 +725,7 @@ namespace Vellara.SymbolServices
                 mb.SymbolBlockReferenceId = InsertBlock(application, hostApplicationServices, symbolUtilityServices, bar, bar.Polyline.BlockId, Point3d.Origin, mb.Scale.Value);
                 Symbol symbol = new Symbol((IBlockReferenceWrapper)mb.SymbolBlockReferenceId.GetObject(OpenMode.ForWrite, false), bar);
                 symbol.SaveStateToDrawing();
-                UpdateScaleAndPosition(mb, bar);
+                UpdateScaleAndPosition(mb, bar, true);
                 mb.SaveStateToDrawing(application);
             }
         }
