@@ -56,7 +56,7 @@ namespace Vellara
 
 			short tileMode = (short)( Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable( "CVPORT" ) );
 
-			if( db.TileMode || ( tileMode == 0 ) ) {
+			if( db.TileMode || ( tileMode > 1 ) ) {
 				min = db.Extmin;
 				max = db.Extmax;
 			}
