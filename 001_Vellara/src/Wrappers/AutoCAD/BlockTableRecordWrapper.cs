@@ -46,7 +46,7 @@ namespace Vellara.Wrappers.AutoCAD
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return ((System.Collections.IEnumerable)BlockTableRecord).GetEnumerator();
+			return GetEnumerator();
 		}
 	}
 }
