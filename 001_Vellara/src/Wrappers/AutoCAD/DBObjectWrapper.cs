@@ -17,8 +17,20 @@ namespace Vellara.Wrappers.AutoCAD
   public IObjectIdWrapper? OwnerId => new ObjectIdWrapper(this.DBObject.OwnerId);
   public TypedValue[] XData
   {
-   get => this.DBObject.XData?.AsArray() ?? new TypedValue[0];
-   set => this.DBObject.XData = new ResultBuffer(value);
+   get
+   {
+    using (var rb = this.DBObject.XData)
+    {
+     return rb?.AsArray() ?? new TypedValue[0];
+    }
+   }
+   set
+   {
+    using (var rb = new ResultBuffer(value))
+    {
+     this.DBObject.XData = rb;
+    }
+   }
   }
   public bool IsPersistent => this.DBObject.IsPersistent;
   public bool IsUndoing => this.DBObject.IsUndoing;
@@ -37,7 +49,13 @@ namespace Vellara.Wrappers.AutoCAD
    add => this.DBObject.Erased += value;
    remove => this.DBObject.Erased -= value;
   }
-  public TypedValue[] GetXDataForApplication(string appName) => this.DBObject.GetXDataForApplication(appName)?.AsArray() ?? new TypedValue[0];
+  public TypedValue[] GetXDataForApplication(string appName)
+  {
+   using (var rb = this.DBObject.GetXDataForApplication(appName))
+   {
+    return rb?.AsArray() ?? new TypedValue[0];
+   }
+  }
   public void DowngradeOpen() => this.DBObject.DowngradeOpen();
   public IDBObjectWrapper Clone() => ((DBObject)this.DBObject.Clone()).CreateWrapper();
   public IRXClassWrapper GetRXClass() => new RxClassWrapper(this.DBObject.GetRXClass());
