@@ -66,8 +66,13 @@ namespace Vellara.Wrappers.AutoCAD
   public IDimStyleTableRecordWrapper NewDimStyleTableRecord() => new DimStyleTableRecordWrapper(new DimStyleTableRecord());
   public ILayerTableRecordWrapper NewLayerTableRecord() => new LayerTableRecordWrapper(new LayerTableRecord());
   public ITextStyleTableRecordWrapper NewTextStyleTableRecord() => new TextStyleTableRecordWrapper(new TextStyleTableRecord());
-  public void Purge(List<IObjectIdWrapper> idsToPurge) => this.Database.Purge(new ObjectIdCollection(idsToPurge.ItemsNotNull()
-   .Select(oiw => ((ObjectIdWrapper)oiw).Id).ToArray()));
+  public void Purge(List<IObjectIdWrapper> idsToPurge)
+  {
+   var ids = new ObjectIdCollection(idsToPurge.ItemsNotNull()
+    .Select(oiw => ((ObjectIdWrapper)oiw).Id).ToArray());
+   this.Database.Purge(ids);
+   idsToPurge.RemoveAll(oiw => oiw == null || !ids.Contains(((ObjectIdWrapper)oiw).Id));
+  }
   public IBlockTableRecordWrapper NewBlockTableRecord() => new BlockTableRecordWrapper(new BlockTableRecord());
   public ICircleWrapper NewCircle() => new CircleWrapper(new Circle());
   public ITableWrapper NewTable() => new TableWrapper(new Table());
