@@ -17,7 +17,8 @@ namespace Vellara
 		{
 			// Both angles must be non-negative or ToOrientedAngle throws; 350° and 10° become -10°
 			// and 10°, which gives 20°.
-			return Math.Abs(ToOrientedAngle(angle1) - ToOrientedAngle(angle2));
+			var difference = Math.Abs(ToOrientedAngle(angle1) - ToOrientedAngle(angle2));
+			return difference > Math.PI ? 2*Math.PI - difference : difference;
 		}
 
 		/// <summary>
