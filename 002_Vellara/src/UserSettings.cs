@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
@@ -64,6 +65,7 @@ namespace Vellara
 		public SerializableColor BarsLayerColor { get; } = new SerializableColor(1);
 
 		[XmlAttribute]
+		[DefaultValue("")]
 		public string BlocksDirectory
 		{
 			get { return blocksDirectory; }
@@ -152,6 +154,7 @@ namespace Vellara
 		public string UILanguage { get; set; }
 
 		[XmlAttribute]
+		[DefaultValue("")]
 		public string ExcelTemplatesDirectory
 		{
 			get { return excelTemplatesDirectory; }

@@ -64,6 +64,18 @@ namespace Vellara.Tests.Lib
 		}
 
 		[Fact]
+		public void SettingsSavedBeforeTheExcelTemplatesFolderIsChosenAreReadBack()
+		{
+			// The folder stays empty; saved as a blank attribute, it could not be read back.
+			var unset = Read(ShippedSettings.Replace(@"ExcelTemplatesDirectory=""..\..\Resources\ExcelTemplates""", ""));
+			using (var text = new StringWriter())
+			{
+				new XmlSerializer(typeof(UserSettings)).Serialize(text, unset);
+				Assert.Equal(unset.Coverings, Read(text.ToString()).Coverings);
+			}
+		}
+
+		[Fact]
 		public void SavedSettingsAreReadBackUnchanged()
 		{
 			// First use copies the shipped template into the (fresh) user settings folder.
