@@ -8,8 +8,20 @@ namespace Vellara.Wrappers.AutoCAD
 
         public TypedValue[] Data
         {
-            get => Xrecord.Data?.AsArray() ?? new TypedValue[0];
-            set => Xrecord.Data = new ResultBuffer(value);
+            get
+            {
+                using (var rb = Xrecord.Data)
+                {
+                    return rb?.AsArray() ?? new TypedValue[0];
+                }
+            }
+            set
+            {
+                using (var rb = new ResultBuffer(value))
+                {
+                    Xrecord.Data = rb;
+                }
+            }
         }
 
         public XrecordWrapper(Xrecord xrecord) : base(xrecord)
