@@ -91,10 +91,11 @@ namespace Vellara
                     {
                         // An unsaved drawing has no folder or name to build on, so the user picks
                         // the output file instead.
-                        SaveFileDialog dlg = new SaveFileDialog { Filter = Resources.ExcelWorkbookFilter, DefaultExt = ".xls" };
-
-                        if (dlg.ShowDialog() == DialogResult.Cancel) { return; }
-                        outputFileName = dlg.FileName;
+                        using (SaveFileDialog dlg = new SaveFileDialog { Filter = Resources.ExcelWorkbookFilter, DefaultExt = ".xls" })
+                        {
+                            if (dlg.ShowDialog() == DialogResult.Cancel) { return; }
+                            outputFileName = dlg.FileName;
+                        }
                     }
 
                     // The symbol images are refreshed only for bar exports, before the project is
