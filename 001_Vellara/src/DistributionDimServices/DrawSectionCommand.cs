@@ -134,7 +134,7 @@ namespace Vellara.DistributionDimServices
             pao.UseBasePoint = true;
             var result = editor.GetAngle(pao);
             if (result.Status != PromptStatusWrapper.OK) throw new CommandCanceledException();
-            return Vector3d.XAxis.RotateBy(result.Value, Vector3d.ZAxis);
+            return Vector3d.XAxis.RotateBy(result.Value, Vector3d.ZAxis).TransformBy(editor.CurrentUserCoordinateSystem);
         }
         #endregion Private Methods
 
