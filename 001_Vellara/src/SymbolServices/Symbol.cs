@@ -26,7 +26,7 @@ namespace Vellara.SymbolServices
 
         private const double defaultTextHeight = 2.2;
 
-        #region public static პროპერტიეს
+        #region public static properties
 
         /// <summary>
         /// Directory for Symbols.
@@ -39,7 +39,7 @@ namespace Vellara.SymbolServices
         public static string DwgThumbnailsDirectory => Path.Combine(UserSettingsManager.Instance.Settings.BlocksDirectory, "DWG2WMF");
         #endregion
 
-        #region public პროპერტიეს
+        #region public properties
 
         /// <summary>
         /// Gets the name of this object as it will be in AutoCAD.
@@ -73,7 +73,7 @@ namespace Vellara.SymbolServices
             this.bar = bar ?? throw new ArgumentNullException(nameof(bar));
         }
 
-        #region public static დამხმარე მეთოდები
+        #region public static helper methods
 
         public static double AngleCodeToRadians(char angleCode)
         {
