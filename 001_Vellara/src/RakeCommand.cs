@@ -91,7 +91,7 @@ namespace Vellara {
 					"\nPosition du repère: ",
 					barSeenFromEndPositions);
 
-				var mark = GetMark(barPolyline!);
+				var mark = GetMark(barPolyline);
 				var arrowTargetPoint = barSeenFromEndPositions.First();
 
 				var bar = new Bar(barPolyline);
