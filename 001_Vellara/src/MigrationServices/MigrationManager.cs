@@ -74,9 +74,9 @@ namespace Vellara.MigrationServices
             {
                 var newValues = new List<TypedValue>(values)
                 {
-                    new TypedValue(1002, "{"),
-                    new TypedValue(1005, annotationId.Handle),
-                    new TypedValue(1002, "}")
+                    new TypedValue((int)DxfCode.ExtendedDataControlString, "{"),
+                    new TypedValue((int)DxfCode.ExtendedDataHandle, annotationId.Handle),
+                    new TypedValue((int)DxfCode.ExtendedDataControlString, "}")
                 };
 
                 dbo.UpgradeOpen();
@@ -93,8 +93,8 @@ namespace Vellara.MigrationServices
                     newValues.Add(values[i]);
                 }
 
-                newValues.Add(new TypedValue(1005, annotationId.Handle));
-                newValues.Add(new TypedValue(1002, "}"));
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, annotationId.Handle));
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataControlString, "}"));
 
                 dbo.UpgradeOpen();
                 dbo.XData = newValues.ToArray();
@@ -133,13 +133,13 @@ namespace Vellara.MigrationServices
 
         private void FixAnnotationForRevision2(IDBObjectWrapper dbo, TypedValue[] values, CustomObjectType customObjectType)
         {
-            if (values.Length != 4 || values[1].TypeCode != 1070 || values[2].TypeCode != 1005 || values[3].TypeCode != 1005)
+            if (values.Length != 4 || values[1].TypeCode != (int)DxfCode.ExtendedDataInteger16 || values[2].TypeCode != (int)DxfCode.ExtendedDataHandle || values[3].TypeCode != (int)DxfCode.ExtendedDataHandle)
             {
                 var newValues = new List<TypedValue>();
                 newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));
-                newValues.Add(new TypedValue(1070, customObjectType));
-                newValues.Add(new TypedValue(1005, 0));    // Symbol --> Mark block ID (0 : no mark block)
-                newValues.Add(new TypedValue(1005, 0));    // Symbol <-- Mark block ID (0 : no mark block)
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, customObjectType));
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, 0));    // Symbol --> Mark block ID (0 : no mark block)
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, 0));    // Symbol <-- Mark block ID (0 : no mark block)
 
                 dbo.UpgradeOpen();
                 dbo.XData = newValues.ToArray();
@@ -335,9 +335,9 @@ namespace Vellara.MigrationServices
 
                             var newValues = new List<TypedValue>();
                             newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));  // Registered application name
-                            newValues.Add(new TypedValue(1040, values[2].Value));
-                            newValues.Add(new TypedValue(1070, 1));
-                            newValues.Add(new TypedValue(1005, values[4].Value));
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataReal, values[2].Value));
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, 1));
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[4].Value));
 
                             ds.UpgradeOpen();
                             ds.XData = newValues.ToArray();
@@ -351,10 +351,10 @@ namespace Vellara.MigrationServices
 
                             var newValues = new List<TypedValue>();
                             newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
-                            newValues.Add(new TypedValue(1005, values[1].Value));   // Bar handle
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[1].Value));   // Bar handle
 
                             if (values.Length > 2)
-                                newValues.Add(new TypedValue(1005, values[2].Value));
+                                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[2].Value));
                             else if (!TryToRepairLink(newValues, (string)values[1].Value, d.Handle.ToString()))
                                 continue;
 
@@ -370,10 +370,10 @@ namespace Vellara.MigrationServices
 
                             var newValues = new List<TypedValue>();
                             newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
-                            newValues.Add(new TypedValue(1005, values[1].Value));   // Bar handle
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[1].Value));   // Bar handle
 
                             if (values.Length > 2 && "0" != (string)values[2].Value)
-                                      newValues.Add(new TypedValue(1005, values[2].Value));
+                                      newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[2].Value));
 
                             blockReference.UpgradeOpen();
                             blockReference.XData = newValues.ToArray();
@@ -388,7 +388,7 @@ namespace Vellara.MigrationServices
                             {
                                 var newValues = new List<TypedValue>();
                                 newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
-                                newValues.Add(new TypedValue(1005, values[1].Value));   // Bar handle
+                                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[1].Value));   // Bar handle
 
                                 d.UpgradeOpen();
                                 d.XData = newValues.ToArray();
@@ -506,7 +506,7 @@ namespace Vellara.MigrationServices
                         {
                             var newValues = new List<TypedValue>();
                             newValues.Add(values[0]);
-                            newValues.Add(new TypedValue(1070, CustomObjectType.MarkBlock));   // Custom object type
+                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, CustomObjectType.MarkBlock));   // Custom object type
 
                             var barId = db.GetObjectId(AutoCADUtility.StringToHandle((string)values[1].Value));
 
@@ -519,7 +519,7 @@ namespace Vellara.MigrationServices
                             else
                             {
                                 log.Add(new LogEvent(string.Format(CultureInfo.InvariantCulture, "La référence au fer dans les données étendues sur la ligne de repère multiple #{0} n'est pas correcte.", o.Handle), LogLevel.Error));
-                                newValues.Add(new TypedValue(1005, 0));
+                                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, 0));
                             }
 
                             // Mark block
@@ -550,11 +550,11 @@ namespace Vellara.MigrationServices
                         if (id.ObjectClass.DxfName == "LWPOLYLINE")
                         {
                             // If this is a bar
-                            if (!Bar.IsBar(o, true) && values.Length >= 2 && values[1].TypeCode == 1040 && values[2].TypeCode == 1070)
+                            if (!Bar.IsBar(o, true) && values.Length >= 2 && values[1].TypeCode == (int)DxfCode.ExtendedDataReal && values[2].TypeCode == (int)DxfCode.ExtendedDataInteger16)
                             {
                                 var newValues = new List<TypedValue>();
                                 newValues.Add(values[0]);
-                                newValues.Add(new TypedValue(1070, 1));
+                                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, 1));
                                 newValues.Add(values[1]);
                                 newValues.Add(values[2]);
                                 newValues.Add(values[3]);
@@ -577,27 +577,27 @@ namespace Vellara.MigrationServices
                                 {
                                     var newValues = new List<TypedValue>();
                                     newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));                  // Registered application name
-                                    newValues.Add(new TypedValue(1070, CustomObjectType.DistributionDimension));   // Custom object type
+                                    newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, CustomObjectType.DistributionDimension));   // Custom object type
 
                                     var barHandle = (string)values[1].Value;
                                     IObjectIdWrapper bar = ObjectIdWrapper.Null;
                                     bar = db.GetObjectId(AutoCADUtility.StringToHandle(barHandle));
                                     if (bar.IsValidAndNotErased())
                                     {
-                                        newValues.Add(new TypedValue(1005, barHandle));
+                                        newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, barHandle));
                                         if (bar2MarkBlock.ContainsKey(bar))
                                         {
                                             var markBlockId = bar2MarkBlock[bar];
-                                            newValues.Add(new TypedValue(1005, markBlockId.Handle));
+                                            newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, markBlockId.Handle));
 
                                             if (!markBlockId.IsNull && !markBlockId.IsErased)
                                                 AddAnnotationIfNotExists(markBlockId, o.Id);
                                         }
-                                        else newValues.Add(new TypedValue(1005, 0));
+                                        else newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, 0));
                                     }
 
                                     if (values.Length > 2)
-                                        newValues.Add(new TypedValue(1005, values[2].Value));
+                                        newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, values[2].Value));
 
                                     o.UpgradeOpen();
                                     o.XData = newValues.ToArray();
@@ -680,7 +680,7 @@ namespace Vellara.MigrationServices
 
         private void MigrateBalloonOrCircle(IDBObjectWrapper dbo, TypedValue[] values, CustomObjectType customObjectType)
         {
-            if (values[1].TypeCode != 1005) return;
+            if (values[1].TypeCode != (int)DxfCode.ExtendedDataHandle) return;
 
             var barHandle = (string)values[1].Value;
             var barId = db.GetObjectId(AutoCADUtility.StringToHandle(barHandle));
@@ -688,17 +688,17 @@ namespace Vellara.MigrationServices
             {
                 var newValues = new List<TypedValue>();
                 newValues.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "VELLARA"));              // Registered application name
-                newValues.Add(new TypedValue(1070, customObjectType));                      // Custom object type
-                newValues.Add(new TypedValue(1005, barHandle));                             // Bar ID
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, customObjectType));                      // Custom object type
+                newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, barHandle));                             // Bar ID
                 if (bar2MarkBlock.ContainsKey(barId))
                 {
                     var markBlockId = bar2MarkBlock[barId];
-                    newValues.Add(new TypedValue(1005, markBlockId.Handle));
+                    newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, markBlockId.Handle));
 
                     if (!markBlockId.IsNull && !markBlockId.IsErased)
                         AddAnnotationIfNotExists(markBlockId, dbo.Id);
                 }
-                else newValues.Add(new TypedValue(1005, 0));                                // Mark block ID
+                else newValues.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, 0));                                // Mark block ID
 
                 dbo.UpgradeOpen();
                 dbo.XData = newValues.ToArray();
@@ -755,7 +755,7 @@ namespace Vellara.MigrationServices
             if (o.IsValidAndNotErased() && bar2MarkBlock.ContainsKey(o))
             {
                 var markBlockId = bar2MarkBlock[o];
-                newXData.Add(new TypedValue(1005, markBlockId.Handle));
+                newXData.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, markBlockId.Handle));
 
                 log.Add(new LogEvent(String.Format(CultureInfo.InvariantCulture, "Rétablit le lien entre la cote #{0} et le bloc repère #{1}.", dimHandle, markBlockId.Handle), LogLevel.Info));
             }
