@@ -57,7 +57,7 @@ namespace Vellara.Tests.Host
 			try
 			{
 				File.WriteAllText(scriptFile, script);
-				Environment.CurrentDirectory = Path.Combine(Root, "001_Vellara", "bin", "Debug");
+				Environment.CurrentDirectory = Path.Combine(Root, "Vellara", "bin", "Debug");
 				var closer = (DialogCloser)domain.CreateInstanceFromAndUnwrap(typeof(DialogCloser).Assembly.Location, typeof(DialogCloser).FullName);
 				closer.Start();
 				Assert.Equal(0, domain.ExecuteAssembly(host, drawing == null ? new[] { "Vellara.dll", scriptFile } : new[] { "Vellara.dll", scriptFile, drawing }));

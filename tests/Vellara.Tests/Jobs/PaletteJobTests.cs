@@ -283,7 +283,7 @@ namespace Vellara.Tests.Jobs
 			try
 			{
 				File.WriteAllText(script, "OPTIONS\n");
-				Environment.CurrentDirectory = Path.Combine(root, "001_Vellara", "bin", "Debug");
+				Environment.CurrentDirectory = Path.Combine(root, "Vellara", "bin", "Debug");
 				var filler = (OptionsFiller)domain.CreateInstanceFromAndUnwrap(typeof(OptionsFiller).Assembly.Location, typeof(OptionsFiller).FullName);
 				filler.Start(Path.GetTempPath());
 
