@@ -1566,9 +1566,6 @@ namespace Vellara.BarServices
 
                     openCloseTransaction.Commit();
                 }
-
-                // Done in modified event, does not work in CommandEnded (it does not know the polylines).
-                ModifiedPolylineIds.Remove(documentName);
             }
             catch (Exception exc)
             {
@@ -1578,6 +1575,7 @@ namespace Vellara.BarServices
             }
             finally
             {
+                // Done in modified event, does not work in CommandEnded (it does not know the polylines).
                 ModifiedPolylineIds.Remove(documentName.ToUpperInvariant());
             }
         }
