@@ -66,20 +66,17 @@ namespace Vellara.DistributionDimServices
                 {
                     var entities = blockReference.Explode();
                     var curve = entities.OfType<ICurveWrapper>().FirstOrDefault();
-                    if (curve == null)
-                    {
-                        entities
-                            .ToArray()
-                            .ForEach(e => e?.Dispose());
-                        return (null, false);
-                    }
-                    entity = curve;
 
                     // Remaining entities should be disposed
                     entities
-                        .Where(e => e != entity)
+                        .Where(e => e != curve)
                         .ToArray()
                         .ForEach(e => e?.Dispose());
+                    if (curve == null)
+                    {
+                        return (null, false);
+                    }
+                    entity = curve;
                 }
 
                 if (dimension.Database == null)
