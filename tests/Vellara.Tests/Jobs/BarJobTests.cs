@@ -214,9 +214,12 @@ namespace Vellara.Tests.Jobs
 		}
 
 		/// <summary>Ends a command as the host does (Document.CommandEnded), so that the reactors waiting for it run.</summary>
-		private static void EndCommand(Job job, string name)
+		private static void EndCommand(Job job, string name) => Raise(job, "RaiseCommandEnded", name);
+
+		/// <summary>Raises the command event that the stand-in's <paramref name="method"/> raises, for the command <paramref name="name"/>.</summary>
+		private static void Raise(Job job, string method, string name)
 		{
-			typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod("RaiseCommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { name });
+			typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { name });
 		}
 
 		private static MarkBlock MarkBlockOf(Polyline bar, Transaction transaction)
@@ -343,8 +346,8 @@ namespace Vellara.Tests.Jobs
 			{
 				var bar = BarWithRowSeenFromTheEnd(job);
 				// An audit cancelled before it ends leaves the reactors on.
-				foreach (var raise in new[] { "RaiseCommandWillStart", "RaiseCommandCancelled" })
-					typeof(Autodesk.AutoCAD.ApplicationServices.Document).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(job.Document, new object[] { "AUDIT" });
+				Raise(job, "RaiseCommandWillStart", "AUDIT");
+				Raise(job, "RaiseCommandCancelled", "AUDIT");
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
 					Assert.Equal(6, ModelSpace(job, transaction).Count); // the bar, its mark block and symbol, three bars seen from the end

@@ -136,6 +136,7 @@ namespace Vellara.Tests.Jobs
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					leader = "handle:" + job.All<MLeader>(transaction).Single(l => MarkBlock.IsMarkBlock(new MLeaderWrapper(l))).Handle;
 
+				Action edit = () => job.Run(new EditMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl), leader);
 				Answering(form =>
 				{
 					if (!(form is MarkBlockForm))
@@ -145,7 +146,7 @@ namespace Vellara.Tests.Jobs
 					((NumericUpDown)form.Controls.Find("nudBarCount", true).Single()).Value = 7;
 					form.Controls.Find("cbRemarks", true).Single().Text = "Filants";
 					return Click(form, "OK");
-				}, () => job.Run(new EditMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl), leader));
+				}, edit);
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
@@ -167,7 +168,7 @@ namespace Vellara.Tests.Jobs
 				diameters.RemoveAt(index);
 				try
 				{
-					Answering(form => form is MarkBlockForm && Click(form, "OK"), () => job.Run(new EditMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl), leader));
+					Answering(form => form is MarkBlockForm && Click(form, "OK"), edit);
 				}
 				finally
 				{
