@@ -656,7 +656,9 @@ namespace Vellara.RebarGridServices
 
                     if (!MakeRebarGridAndTitleBlock(db, rebarGrid, newBlockTableRecord, outline, hostApplicationServices))
                     {
+                        // Esc pendant la procédure : sans Commit, la transaction est annulée et le groupe effacé revient.
                         polyline.Erase();
+                        return;
                     }
 
                     transaction.Commit();

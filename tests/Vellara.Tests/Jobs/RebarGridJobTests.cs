@@ -111,6 +111,11 @@ namespace Vellara.Tests.Jobs
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 					grid = "handle:" + Group(job, transaction).RebarGridId.Handle;
 
+				// Esc at the symbol's placement, after OK in the form, leaves the group, its title block and outline as they were.
+				Filling(form => null, () => job.Run(new EditRebarGridGroupCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices), grid));
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+					Assert.Equal((2, 1), (job.All<BlockReference>(transaction).Count(r => !r.IsErased), job.All<Polyline>(transaction).Count(p => !p.IsErased)));
+
 				string shown = Filling(form =>
 				{
 					string read = string.Join("|", Find<ComboBox>(form, "cbForegroundType").SelectedIndex, Find<ComboBox>(form, "cbBackgroundType").SelectedIndex,
