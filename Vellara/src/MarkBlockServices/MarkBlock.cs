@@ -946,10 +946,16 @@ namespace Vellara.MarkBlockServices {
             }
 
             if (marks == null || marks.Count == 0) {
+                if (useCache) {
+                    marks.Add("1");
+                }
                 return "1";
             }
 
             if (marks[0] != "1") {
+                if (useCache) {
+                    marks.Insert(0, "1");
+                }
                 return "1";
             }
 
@@ -958,7 +964,11 @@ namespace Vellara.MarkBlockServices {
 
                 if (new MarkComparer().Compare(marks[i + 1], mark) > 1) {
                     Parts parts = Parts.Parse(mark);
-                    return parts.Inc().ToString();
+                    string gapMark = parts.Inc().ToString();
+                    if (useCache) {
+                        marks.Insert(i + 1, gapMark);
+                    }
+                    return gapMark;
                 }
             }
 

@@ -51,6 +51,22 @@ namespace Vellara.Tests.Jobs
 			Raise(job.Document, "RaiseCommandEnded", name);
 		}
 
+		/// <summary>
+		/// COPY as the host runs it: the entities picked deep-cloned into the current space, the clones moved up 200.
+		/// </summary>
+		private static void CopyUp(Job job, Func<Entity, bool> pick)
+		{
+			Command(job, "COPY", t =>
+			{
+				var picked = ModelSpace(t, job.Database).Where(pick).Select(e => e.ObjectId).ToArray();
+				var mapping = new IdMapping();
+				job.Database.DeepCloneObjects(new ObjectIdCollection(picked), job.Database.CurrentSpaceId, mapping, false);
+				foreach (IdPair pair in mapping)
+					if (pair.IsCloned && pair.IsPrimary && picked.Contains(pair.Key))
+						((Entity)t.GetObject(pair.Value, OpenMode.ForWrite)).TransformBy(Matrix3d.Displacement(new Vector3d(0, 200, 0)));
+			});
+		}
+
 		private static void Raise(Document document, string method, string name)
 		{
 			typeof(Document).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(document, new object[] { name });
@@ -166,16 +182,7 @@ namespace Vellara.Tests.Jobs
 			{
 				DrawBarMarkAndDimension(job);
 
-				// COPY as the host runs it: the picked bar, mark block and dimension deep-cloned into the current space, the clones moved up 200.
-				Command(job, "COPY", t =>
-				{
-					var picked = ModelSpace(t, job.Database).Where(e => e is Polyline && e.Layer != UserSettingsManager.Instance.Settings.DistributionDimensionsMarkFrameLayer || e is MLeader || e is RotatedDimension).Select(e => e.ObjectId).ToArray();
-					var mapping = new IdMapping();
-					job.Database.DeepCloneObjects(new ObjectIdCollection(picked), job.Database.CurrentSpaceId, mapping, false);
-					foreach (IdPair pair in mapping)
-						if (pair.IsCloned && pair.IsPrimary && picked.Contains(pair.Key))
-							((Entity)t.GetObject(pair.Value, OpenMode.ForWrite)).TransformBy(Matrix3d.Displacement(new Vector3d(0, 200, 0)));
-				});
+				CopyUp(job, e => e is Polyline && e.Layer != UserSettingsManager.Instance.Settings.DistributionDimensionsMarkFrameLayer || e is MLeader || e is RotatedDimension);
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
@@ -189,6 +196,33 @@ namespace Vellara.Tests.Jobs
 					Assert.Equal("2", markBlock.Mark);
 					Assert.Equal("2\\X7 %%c10/15", copy.DimensionText);
 					Assert.Equal(new Point3d(120, 203.5, 0), ((Circle)transaction.GetObject(((ObjectIdWrapper)dimension.CircleId).Id, OpenMode.ForRead)).Center);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Bars marked 1, 2 and 3, one of them erased (its mark block goes with it), and the two others copied in one COPY:
+		/// the first copy takes the freed mark, the second the mark after the last.
+		/// </summary>
+		[Theory]
+		[InlineData(0, "1")]
+		[InlineData(1, "2")]
+		public void CopyingTwoMarkedBarsGivesTheCopiesTwoFreeMarks(int erased, string freed)
+		{
+			using (var job = new Job())
+			{
+				for (var y = 0; y < 150; y += 50)
+				{
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0," + y, "100," + y, "");
+					job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, DefaultsPaletteSet.PaletteControl), "50," + (y + 3.5), "", "150," + (y + 20));
+				}
+				Command(job, "ERASE", t => ((Entity)ModelSpace(t, job.Database).OfType<Polyline>().ElementAt(erased).ObjectId.GetObject(OpenMode.ForWrite)).Erase());
+				CopyUp(job, e => e is Polyline || e is MLeader);
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var copies = ModelSpace(transaction, job.Database).OfType<MLeader>().Where(m => m.GeometricExtents.MinPoint.Y >= 200);
+					Assert.Equal(new[] { "4", freed }, copies.Select(m => new MarkBlock((IMLeaderWrapper)m.CreateWrapper()).Mark).OrderByDescending(mark => mark));
 				}
 			}
 		}
