@@ -274,7 +274,7 @@ namespace Vellara.MigrationServices
                     var barId = db.GetObjectId(AutoCADUtility.StringToHandle((string)values[1].Value));
                     if (barId.IsValidAndNotErased())
                     {
-                        bar2MarkBlock.Add(barId, markBlock.Id);
+                        if (!bar2MarkBlock.ContainsKey(barId)) bar2MarkBlock.Add(barId, markBlock.Id);
                         markBlock2Bar.Add(markBlock.Id, barId);
                         mark.BarId = barId;
 
@@ -514,7 +514,7 @@ namespace Vellara.MigrationServices
                             {
                                 newValues.Add(values[1]);
                                 markBlock2Bar.Add(o.Id, barId);
-                                bar2MarkBlock.Add(barId, o.Id);
+                                if (!bar2MarkBlock.ContainsKey(barId)) bar2MarkBlock.Add(barId, o.Id);
                             }
                             else
                             {

@@ -211,6 +211,48 @@ namespace Vellara.Tests.Jobs
 			}
 		}
 
+		/// <summary>
+		/// A drawing of data revision 1 whose two mark blocks (multileaders that name the bar and a mark block by handle)
+		/// name the same bar: FERRMIGRATE, without the audit, brings both to revision 3.
+		/// </summary>
+		[Fact]
+		public void FerrMigrateMigratesTwoRevision1MarkBlocksOfOneBar()
+		{
+			using (var job = new Job())
+			{
+				var leaders = new List<ObjectId>();
+				using (job.Document.LockDocument())
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(job.Database), OpenMode.ForWrite);
+					var bar = new Polyline();
+					bar.AddVertexAt(0, new Autodesk.AutoCAD.Geometry.Point2d(0, 0), 0, 0, 0);
+					bar.AddVertexAt(1, new Autodesk.AutoCAD.Geometry.Point2d(100, 0), 0, 0, 0);
+					modelSpace.AppendEntity(bar);
+					transaction.AddNewlyCreatedDBObject(bar, true);
+					for (var i = 0; i < 2; i++)
+					{
+						var leader = new MLeader();
+						leaders.Add(modelSpace.AppendEntity(leader));
+						transaction.AddNewlyCreatedDBObject(leader, true);
+						leader.XData = new ResultBuffer(new TypedValue(1001, "VELLARA"), new TypedValue(1005, bar.Handle.ToString()), new TypedValue(1005, "0"));
+					}
+					new DrawingSystemVars(new DatabaseWrapper(job.Database), "FERR", Extension.AddInProperties.Name).SetDabaseRevision(1);
+					transaction.Commit();
+				}
+
+				Autodesk.AutoCAD.EditorInput.ScriptInput.Current.Enqueue("Non\n");
+				using (job.Document.LockDocument())
+					new MigrationServices.MigrationManager(ApplicationWrapper.Instance, Extension.HostApplicationServices, new SymbolUtilityServicesWrapper(), DefaultsPaletteSet.PaletteControl).Migrate();
+
+				using (var transaction = job.Database.TransactionManager.StartTransaction())
+				{
+					Assert.Equal(3, new DrawingSystemVars(new DatabaseWrapper(job.Database), "FERR", Extension.AddInProperties.Name).GetDatabaseRevision());
+					Assert.All(leaders, id => Assert.Equal((short)CustomObjectType.MarkBlock, transaction.GetObject(id, OpenMode.ForRead).GetXDataForApplication("VELLARA").AsArray()[1].Value));
+				}
+			}
+		}
+
 		[Fact]
 		public void FerrXlsOutBarListsTheMarkedBarsInMarkOrderAndCopiesTheTemplateBesideTheDrawing()
 		{
