@@ -1,7 +1,7 @@
 /*
- * Orders bar marks such as "12", "12A" or "B". Each mark is split with Parts.Parse, the numeric
- * parts are compared, and the result is then moved by one according to the letter parts as
- * converted by MarkUtils.AlphaToNum. Parse throws on null, so null marks cannot be compared.
+ * Orders bar marks such as "12", "12A" or "B". Each mark is split with Parts.Parse and the numeric
+ * parts are compared; only when they are equal is the result moved by one according to the letter
+ * parts as converted by MarkUtils.AlphaToNum. Parse throws on null, so null marks cannot be compared.
  */
 using System.Collections.Generic;
 
@@ -21,6 +21,8 @@ namespace Vellara
 				compareResult = parts1.Num.Value;
 			else if (parts2.Num.HasValue)
 				compareResult = -parts2.Num.Value;
+
+			if (compareResult != 0) return compareResult;
 
 			// A missing letter part counts as 0, so "12" sorts before "12A": the numbers give 0,
 			// then the letter step gives -1.

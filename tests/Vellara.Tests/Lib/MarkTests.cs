@@ -43,6 +43,7 @@ namespace Vellara.Tests.Lib
 
 			Assert.Equal(1, comparer.Compare("3", "2"));
 			Assert.Equal(2, comparer.Compare("4", "2"));
+			Assert.Equal(1, comparer.Compare("13", "12A"));
 			Assert.Equal("13", Parts.Parse("12A").Inc().ToString());
 			Assert.Equal("4", Parts.Parse("3").Inc().ToString());
 		}
