@@ -812,22 +812,19 @@ namespace Vellara
                 }
                 else
                 {
-                    // The scan stops at the first bar that differs. Only the property found
-                    // differing becomes null; the others keep the first bar's value.
+                    // Each property found differing becomes null; the others keep the first
+                    // bar's value.
                     if (curDiameter != bar.Diameter)
                     {
                         curDiameter = null;
-                        break;
                     }
                     if (curFilled != bar.Filled)
                     {
                         curFilled = null;
-                        break;
                     }
                     if (curMarkType != bar.MarkType)
                     {
                         curMarkType = null;
-                        break;
                     }
                 }
                 ++cur;
@@ -1170,8 +1167,8 @@ namespace Vellara
                             IDBObjectWrapper obj = selectedObject.ObjectId.GetObject();
 
                             // A new style is fetched or created for the main scale and the
-                            // balloon's block content, and is applied only when the Equals test on
-                            // the balloon's current style passes.
+                            // balloon's block content, and is applied when the balloon's current
+                            // style differs from it.
                             if (Balloon.IsBalloon(obj))
                             {
                                 var balloon = (IMLeaderWrapper) obj;
@@ -1179,7 +1176,7 @@ namespace Vellara
                                 var newStyle = (IMLeaderStyleWrapper)
                                     Annotation.GetOrCreateMLeaderStyle(application, this.MainScale.Value,
                                         balloon.BlockContentId, true, false).GetObject();
-                                if (balloon.MLeaderStyle.Equals(newStyle.Id))
+                                if (!balloon.MLeaderStyle.Equals(newStyle.Id))
                                 {
                                     MLeaderExtensions.ChangeStyle(balloon, newStyle);
                                 }

@@ -113,11 +113,31 @@ namespace Vellara.Tests.Jobs
 					using (job.Document.LockDocument())
 						Triangle.Create(ApplicationWrapper.Instance, new TriangleJigFactory());
 					var triangleId = Single<BlockReference>(job, reference => reference.Name == UserSettingsManager.Instance.Settings.TriangleBlockName);
+					// A balloon on the bar (FERRBALLOON stops at its WPF window under Mono): a multileader of the mark's style and
+					// block that carries the balloon's application data.
+					ObjectId balloonId;
+					using (job.Document.LockDocument())
+					using (var transaction = job.Database.TransactionManager.StartTransaction())
+					{
+						var mark = (MLeader)transaction.GetObject(markId, OpenMode.ForRead);
+						var balloon = new MLeader { ContentType = ContentType.BlockContent, BlockContentId = mark.BlockContentId, MLeaderStyle = mark.MLeaderStyle };
+						balloonId = ((BlockTableRecord)transaction.GetObject(job.Database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(balloon);
+						transaction.AddNewlyCreatedDBObject(balloon, true);
+						balloon.XData = new ResultBuffer(new TypedValue(1001, "VELLARA"), new TypedValue(1070, (short)CustomObjectType.Balloon), new TypedValue(1005, barId.Handle.ToString()), new TypedValue(1005, markId.Handle.ToString()));
+						transaction.Commit();
+					}
 					diameters.SelectedItem = 8.0;
 					markTypes.SelectedItem = MarkType.HA;
+					// A second marked bar that differs from the first in diameter and mark type: both show as mixed.
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,50", "100,50", "");
+					var secondBarId = Single<Polyline>(job, polyline => polyline.ObjectId != barId);
+					job.Run(new InsertMarkBlockCommand(ApplicationWrapper.Instance, Extension.HostApplicationServices, Extension.Messenger, palette),
+						"handle:" + secondBarId.Handle, "50,50", "60,70");
+					job.Document.Editor.SetImpliedSelection(new[] { barId, secondBarId });
+					Assert.Equal(MarkType.Varies, palette.MarkType);
 					mainScale.Text = "1/20";
 
-					job.Document.Editor.SetImpliedSelection(new[] { barId, markId, triangleId });
+					job.Document.Editor.SetImpliedSelection(new[] { barId, markId, triangleId, balloonId });
 					Assert.Equal(12.0, palette.Diameter);
 					Assert.Equal(MarkType.DX, palette.MarkType);
 					Assert.Equal("1/50", palette.MainScale.ToString());
@@ -135,6 +155,8 @@ namespace Vellara.Tests.Jobs
 						Assert.Equal(16.0, mark.Diameter);
 						Assert.Equal("1/20", mark.Scale.ToString());
 						Assert.Equal(2.0, ((BlockReference)transaction.GetObject(triangleId, OpenMode.ForRead)).ScaleFactors.X, 9);
+						var balloon = (MLeader)transaction.GetObject(balloonId, OpenMode.ForRead);
+						Assert.EndsWith("-1-20", ((MLeaderStyle)transaction.GetObject(balloon.MLeaderStyle, OpenMode.ForRead)).Name);
 					}
 				}
 				finally
