@@ -1428,7 +1428,7 @@ namespace Vellara
         private void ValidateDiameter()
         {
             if (!Vellara.Validate.IsNumberGreaterThan(this.cbDiameters.Text, CultureInfo.InvariantCulture) ||
-                this.cbDiameters.Items.IndexOf(double.Parse(this.cbDiameters.Text)) == -1)
+                this.cbDiameters.Items.IndexOf(double.Parse(this.cbDiameters.Text, CultureInfo.InvariantCulture)) == -1)
             {
                 this.cbDiameters.Text = this.diameterInitialValue;
             }

@@ -192,6 +192,7 @@ namespace Vellara.Tests.Jobs
 			{
 				UseHaDxMarks(job);
 				var palette = DefaultsPaletteSet.PaletteControl;
+				var culture = CultureInfo.CurrentCulture;
 				try
 				{
 					new Cmds().DefaultsPaletteSetToggleVisibility();
@@ -232,9 +233,17 @@ namespace Vellara.Tests.Jobs
 						Assert.Equal("1/20", mark.Scale.ToString());
 						Assert.Equal(25.0, mark.HorizontalDistribution);
 					}
+
+					// A diameter typed with a decimal point that the list lacks is put back before the next command, on a
+					// system whose decimal separator is a comma too.
+					CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+					Find<ComboBox>(palette, "cbDiameters").Text = "12.5";
+					job.Run(new DrawBarCommand(ApplicationWrapper.Instance, new BarJigFactory()), "0,50", "100,50", "");
+					Assert.Equal("10", Find<ComboBox>(palette, "cbDiameters").Text);
 				}
 				finally
 				{
+					CultureInfo.CurrentCulture = culture;
 					DefaultsPaletteSet.PaletteSet.Visible = false;
 					Find<ComboBox>(palette, "cbDiameters").SelectedItem = 10.0;
 					Find<ComboBox>(palette, "cbCoatings").SelectedItem = 3.5;
