@@ -237,7 +237,7 @@ namespace Vellara.Tests.Jobs
 						transaction.AddNewlyCreatedDBObject(leader, true);
 						leader.XData = new ResultBuffer(new TypedValue(1001, "VELLARA"), new TypedValue(1005, bar.Handle.ToString()), new TypedValue(1005, "0"));
 					}
-					new DrawingSystemVars(new DatabaseWrapper(job.Database), "FERR", Extension.AddInProperties.Name).SetDabaseRevision(1);
+					new DrawingSystemVars(job.Database, "FERR", Extension.AddInProperties.Name).SetDabaseRevision(1);
 					transaction.Commit();
 				}
 
@@ -247,7 +247,7 @@ namespace Vellara.Tests.Jobs
 
 				using (var transaction = job.Database.TransactionManager.StartTransaction())
 				{
-					Assert.Equal(3, new DrawingSystemVars(new DatabaseWrapper(job.Database), "FERR", Extension.AddInProperties.Name).GetDatabaseRevision());
+					Assert.Equal(3, new DrawingSystemVars(job.Database, "FERR", Extension.AddInProperties.Name).GetDatabaseRevision());
 					Assert.All(leaders, id => Assert.Equal((short)CustomObjectType.MarkBlock, transaction.GetObject(id, OpenMode.ForRead).GetXDataForApplication("VELLARA").AsArray()[1].Value));
 				}
 			}
